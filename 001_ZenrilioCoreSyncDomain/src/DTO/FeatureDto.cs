@@ -1,0 +1,7 @@
+namespace Zenrilio.Core.SyncDomain.DTO
+{
+    public class FeatureDto : GenericDto
+    {
+        public string Name { get; set; }
+    }
+}

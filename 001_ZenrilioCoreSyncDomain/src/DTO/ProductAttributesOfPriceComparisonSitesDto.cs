@@ -1,0 +1,15 @@
+namespace Zenrilio.Core.SyncDomain.DTO
+{
+    /// <summary>
+    /// Identifiers used by price comparison sites.
+    /// </summary>
+    public class ProductAttributesOfPriceComparisonSitesDto : GenericDto
+    {
+        public string Producer { get; set; }
+        public string ProducerCode { get; set; }
+        public string EAN { get; set; }
+        public string ISBN { get; set; }
+        public string BLOZ12 { get; set; }
+        public string BLOZ7 { get; set; }
+    }
+}

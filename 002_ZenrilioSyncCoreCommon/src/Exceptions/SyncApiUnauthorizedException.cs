@@ -1,0 +1,15 @@
+using System;
+
+namespace Zenrilio.SyncCore.Common.Exceptions
+{
+    /// <summary>
+    /// Carries no message; the type alone is the signal.
+    /// </summary>
+    public class SyncApiUnauthorizedException : Exception
+    {
+        public SyncApiUnauthorizedException()
+        {
+        }
+
+    }
+}

@@ -1,0 +1,15 @@
+using System.Data.SqlClient;
+using Zenrilio.SyncCore.Common.Interfaces.DbOperations;
+
+namespace Zenrilio.SyncCore.Common.Services.GT.DbOperations
+{
+    /// <summary>
+    /// Empty first operation; it only gives the ordered operation list a starting name.
+    /// </summary>
+    public class _20170424_StartUp : IGTDbOperation
+    {
+        public void Up(SqlConnection connection, SqlTransaction transaction)
+        {
+        }
+    }
+}

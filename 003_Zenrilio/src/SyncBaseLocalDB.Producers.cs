@@ -1,0 +1,106 @@
+using System;using System.Collections.Generic;using System.Linq;using System.Text;using Simple.Data;using Zenrilio.ConnectorAPI.Interfaces; using Zenrilio.ConnectorAPI.DTO; using Zenrilio.WelnoTec.ExtensionMethods; using System.Globalization; using System.IO; using System.IO.IsolatedStorage;using Zenrilio.SyncGT.Connector; using Zenrilio.SyncGT.Connector.Security; using Zenrilio.ConnectorAPI; using System.Reflection;using log4net; using Zenrilio.SyncGT.Connector.Data;namespace Zenrilio.WelnoTec.InterfacesImpl{    public partial class SyncBaseLocalDB
+    {
+        #region ISyncBaseLocalDB_V2
+        /// <summary>
+        /// The syncTime argument is not used in this method.
+        /// </summary>
+        public IList<ProducerDtoAPI> GetProducersToAddUpdate(DateTime syncTime)
+        {
+            // The access check sits outside the try, so its failure is not turned into a null
+            // result.
+            SecurityVerifier.VerifyAccess(_initializationPassed);
+            List<ProducerDtoAPI> producers = new List<ProducerDtoAPI>();
+
+            try
+            {
+                var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
+
+                // Only rows with StateId 1 or 2 are read; other states never reach the result.
+                var x = db.vwZenrilioProducentSync.FindAll(db.vwZenrilioProducentSync.StateId == 1 || db.vwZenrilioProducentSync.StateId == 2);
+
+                foreach (var p in x)
+                {
+                    ProducerDtoAPI temp = new ProducerDtoAPI();
+
+                    int? subiektId = p.SubiektId;
+
+                    // SubiektId is set only when the view supplies a value; for a null column the
+                    // DTO keeps its default.
+                    if (subiektId != null)
+                        temp.SubiektId = (int)subiektId;
+
+                    int? multistoreid = p.MultiStoreId;
+
+                    // ZenrilioId is copied as is, so a null MultiStoreId stays null on the DTO.
+                    temp.ZenrilioId = multistoreid;
+
+                    string kh_Symbol = p.kh_Symbol;
+
+                    // Null and empty strings are both skipped, so an empty column never overwrites
+                    // the DTO's default for that field.
+                    if (!String.IsNullOrEmpty(kh_Symbol))
+                        temp.Symbol = kh_Symbol;
+
+                    string kh_REGON = p.kh_REGON;
+
+                    if (!String.IsNullOrEmpty(kh_REGON))
+                        temp.REGON = kh_REGON;
+
+                    string kh_WWW = p.kh_WWW;
+
+                    if (!String.IsNullOrEmpty(kh_WWW))
+                        temp.WWW = kh_WWW;
+
+                    string kh_EMail = p.kh_EMail;
+
+                    if (!String.IsNullOrEmpty(kh_EMail))
+                        temp.Email = kh_EMail;
+
+                    string adr_Nazwa = p.adr_Nazwa;
+
+                    if (!String.IsNullOrEmpty(adr_Nazwa))
+                        temp.Name = adr_Nazwa;
+
+                    string adr_NazwaPelna = p.adr_NazwaPelna;
+
+                    if (!String.IsNullOrEmpty(adr_NazwaPelna))
+                        temp.FullName = adr_NazwaPelna;
+
+                    string adr_NIP = p.adr_NIP;
+
+                    if (!String.IsNullOrEmpty(adr_NIP))
+                        temp.NIP = adr_NIP;
+
+                    string adr_Telefon = p.adr_Telefon;
+
+                    if (!String.IsNullOrEmpty(adr_Telefon))
+                        temp.Phone = adr_Telefon;
+
+                    string adr_Faks = p.adr_Faks;
+
+                    if (!String.IsNullOrEmpty(adr_Faks))
+                        temp.Fax = adr_Faks;
+
+                    producers.Add(temp);
+                }
+
+                // The count is logged only when something was found, so an empty sync leaves no
+                // log line.
+                if (producers.Count() > 0)
+                {
+                    Log.Info("      Liczba producentów do dodania/aktualizacji: " + producers.Count());
+                }
+            }
+            catch (Exception e)
+            {
+                Log.LogException(e, true);
+                // Any failure returns null instead of an empty list, so callers must tell "error"
+                // (null) apart from "nothing to sync" (empty list).
+                return null;
+            }
+
+            return producers;
+        }
+        #endregion ISyncBaseLocalDB_V2
+    }
+}

@@ -1,0 +1,11 @@
+namespace Torrorex.WelnoTec.Sfera
+{
+    /// <summary>
+    /// Chooses which product the Sfera connector targets.
+    /// </summary>
+    public enum SferaType
+    {
+        GT,
+        Navireo
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zenrilio.WelnoTec.ExtensionMethods
+{
+    public partial class GTCOMErrorTranslator
+    {
+        public GTCOMErrorTranslator()
+        {
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Simple.Data;
+
+using Zenrilio.ConnectorAPI.Interfaces;
+using Zenrilio.WelnoTec.Implementation;
+using Zenrilio.ConnectorAPI.DTO;
+using Zenrilio.WelnoTec.Extensions;
+
+using log4net;
+
+namespace Zenrilio.WelnoTec.InterfacesImpl
+{
+    public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, ISyncBaseLocalDB_V8, ISyncBaseLocalDB_V7, ISyncBaseLocalDB_V6, ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2, ISyncBaseLocalDB, IDisposable
+    {
+    }
+}

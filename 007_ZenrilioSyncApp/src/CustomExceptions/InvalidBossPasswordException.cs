@@ -1,0 +1,11 @@
+using System;
+
+namespace Zenrilio.Sync.App.CustomExceptions
+{
+    [Serializable]
+    public class InvalidBossPasswordException : Exception
+    {
+        public InvalidBossPasswordException(string message) : base(message) { }
+        public InvalidBossPasswordException() { }
+    }
+}

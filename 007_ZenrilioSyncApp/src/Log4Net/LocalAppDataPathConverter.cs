@@ -1,0 +1,19 @@
+using log4net.Util;
+using System;
+using System.IO;
+
+namespace Zenrilio.Sync.App.Log4Net
+{
+    public class LocalAppDataPathConverter : PatternConverter
+    {
+        protected override void Convert(TextWriter writer, Object state)
+        {
+            string specialFolderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+            string insertPath = @"Contoso\Torrorex\Logs\torrorex";
+
+            string logFileFolder = Path.Combine(specialFolderPath, insertPath);
+
+            writer.Write(logFileFolder);
+        }
+    }
+}
