@@ -49,7 +49,7 @@ namespace Zenrilio.SyncCore.Common
         }
 
         /// <summary>
-        /// Adds to the static AutoMapper configuration every type in this assembly that derives
+        /// Builds the static AutoMapper configuration from every type in this assembly that derives
         /// directly from Profile; each one needs a public parameterless constructor.
         /// </summary>
         public void RegisterProfiles()
@@ -57,15 +57,19 @@ namespace Zenrilio.SyncCore.Common
             var thisAssembly = Assembly.GetExecutingAssembly();
             try
             {
+                var profiles = new System.Collections.Generic.List<Profile>();
                 foreach (Type type in thisAssembly.GetTypes())
                 {
                     // Only direct subclasses match; a profile deriving from another profile class
                     // is skipped.
                     if (type.BaseType == typeof(Profile))
                     {
-                        Mapper.AddProfile((Profile)Activator.CreateInstance(type));
+                        profiles.Add((Profile)Activator.CreateInstance(type));
                     }
                 }
+                // AutoMapper 8 builds the static configuration once, from all profiles together.
+                Mapper.Reset();
+                Mapper.Initialize(cfg => profiles.ForEach(cfg.AddProfile));
             }
             catch (ReflectionTypeLoadException ex)
             {

@@ -1,11 +1,14 @@
 namespace Zenrilio.Core.SyncDomain.Authorization
 {
     /// <summary>
-    /// Implicit values: LowLevel is 0 and therefore the default.
+    /// Implicit values: LowLevelToken is 0 and therefore the default.
     /// </summary>
     public enum ZenrilioAccessTokenType
     {
-        LowLevel,
-        HighLevel,
+        LowLevelToken,
+        HighLevelToken,
+        SynchroTorrorex,
+        Sync,
+        UserAccessToken,
     }
 }

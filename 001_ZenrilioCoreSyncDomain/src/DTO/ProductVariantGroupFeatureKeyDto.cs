@@ -1,6 +1,3 @@
-using Zenrilio.Core.SyncDomain.Interfaces;
-using sho = Zenrilio.Core.SyncDomain.SharedHeper.SharedHelper;
-
 namespace Zenrilio.Core.SyncDomain.DTO
 {
     /// <summary>

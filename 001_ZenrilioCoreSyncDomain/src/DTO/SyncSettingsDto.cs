@@ -6,7 +6,7 @@ namespace Zenrilio.Core.SyncDomain.DTO
 {
     /// <summary>
     /// WebsiteType and LicenseType share WebsiteTypeEnum, so a licence is described by the same
-    /// three site kinds as the site itself.
+    /// site kinds as the site itself.
     /// </summary>
     public class SyncSettingsDto
     {

@@ -25,5 +25,6 @@ namespace Zenrilio.Core.SyncDomain.Enums
         LicenseExpired,
         WebsiteDeleted,
         SynchronizationDateTooOld,
+        NieprawidlowyEmaila,
     }
 }

@@ -7,6 +7,7 @@ namespace Zenrilio.Core.SyncDomain.Enums
     {
         Defined,
         Approved,
-        Closed
+        Closed,
+        Active
     }
 }

@@ -9,6 +9,10 @@ namespace Zenrilio.Core.SyncDomain.Enums
         InWizard,
         Online,
         Offline,
-        Deleted
+        Deleted,
+        FirstConfiguration,
+        Paused,
+        InitialPause,
+        Suspended
     }
 }

@@ -1,12 +1,13 @@
 namespace Zenrilio.Core.SyncDomain.Enums
 {
     /// <summary>
-    /// WebSite is 0, so an unset site or licence type reads as WebSite.
+    /// Web is 0, so an unset site or licence type reads as Web.
     /// </summary>
     public enum WebsiteTypeEnum
     {
-        WebSite,
+        Web,
         WebsiteWithOffer,
-        Store
+        Store,
+        ExternalProductDatabase
     }
 }

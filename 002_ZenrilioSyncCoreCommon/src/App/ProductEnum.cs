@@ -6,6 +6,9 @@ namespace Zenrilio.SyncCore.Common.App
     public enum ProductEnum
     {
         GT = 0,
-        Nexo = 1
+        Nexo = 1,
+        // The product whose boss password the application asks for (SubiektPasswordGetter); its
+        // password is kept from the saved configuration (SyncLaunchArgsHelper).
+        Subiekt = Nexo
     }
 }

@@ -11,11 +11,11 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class CustomerDtoConverter : ITypeConverter<CustomerDtoAPI, CustomerDto>
     {
-        public CustomerDto Convert(ResolutionContext context)
+        public CustomerDto Convert(CustomerDtoAPI sourceValue, CustomerDto destination, ResolutionContext context)
         {
             // A source that is not a CustomerDtoAPI becomes null and fails on the first property
             // read.
-            var apiObj = context.SourceValue as CustomerDtoAPI;
+            var apiObj = sourceValue as CustomerDtoAPI;
             var coreObj = new CustomerDto
             {
                 SubiektId = apiObj.SubiektId,

@@ -12,9 +12,9 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class DocumentDtoConverter : ITypeConverter<DocumentDtoAPI, DocumentDto>
     {
-        public DocumentDto Convert(ResolutionContext context)
+        public DocumentDto Convert(DocumentDtoAPI sourceValue, DocumentDto destination, ResolutionContext context)
         {
-            var apiObj = context.SourceValue as DocumentDtoAPI;
+            var apiObj = sourceValue as DocumentDtoAPI;
             var coreObj = new DocumentDto
             {
                 Description = apiObj.Description,

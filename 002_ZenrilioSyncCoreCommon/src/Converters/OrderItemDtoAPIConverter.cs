@@ -10,9 +10,9 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class OrderItemDtoAPIConverter : ITypeConverter<OrderItemDto, OrderItemDtoAPI>
     {
-        public OrderItemDtoAPI Convert(ResolutionContext context)
+        public OrderItemDtoAPI Convert(OrderItemDto sourceValue, OrderItemDtoAPI destination, ResolutionContext context)
         {
-            var source = context.SourceValue as OrderItemDto;
+            var source = sourceValue as OrderItemDto;
             // Copies every field one to one with no rounding, so price and discount values pass
             // unchanged; a null source throws here.
             var target = new OrderItemDtoAPI_V3

@@ -11,9 +11,9 @@ namespace Zenrilio.SyncCore.Common.Converters
         /// taken from the source when it is the V2 subtype, so older API items map with no
         /// promotion.
         /// </summary>
-        public OrderItemDto Convert(ResolutionContext context)
+        public OrderItemDto Convert(OrderItemDtoAPI sourceValue, OrderItemDto destination, ResolutionContext context)
         {
-            var source = context.SourceValue as OrderItemDtoAPI;
+            var source = sourceValue as OrderItemDtoAPI;
             var orderItemDto = new OrderItemDto
                 {
                     Amount = source.Amount,

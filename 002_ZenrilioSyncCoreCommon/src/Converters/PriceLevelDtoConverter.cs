@@ -12,9 +12,9 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class PriceLevelDtoConverter : ITypeConverter<PriceLevelDtoAPI, PriceLevelDto>
     {
-        public PriceLevelDto Convert(ResolutionContext context)
+        public PriceLevelDto Convert(PriceLevelDtoAPI sourceValue, PriceLevelDto destination, ResolutionContext context)
         {
-            var source = context.SourceValue as PriceLevelDtoAPI;
+            var source = sourceValue as PriceLevelDtoAPI;
             var priceLevelDto = new PriceLevelDto
             {
                 SubiektId = source.SubiektId,

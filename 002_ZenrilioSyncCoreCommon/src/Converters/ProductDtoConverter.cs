@@ -9,9 +9,9 @@ namespace Zenrilio.SyncCore.Common.Converters
     public class ProductDtoConverter : ITypeConverter<ProductDtoAPI, ProductDto>
     {
 
-        public ProductDto Convert(ResolutionContext context)
+        public ProductDto Convert(ProductDtoAPI sourceValue, ProductDto destination, ResolutionContext context)
         {
-            var source = context.SourceValue as ProductDtoAPI;
+            var source = sourceValue as ProductDtoAPI;
 
             var productDto = new ProductDto();
             // Copies every readable source property onto a writable ProductDto property of the

@@ -10,9 +10,9 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class ProductFeatureDtoConverter : ITypeConverter<ProductFeatureDtoAPI, ProductFeatureDto>
     {
-        public ProductFeatureDto Convert(ResolutionContext context)
+        public ProductFeatureDto Convert(ProductFeatureDtoAPI sourceValue, ProductFeatureDto destination, ResolutionContext context)
         {
-            var source = context.SourceValue as ProductFeatureDtoAPI;
+            var source = sourceValue as ProductFeatureDtoAPI;
 
             var productFeatureDto = new ProductFeatureDto()
             {

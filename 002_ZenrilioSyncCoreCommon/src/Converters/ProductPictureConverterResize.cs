@@ -16,9 +16,9 @@ namespace Zenrilio.SyncCore.Common.Converters
         /// The explicit cast throws InvalidCastException for a wrong source type, instead of
         /// yielding null as the other converters do.
         /// </summary>
-        public ProductPictureDto Convert(ResolutionContext context)
+        public ProductPictureDto Convert(ProductPictureDtoAPI sourceValue, ProductPictureDto destination, ResolutionContext context)
         {
-            var source = (ProductPictureDtoAPI)context.SourceValue;
+            var source = (ProductPictureDtoAPI)sourceValue;
             var productPictureDto = new ProductPictureDto()
             {
                 ZenrilioId = source.ZenrilioId,

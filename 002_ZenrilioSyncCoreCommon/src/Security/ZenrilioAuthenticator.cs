@@ -3,6 +3,7 @@ using System;
 using Zenrilio.Core.SyncDomain.Authorization;
 
 using RestSharp;
+using RestSharp.Authenticators;
 
 namespace Zenrilio.SyncCore.Common.Security
 {

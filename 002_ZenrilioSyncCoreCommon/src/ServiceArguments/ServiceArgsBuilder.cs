@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-using Zenrilio.Core.Infrastructure.ExceptionType;
 using Zenrilio.SyncCore.Common.ExtensionMethods;
 
 namespace Zenrilio.SyncCore.Common.ServiceArguments

@@ -2,7 +2,6 @@ using System;
 using System.Configuration;
 using System.IO;
 using System.Xml.Serialization;
-using Zenrilio.Core.Infrastructure.ExceptionType;
 using Zenrilio.Core.Infrastructure.ExtensionMethods;
 using Zenrilio.SyncCore.COMInterop;
 using log4net;

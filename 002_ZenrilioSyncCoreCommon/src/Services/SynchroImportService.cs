@@ -5,7 +5,6 @@ using Zenrilio.Core.SyncDomain.DTO;
 using Zenrilio.Core.SyncDomain.Enums;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.SyncCore.Common.Configuration;
 using Zenrilio.SyncCore.Common.Interfaces;
 using Zenrilio.SyncCore.Common.WebSyncClient;
 using log4net;

@@ -48,7 +48,7 @@ namespace Zenrilio.Sync.App.AutoUpdate
                             mainForm.Restore();
                         }
 
-                        dialogResult = downloadForm.ShowDialog(mainForm ?? new WindowWrapper(NativeMethods.GetDesktopWindow()));
+                        dialogResult = downloadForm.ShowDialog((IWin32Window)mainForm ?? new WindowWrapper(NativeMethods.GetDesktopWindow()));
                     }
 
                     if (dialogResult == DialogResult.OK)

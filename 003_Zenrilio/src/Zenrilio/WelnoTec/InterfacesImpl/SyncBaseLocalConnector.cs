@@ -56,7 +56,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                             }
                             catch (Exception exc)
                             {
-                                ExceptionUtilities.LogException(Log, exc, writeExceptionMessage: true);
+                                ExceptionUtilities.LogException(Log, exc, extendedLogging: true);
                             }
                         }
                     }
@@ -152,13 +152,13 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     }
                     catch (System.Runtime.InteropServices.COMException exc)
                     {
-                        ExceptionUtilities.LogException(Log, exc, writeExceptionMessage: true);
+                        ExceptionUtilities.LogException(Log, exc, extendedLogging: true);
                         errorMsg += ExceptionUtilities.ExtTranslateCOMException(exc, false);
                         document = null;
                     }
                     catch (Exception exc)
                     {
-                        ExceptionUtilities.LogException(Log, exc, writeExceptionMessage: true);
+                        ExceptionUtilities.LogException(Log, exc, extendedLogging: true);
                         errorMsg += exc.Message;
                         document = null;
                     }
@@ -239,13 +239,13 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 }
                 catch(System.Runtime.InteropServices.COMException exc)
                 {
-                    ExceptionUtilities.LogException(Log, exc, writeExceptionMessage: true);
+                    ExceptionUtilities.LogException(Log, exc, extendedLogging: true);
                     errorMsg += ExceptionUtilities.ExtTranslateCOMException(exc, false);
                     document = null;
                 }
                 catch (Exception exc)
                 {
-                    ExceptionUtilities.LogException(Log, exc, writeExceptionMessage: true);
+                    ExceptionUtilities.LogException(Log, exc, extendedLogging: true);
                     errorMsg += exc.Message;
                     document = null;
                 }

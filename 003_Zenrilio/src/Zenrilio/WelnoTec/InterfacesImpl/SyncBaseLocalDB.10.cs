@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zenrilio.ConnectorAPI.DTO;
-using Zenrilio.WelnoTec.BusinessLogic;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.WelnoTec.Interfaces;
 using Zenrilio.SyncGT.Connector.Security;
 using log4net;
 using Simple.Data;
@@ -16,7 +14,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                                            ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2,
                                            ISyncBaseLocalDB, IDisposable
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         #region POBIERANIE GRUP
 

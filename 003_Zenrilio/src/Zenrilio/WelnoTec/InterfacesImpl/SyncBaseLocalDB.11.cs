@@ -3,15 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using log4net;
-using Zenrilio.ClientWelnoTec;
 using Zenrilio.ConnectorAPI;
-using Zenrilio.ConnectorAPI.DefDTO.Enums;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using Zenrilio.SyncGT.Connector.Security;
 using Simple.Data;
-using SortOrder = Zenrilio.ConnectorAPI.SortOrder;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {
@@ -20,7 +17,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
     {
         #region Pola składowe
 
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         #endregion
 

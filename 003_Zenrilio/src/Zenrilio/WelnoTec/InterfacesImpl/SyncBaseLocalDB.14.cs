@@ -10,11 +10,8 @@ using Simple.Data;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {
-    public class SyncBaseLocalDB : ISyncBaseLocalDB_V9, ISyncBaseLocalDB_V8, ISyncBaseLocalDB_V7, ISyncBaseLocalDB_V6, ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2, ISyncBaseLocalDB, IDisposable
+    public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, ISyncBaseLocalDB_V8, ISyncBaseLocalDB_V7, ISyncBaseLocalDB_V6, ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2, ISyncBaseLocalDB, IDisposable
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
-        private static readonly ILog Log = LogManager.GetLogger("Zenrilio.WelnoTec");
-        private static bool _initializationPassed = false;
 
         /// <summary>
         /// Returns null rather than an empty list when any step fails, so callers must tell

@@ -8,10 +8,7 @@ using Zenrilio.ConnectorAPI.Interfaces;
 using Simple.Data;
 using System.Data.SqlClient;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.WelnoTec.Helpers;
 using Zenrilio.SyncGT.Connector.Security;
-using Zenrilio.SyncGT.Connector.Monitoring;
-using Zenrilio.SyncGT.Connector.DTO;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {

@@ -8,7 +8,6 @@ using System.Linq;
 using Zenrilio.ConnectorAPI;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using Zenrilio.ConnectorAPI.Interfaces;
-using DbUtilities = Zenrilio.WelnoTec.DatabaseUtilities;
 using Microsoft.Win32;
 using System.Management;
 using Zenrilio.SyncGT.Connector.Security;
@@ -17,7 +16,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, IDisposable
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         /// <summary>
         /// Returns at most one record, or an empty list when the view has no rows; returns null

@@ -9,12 +9,8 @@ using System.Linq;
 using Zenrilio.ConnectorAPI;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.ConnectorAPI.Enums;
-using Zenrilio.ConnectorAPI.Fiskalizacja.Enums;
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.ConnectorAPI.MessageClasses;
-using Zenrilio.ConnectorAPI.Util;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.SyncGT.Connector.Properties;
 using Zenrilio.SyncGT.Connector.Security;
 
 using log4net;
@@ -32,7 +28,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
     {
         #region Private members
 
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         #endregion
 

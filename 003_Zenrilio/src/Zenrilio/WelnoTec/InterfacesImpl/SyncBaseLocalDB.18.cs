@@ -4,7 +4,6 @@ using System.Linq;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.WelnoTec.Sql.Service;
 using Zenrilio.SyncGT.Connector.Security;
 using log4net;
 using Simple.Data;
@@ -13,7 +12,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, ISyncBaseLocalDB_V8, ISyncBaseLocalDB_V7, ISyncBaseLocalDB_V6, ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2, ISyncBaseLocalDB, IDisposable
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         /// <summary>
         /// Returns null, not an empty list, when reading fails, so callers must tell a failed read

@@ -7,9 +7,6 @@ using Zenrilio.SyncGT.Connector.Security;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.WelnoTec.Fenix;
-using Zenrilio.WelnoTec.GenericMethods;
-using Zenrilio.WelnoTec.SubiektMethods;
 using log4net;
 using System.Collections;
 
@@ -18,7 +15,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 	// ReSharper disable once InconsistentNaming
 	public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, IDisposable
 	{
-		private static ServiceArgsDtoAPI _serviceArgs;
 
 		public IList<FeatureKeyDtoAPI> GetFeatureKeysToAddUpdate(DateTime syncTime)
 		{

@@ -2,7 +2,6 @@ using Simple.Data;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.WelnoTec.ServiceArgs;
 using Zenrilio.SyncGT.Connector.Security;
 using log4net;
 using System;

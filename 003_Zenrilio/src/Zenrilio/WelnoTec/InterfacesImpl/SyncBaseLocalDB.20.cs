@@ -21,7 +21,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl {
                                          , ISyncBaseLocalDB_V2
                                          , ISyncBaseLocalDB
                                          , IDisposable {
-        private static ServiceArgsDtoAPI _serviceArgs;
         /// <summary>
         /// Pobiera powiązania właściwość-cecha towarów oczekujące na dodanie/aktualizację.
         /// </summary>

@@ -20,7 +20,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
         #region Statyczne pola
 
 
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         #endregion
 

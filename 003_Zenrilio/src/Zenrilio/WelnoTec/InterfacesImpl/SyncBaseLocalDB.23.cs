@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenrilio.WelnoTec.DTOImpl;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.WelnoTec.Settings;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.ConnectorAPI;
@@ -11,7 +9,6 @@ using Microsoft.Win32;
 using log4net;
 using Simple.Data;
 using System.Transactions;
-using Zenrilio.SyncGT.Connector.ExtensionMethods.ConnectedServicesArgs;
 using Zenrilio.SyncGT.Connector.Security;
 using Zenrilio.WelnoTec.ExtensionMethods;
 
@@ -19,10 +16,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, ISyncBaseLocalDB_V8, ISyncBaseLocalDB_V7, ISyncBaseLocalDB_V6, ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2, ISyncBaseLocalDB, IDisposable
     {
-        /// <summary>
-        /// Parametry przekazanej usługi i okresu synchronizacji
-        /// </summary>
-        static private ServiceArgsDtoAPI _serviceArgs;
 
         #region Promocje
 

@@ -10,19 +10,14 @@ using ZenleZa;
 using Zenrilio.ConnectorAPI;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.ConnectorAPI.Enums;
-using Zenrilio.ConnectorAPI.ExtensionMethods;
-using ALRIVIK;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.QuariLix.Connector;
-using Zenrilio.QuariLix.Connector.Security;
-using Zenrilio.WelnoTec.DataAccess;
+using Zenrilio.SyncGT.Connector.Security;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         public IList<DiscountDtoAPI> GetDiscountsToAddUpdate(DateTime syncTime)
         {

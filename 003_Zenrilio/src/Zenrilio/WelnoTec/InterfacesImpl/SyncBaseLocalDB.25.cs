@@ -77,7 +77,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 		}
 		#endregion
 
-		private static ServiceArgsDtoAPI _serviceArgs;
 
 		#region Partial and overloaded methods
 

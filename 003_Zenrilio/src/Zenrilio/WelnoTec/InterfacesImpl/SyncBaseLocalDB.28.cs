@@ -1,10 +1,7 @@
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     using Zenrilio.ConnectorAPI;
-    using Zenrilio.ConnectorAPI.ExtensionMethods;
     using Zenrilio.ConnectorAPI.Interfaces;
-    using Zenrilio.ConnectorAPI.Models;
-    using Zenrilio.WelnoTec.Constants;
     using Zenrilio.WelnoTec.ExtensionMethods;
     using Zenrilio.SyncGT.Connector.Security;
     using Simple.Data;
@@ -13,7 +10,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
     using System.Data;
     using System.Linq;
 
-    using InerLog = Zenrilio.WelnoTec.Tools.Log;
 
     /// <summary>
     /// Synchronizacja z bazą danych programu Stan Magazynowy Zenrilio.

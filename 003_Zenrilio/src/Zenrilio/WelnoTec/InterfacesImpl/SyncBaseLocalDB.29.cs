@@ -2,14 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Zenrilio.ConnectorAPI.FenikSyncEngine;
-using Zenrilio.ConnectorAPI.FenikSyncEngine.SyncRelated;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using Zenrilio.SyncGT.Connector;
-using Zenrilio.SyncGT.Connector.ExtensionMethods;
 using Zenrilio.SyncGT.Connector.Security;
-using InsERT.Moria.Zenrilio;
 using Simple.Data;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Security;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.WelnoTec.Model;
 using Zenrilio.SyncGT.Connector.Security;
 using Zenrilio.WelnoTec.MachineCode;
 

@@ -2,13 +2,9 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     using System;
     using System.Collections.Generic;
-    using InsERT.Moria.Zenrilio.ConnectorAPI.Entities;
     using System.Linq;
     using Simple.Data;
-    using Interfaces;
-    using InsERT.Moria.Zenrilio.ConnectorAPI.ExceptionUtilities;
     using System.Management;
-    using Zenrilio.WelnoTec.SAD.Backups;
     using Zenrilio.WelnoTec.ExtensionMethods;
     using System.Data;
 

@@ -7,17 +7,9 @@ using System.Data.SqlClient;
 using System.Dynamic;
 using System.Linq;
 using Zenrilio.ConnectorAPI.Enums;
-using Zenrilio.ConnectorAPI.Structs;
 using Zenrilio.ConnectorAPI;
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.ConnectorAPI.Structs.Read;
-using Zenrilio.ConnectorAPI.Subiekt.COM;
-using Zenrilio.ConnectorAPI.Subiekt.COM.Interop_v12;
-using Zenrilio.WelnoTec.CommonUtilities.Utilities;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.WelnoTec.Internal;
-using Zenrilio.WelnoTec.Models;
-using Zenrilio.WelnoTec.Operations;
 using Simple.Data;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl

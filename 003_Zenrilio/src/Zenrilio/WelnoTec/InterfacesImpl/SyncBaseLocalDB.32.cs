@@ -4,7 +4,6 @@ using Zenrilio.WelnoTec;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using Zenrilio.SyncGT.Connector;
 using Zenrilio.SyncGT.Connector.Security;
-using InsERT.Moria.Zenrilio.ConnectorAPI;
 using log4net;
 using Simple.Data;
 using System;

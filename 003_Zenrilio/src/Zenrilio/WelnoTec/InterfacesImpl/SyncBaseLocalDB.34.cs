@@ -8,22 +8,14 @@ using System.Runtime;
 using System.Management;
 using System.Security.Principal;
 using System.Security.AccessControl;
-using Zenrilio.ConnectorAPI.CommArgs;
 using log4net.Core;
-using Zenrilio.ConnectorAPI.Results;
 using Simple.Data;
 using System.Security.Cryptography;
-using Zenrilio.ConnectorAPI.Qualifiers;
-using Zenrilio.ConnectorAPI.InterfacesOld.v1_1_0;
-using Zenrilio.SyncGT.Connector.Helpers;
 using Zenrilio.SyncGT.Connector;
-using Zenrilio.SyncGT.Connector.Guard;
 using ZenleZa;
 using Zenrilio.WelnoTec;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using Zenrilio.SyncGT.Connector.Security;
-using Zenrilio.WelnoTec.Args;
-using Zenrilio.SyncGT.Connector.Configuration;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {

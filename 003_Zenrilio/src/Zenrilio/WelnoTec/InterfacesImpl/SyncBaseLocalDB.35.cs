@@ -22,7 +22,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
       List<int> numList = new List<int>();
       try
       {
-        dynamic db = Database.OpenConnection(this._serviceArgs.GetConnectionString());
+        dynamic db = Database.OpenConnection(_serviceArgs.GetConnectionString());
         // A null last-sync date keeps a row, so rows never synced are always included. A row whose
         // two dates are equal is also included.
         foreach (dynamic row in db.fnx_CenaTwSynch.FindAll((db.fnx_CenaTwSynch.mt_LastSynchDate == null || db.fnx_CenaTwSynch.mt_LastSynchDate <= db.fnx_CenaTwSynch.mt_LastChangeDate) && db.fnx_CenaTwSynch.mt_StateId == 3))

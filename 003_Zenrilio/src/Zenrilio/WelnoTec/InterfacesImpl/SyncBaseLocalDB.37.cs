@@ -3,31 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using Zenrilio.WelnoTec.DataConversion.DataContract.Task;
-using Zenrilio.WelnoTec.DataConversion.DataContract.Task.Products;
-using Zenrilio.WelnoTec.DataConversion.DataContract.Task.Resources;
-using Zenrilio.WelnoTec.DataConversion.DataContract.Task.Contractors;
-using Zenrilio.WelnoTec.DataConversion.DataContract.Task.Warehouses;
-using Zenrilio.WelnoTec.DataConversion.DataContract.Task.Documents;
 
-using Zenrilio.WelnoTec.Sync;
-using Zenrilio.WelnoTec.Settings;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.ConnectorAPI.DataContract.Task.Products;
 using System.Collections.Concurrent;
 using log4net.Repository.Hierarchy;
-using Zenrilio.ConnectorAPI.Common;
-using SimpleImpersonation;
 using System.Security.Principal;
-using Zenrilio.WelnoTec.DataConversion.Internal.Task.Contractors;
-using Zenrilio.WelnoTec.Common;
-using Zenrilio.WelnoTec.Common.Enums.ModelToEntity;
-using Zenrilio.WelnoTec.DataConversion.Internal.Task.Products;
-using Zenrilio.WelnoTec.DataConversion.Internal.Task.Warehouses;
 using Simple.Data;
 using System.Windows;
-using Zenrilio.WelnoTec.DataConversion.DataContract.Task.Contractors.TenantBooking;
 using ExceptionUtilities = Zenrilio.WelnoTec.ExtensionMethods.ExceptionUtilities;
 
 
@@ -76,7 +59,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             {
                 // Failures, including a failed connection, are only logged, so the caller gets
                 // whatever ids were collected before the error, often none.
-                e.LogException(Log, true);
+                Log.LogException(e, true);
             }
 
             return resultList;

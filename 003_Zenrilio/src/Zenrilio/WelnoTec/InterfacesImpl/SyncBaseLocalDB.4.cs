@@ -2,9 +2,7 @@ using System;
 using Simple.Data;
 
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.WelnoTec.Implementation;
 using Zenrilio.ConnectorAPI.DTO;
-using Zenrilio.WelnoTec.Extensions;
 
 using log4net;
 

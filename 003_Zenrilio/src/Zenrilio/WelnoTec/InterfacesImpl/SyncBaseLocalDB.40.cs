@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.ConnectorAPI.Records;
 using log4net;
 using System.Data.SqlClient;
 using System.Data;
-using Zenrilio.WelnoTec.Utilities;
 using Zenrilio.SyncGT.Connector.Security;
 using System.Management;
 using Simple.Data;

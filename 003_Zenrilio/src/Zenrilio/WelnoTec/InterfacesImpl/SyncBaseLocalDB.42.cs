@@ -7,14 +7,8 @@ using Zenrilio.SyncGT.Connector.Security;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.SyncGT.Connector;
 using System.Xml.Serialization;
-using Zenrilio.ConnectorAPI.Model;
-using Zenrilio.ConnectorAPI.Model.BaseLocalDB;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using System.Management;
-using Zenrilio.WelnoTec.ConnectorService;
-using Zenrilio.ConnectorAPI.Attributes;
-using Zenrilio.WelnoTec.ConfigurationClass;
-using Zenrilio.ConnectorAPI.Interfaces.ExternalInterfaces;
 using log4net;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
@@ -35,7 +29,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
             try
             {
-                var db = Database.OpenConnection(this._serviceArgs.GetConnectionString());
+                var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
 
                 // Picks rows never synchronised (null date) or changed since the last sync; the
                 // check uses <=, so a row whose change date equals its sync date is still

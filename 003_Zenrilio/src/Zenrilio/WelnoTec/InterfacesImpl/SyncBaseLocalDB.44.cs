@@ -6,11 +6,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Simple.Data;
 using System.Data;
-using InsERT.Moria.Zenrilio.Contracts;
-using Zenrilio.SyncGT.Connector.ExtensionMethods;
 using Zenrilio.SyncGT.Connector.Security;
 using System.Transactions;
-using Zenrilio.SyncGT.Connector.Helpers;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {

@@ -4,20 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management;
 using Zenrilio.ConnectorAPI;
-using Zenrilio.ConnectorAPI.Entities;
-using Zenrilio.ConnectorAPI.Exceptions;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.WelnoTec.Interfaces;
-using Zenrilio.SyncGT.Connector.ExtensionMethods;
-using Zenrilio.SyncGT.Connector.Entities;
-using Zenrilio.SyncGT.Connector.Logic;
 using Zenrilio.SyncGT.Connector.Security;
 using Simple.Data;
 using System.Dynamic;
 using System.Data;
-using Log4netAdapter;
-using Attribute = Zenrilio.ConnectorAPI.Attribute;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {

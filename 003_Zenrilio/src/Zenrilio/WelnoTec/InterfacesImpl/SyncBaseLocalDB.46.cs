@@ -3,25 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Simple.Data;
-using InsERT.Moria.Zenrilio;
 using log4net;
-using ZenleZa.Quaralix.Server;
-using InsERT.Moria.Sfera;
-using InsERT.Moria.Zenrilio.ConnectorAPI.ExtensionMethods;
-using ZenleZa.Quaralix.Sync;
-using Zenrilio.ConnectorAPI.ExtensionMethods;
 using Zenrilio.ConnectorAPI.Interfaces;
-using ZenleZa.Quaralix.Sorrento;
-using Zenrilio.ConnectorAPI.Model;
-using Zenrilio.WelnoTec.Extensions;
 using Zenrilio.SyncGT.Connector.Security;
-using Zenrilio.SyncGT.Connector.Settings;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using SDK = InsERT.Moria.Sfera;
-using Zenrilio.WelnoTec.Model;
-using ZenleZa.Quaralix.Sorrento.Services;
-using Zenrilio.WelnoTec.Server;
-using Zenrilio.WelnoTec.Extensions.MethodParameters;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {

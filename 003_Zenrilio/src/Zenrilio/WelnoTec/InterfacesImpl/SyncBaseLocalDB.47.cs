@@ -13,7 +13,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
         ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2, ISyncBaseLocalDB, IDisposable
     {
         #region Fields
-        private static ServiceArgsDtoAPI _serviceArgs;
         #endregion
 
 

@@ -13,7 +13,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
 	public partial class SyncBaseLocalDB :  ISyncBaseLocalDB, ISyncBaseLocalDB_V2, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V6, ISyncBaseLocalDB_V7, ISyncBaseLocalDB_V8, ISyncBaseLocalDB_V9, IDisposable
 	{
-		private static ServiceArgsDtoAPI _serviceArgs;
 
 		/// <summary>
 		/// Upserts the single fnx_DocSynch row keyed by the web-store order id, recording the

@@ -16,9 +16,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
     /// </summary>
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, IDisposable
     {
-        // Dany serwis moze wspiewac tylko z jedna baza wymiany danych, 
-        // dlatego zastosowano static'a
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         /// <summary>
         /// Taka metoda powinna byc zaimplementowana do szybkiego(!) sprawdzenia, czy cechy

@@ -4,14 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zenrilio.ConnectorAPI.DTO;
-using Zenrilio.ConnectorGalviNix.CSV.FeedObsereverImpl;
-using Zenrilio.ConnectorAPI.Entities;
 using System.Runtime.CompilerServices;
-using Zenrilio.ConnectorGalviNix.Filesystem;
-using Zenrilio.ConnectorAPI.Utils;
-using Zenrilio.WelnoTec.APIImpl;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.QuariLix.Connector.Security;
+using Zenrilio.SyncGT.Connector.Security;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {

@@ -14,11 +14,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, ISyncBaseLocalDB_V8, ISyncBaseLocalDB_V7, ISyncBaseLocalDB_V6,
        ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2, ISyncBaseLocalDB, IDisposable
     {
-        /// <summary>
-        /// Static, so every instance shares the connection settings from the most recent
-        /// initialization.
-        /// </summary>
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         #region ISyncBaseLocalDB_V6 Members
 

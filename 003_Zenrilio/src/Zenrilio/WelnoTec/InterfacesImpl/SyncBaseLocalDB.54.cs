@@ -26,8 +26,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
         Zenrilio.ConnectorAPI.Interfaces.ISyncBaseLocalDB,
         IDisposable
     {
-        // Fields
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         /// <summary>
         /// Delete all emails that changed newsletter status

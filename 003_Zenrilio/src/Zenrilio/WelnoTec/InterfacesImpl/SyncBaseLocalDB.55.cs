@@ -13,10 +13,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     public partial class SyncBaseLocalDB: ISyncBaseLocalDB_V9, ISyncBaseLocalDB_V8, ISyncBaseLocalDB_V7, ISyncBaseLocalDB_V6, ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2, ISyncBaseLocalDB, IDisposable
     {
-        /// <summary>
-        /// Static, so one set of connection settings is shared by all instances.
-        /// </summary>
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         private bool CheckPayment(string name, int type)
         {

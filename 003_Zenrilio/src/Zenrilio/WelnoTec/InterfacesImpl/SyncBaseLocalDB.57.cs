@@ -38,7 +38,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     TrackingProductDtoAPI trackingProduct = new TrackingProductDtoAPI();
 
                     trackingProduct.ZenrilioProductId = (int)it.mt_HistoryMultiStoreId;
-                    trackingProduct.TimestampUTC = (DateTime)LocalSqlTimeToUTC(it.mt_DimensionsChange);
+                    trackingProduct.TimestampUTC = (DateTime)LocalSqlTimeToUTC(it.mt_DimensionsChanged);
                     items.Add(trackingProduct);
                 }
             }

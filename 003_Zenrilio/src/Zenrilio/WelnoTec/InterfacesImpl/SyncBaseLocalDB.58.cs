@@ -21,7 +21,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
         ISyncBaseLocalDB_V6, ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2,
         ISyncBaseLocalDB, IDisposable
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         /// <summary>
         /// Writes the product's height, width and depth into its local stock record.

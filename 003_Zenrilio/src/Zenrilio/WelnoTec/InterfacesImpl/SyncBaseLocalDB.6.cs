@@ -63,8 +63,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
         #region Static Fields
 
-        // ReSharper disable once InconsistentNaming
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         #endregion
     }

@@ -3,11 +3,7 @@ using System.Data.SqlClient;
 using log4net;
 using Zenrilio.ConnectorAPI;
 using Zenrilio.ConnectorAPI.DTO;
-using Zenrilio.ConnectorAPI.DTO.BufferLocal;
 using Simple.Data;
-using Zenrilio.ConnectorAPI.DTO.BufferLocal.Navireo;
-using Zenrilio.ConnectorAPI.DTO.CdnConfigWapro;
-using Zenrilio.ConnectorAPI.Exceptions;
 using Zenrilio.ConnectorAPI.Interfaces;
 using Microsoft.Win32;
 using Zenrilio.WelnoTec.ExtensionMethods;
@@ -19,7 +15,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
     /// </summary>
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         public static Boolean IsInsertNavireo()
         {

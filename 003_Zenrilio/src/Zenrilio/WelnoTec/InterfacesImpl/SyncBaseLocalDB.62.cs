@@ -2,17 +2,7 @@ using System;
 using System.Data.SqlClient;
 using ZenleZa;
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.WelnoTec.Domain;
-using Zenrilio.WelnoTec.Model;
-using Zenrilio.WelnoTec.Contexts;
-using Zenrilio.WelnoTec.Services;
-using Zenrilio.WelnoTec.DataAccess;
-using Zenrilio.WelnoTec.DataAccess.SubiektRepository;
-using Zenrilio.ConnectorSGT.Properties;
 using Simple.Data;
-using Zenrilio.WelnoTec.DataSynchronization;
-using Zenrilio.SyncGT.Connector.Compatibility;
-using Zenrilio.SyncGT.Connector.ErrorHandling;
 using Zenrilio.SyncGT.Connector.Security;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl

@@ -11,7 +11,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         #region Disabling triggers
         /// <summary>

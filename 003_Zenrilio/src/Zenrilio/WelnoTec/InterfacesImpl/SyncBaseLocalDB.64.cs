@@ -3,7 +3,6 @@ using Zenrilio.ConnectorAPI.Interfaces;
 using System;
 using log4net;
 
-using Zenrilio.ConnectorAPI.ExtensionMethods;
 using Simple.Data;
 using Zenrilio.SyncGT.Connector.Security;
 using Zenrilio.WelnoTec.ExtensionMethods;
@@ -13,7 +12,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, ISyncBaseLocalDB_V8, ISyncBaseLocalDB_V7, ISyncBaseLocalDB_V6, ISyncBaseLocalDB_V5, ISyncBaseLocalDB_V4, ISyncBaseLocalDB_V3, ISyncBaseLocalDB_V2, ISyncBaseLocalDB, IDisposable
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         /// <summary>
         /// Maps a platform price-list id to a price level from 1 to 10, or -1 when no level holds

@@ -1,10 +1,7 @@
 using System;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.WelnoTec.Configuration;
 using Zenrilio.WelnoTec.ExtensionMethods;
-using Zenrilio.WelnoTec.Logic.Databases;
-using Zenrilio.WelnoTec.Logic.Databases.Misc;
 using Zenrilio.SyncGT.Connector.Security;
 using log4net;
 using Simple.Data;
@@ -13,10 +10,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, IDisposable
     {
-        /// <summary>
-        /// Static, so every instance shares the connection settings of the last initialisation.
-        /// </summary>
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         // konwersja id magazynu Feniksa na id magazynu w programie Subiekt
         // uwaga: id w baza Feniksa jest niejawnym polem Feniksa nazwanym

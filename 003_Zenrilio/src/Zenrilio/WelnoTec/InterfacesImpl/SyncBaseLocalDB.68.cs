@@ -8,16 +8,13 @@ using Simple.Data;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.WelnoTec.MachineCode;
 using Zenrilio.ConnectorAPI.Enums;
-using Zenrilio.WelnoTec.Config;
 using log4net.Appender;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using Microsoft.CSharp.RuntimeBinder;
-using Zenrilio.ConnectorAPI.Exceptions;
 using Zenrilio.SyncGT.Connector.Security;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl {
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9 {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         public void SetSyncMachineName(string machineName) {
             SecurityVerifier.VerifyAccess(_initializationPassed);

@@ -14,7 +14,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 {
     public partial class SyncBaseLocalDB : ISyncBaseLocalDB_V9, IDisposable
     {
-        private static ServiceArgsDtoAPI _serviceArgs;
 
         #region public IList<ProductFeatureDtoAPI> GetProductFeaturesToAddUpdate(DateTime syncTime)
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenrilio.ConnectorAPI.DTO;
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.ConnectorAPI.Utils;
 using log4net;
 using Simple.Data;
 using Zenrilio.WelnoTec.ExtensionMethods;
@@ -16,7 +15,6 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
    {
       #region Private Fields
 
-      private static ServiceArgsDtoAPI _serviceArgs;
 
       #endregion Private Fields
 

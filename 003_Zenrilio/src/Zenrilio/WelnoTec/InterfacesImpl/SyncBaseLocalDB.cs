@@ -1,5 +1,4 @@
 using Zenrilio.ConnectorAPI.DTO;
-using Zenrilio.ConnectorAPI.Example;
 using Zenrilio.ConnectorAPI.Interfaces;
 using log4net;
 using Simple.Data;
@@ -9,7 +8,6 @@ using System.Data.SqlClient;
 using System.Dynamic;
 using System.Linq.Expressions;
 using System.Management;
-using xpimport;
 
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
@@ -21,9 +19,5 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
         /// copy.
         /// </summary>
         public SyncSettingsDtoAPI_V2 _syncSettingsV2;
-        /// <summary>
-        /// Static, so service arguments are shared by every instance; null until assigned.
-        /// </summary>
-        static ServiceArgsDtoAPI _serviceArgs=null;
     }
 }

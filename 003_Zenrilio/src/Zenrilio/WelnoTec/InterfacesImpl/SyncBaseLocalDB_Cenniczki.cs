@@ -5,11 +5,7 @@ using System.Linq;
 
 // Project namespaces
 using Zenrilio.ConnectorAPI.Interfaces;
-using Zenrilio.ConnectorAPI.DTO.Auth;
 using Zenrilio.ConnectorAPI.DTO;
-using Zenrilio.ConnectorAPI.DTO.Cenniczek;
-using Zenrilio.ConnectorAPI.Exceptions;
-using Zenrilio.ConnectorAPI.Helpers;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using Zenrilio.SyncGT.Connector.Security;
 

@@ -1,4 +1,3 @@
-using Zenrilio.ConnectorAPI.Common;
 using Zenrilio.WelnoTec.ExtensionMethods;
 using System;
 using System.Collections;
@@ -7,11 +6,8 @@ using System.Linq;
 using log4net;
 using Simple.Data;
 using Zenrilio.ConnectorAPI.DTO;
-using Zenrilio.ConnectorAPI.Constant;
-using Zenrilio.WelnoTec.InterfacesImpl.Helpers;
 using Zenrilio.SyncGT;
 using Zenrilio.SyncGT.Connector.Security;
-using Zenrilio.WelnoTec.Constant;
 using Zenrilio.ConnectorAPI.Interfaces;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl {

@@ -1,0 +1,7 @@
+namespace Zenrilio.ConnectorAPI.DTO
+{
+    public class GroupDtoAPI : GenericDtoAPI
+    {
+        public string Name { get; set; }
+    }
+}

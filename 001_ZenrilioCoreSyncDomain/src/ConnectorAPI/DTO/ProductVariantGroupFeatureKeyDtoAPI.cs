@@ -1,0 +1,6 @@
+namespace Zenrilio.ConnectorAPI.DTO
+{
+    public class ProductVariantGroupFeatureKeyDtoAPI : GenericDtoAPI
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zenrilio.ConnectorAPI.DTO
+{
+    public class WebsiteInfoDtoAPI
+    {
+        public int NumberOfPendingOrders { get; set; }
+    }
+}

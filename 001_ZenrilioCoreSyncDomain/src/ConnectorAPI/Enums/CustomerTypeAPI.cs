@@ -1,0 +1,11 @@
+namespace Zenrilio.ConnectorAPI.Enums
+{
+    /// <summary>
+    /// Same numbers as Zenrilio.Core.SyncDomain.Enums.CustomerType.
+    /// </summary>
+    public enum CustomerTypeAPI
+    {
+        Company = 0,
+        Natural = 1,
+    }
+}

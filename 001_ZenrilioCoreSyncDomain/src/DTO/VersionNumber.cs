@@ -1,0 +1,9 @@
+namespace Zenrilio.Core.SyncDomain.DTO
+{
+    /// <summary>
+    /// Wersja schematu bazy (CurrentDatabaseInformation.VersionNumber).
+    /// </summary>
+    public class VersionNumber
+    {
+    }
+}
