@@ -23,14 +23,23 @@ case "$product" in
     # The program joins folder and file with a backslash, so Mono probes the connector's dependencies one folder up.
     cp -n "$gt/Simple.Data.dll" "$app/"
     echo "{5A15D512-011B-451E-BBC4-0EE4EFE9AF0C} {00000000-0000-0000-0000-00000000A001} $gt/Zenrilio.SyncGT.Connector.dll" > "$app/msi-components.txt"
-    args+=(-subiektuserpassb64 "$(printf szef | base64)")
+    # The GT host stand-in (stubs/Sfera) beside the connector, where CreateObject("InsERT.GT") finds it.
+    cp stubs/Sfera/bin/Debug/net48/Sfera.dll "$gt/"
+    # "=" form: the argument parser splits a bare value at its base64 padding ("=").
+    args+=("--subiektuserpassb64=$(printf szef | base64)")
     ;;
   Nexo)
     # The launcher's package tables in the SQL fixture name the deployment; its folder holds the connector stand-in.
+    # Its data file (NexoData.json) is copied once and then keeps what the synchronizer records.
     deployments=${ZENRILIO_NEXO_DEPLOYMENTS:-/tmp/zenrilio-nexo}
     mkdir -p "$deployments/Nexo 46.1.0.7042"
-    cp -n stubs/NexoConnector/bin/Debug/net48/* "$deployments/Nexo 46.1.0.7042/" 2>/dev/null || true
-    args+=(-nexodeploymentsdirectory "$deployments")
+    cp stubs/NexoConnector/bin/Debug/net48/*.dll "$deployments/Nexo 46.1.0.7042/"
+    cp -n stubs/NexoConnector/bin/Debug/net48/NexoData.json "$deployments/Nexo 46.1.0.7042/"
+    # "=" form: a value starting with "/" would be read as a switch.
+    args+=(-nexodeploymentsdirectory="$deployments")
+    # The boss password is asked for (ConfigurationForm, "szef") unless the saved configuration named by -config holds it.
+    config=${XDG_DATA_HOME:-$HOME/.local/share}/ZenleZa/Torrorex/Configs/127.0.0.1,14330_erp.config
+    [ -f "$config" ] && args=(-config 127.0.0.1,14330_erp "${args[@]}")
     ;;
   *) echo "usage: $0 [GT|Nexo] [launch arguments]" >&2; exit 2 ;;
 esac

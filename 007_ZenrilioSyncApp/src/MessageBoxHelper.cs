@@ -1,5 +1,6 @@
 namespace Zenrilio.Sync.App
 {
+    using System;
     using System.ComponentModel;
     using System.Windows.Forms;
 
@@ -18,7 +19,8 @@ namespace Zenrilio.Sync.App
            MessageBoxIcon icon)
         {
             var desktopWindow = NativeMethods.GetDesktopWindow();
-            var windowWrapper = new WindowWrapper(desktopWindow);
+            // Without a desktop window (outside Windows) the box has no owner.
+            var windowWrapper = desktopWindow == IntPtr.Zero ? null : new WindowWrapper(desktopWindow);
 
             return RtlAwareMessageBox.Show(windowWrapper, text, caption, buttons, icon);
         }
@@ -31,7 +33,8 @@ namespace Zenrilio.Sync.App
             MessageBoxIcon icon)
         {
             var desktopWindow = NativeMethods.GetDesktopWindow();
-            var windowWrapper = new WindowWrapper(desktopWindow);
+            // Without a desktop window (outside Windows) the box has no owner.
+            var windowWrapper = desktopWindow == IntPtr.Zero ? null : new WindowWrapper(desktopWindow);
 
             return RtlAwareMessageBox.Show(windowWrapper, text, caption, buttons, defaultButton, icon);
         }

@@ -2,7 +2,8 @@
 // synchronizer's clients (002 WebSyncClient, 007 AutoUpdate). HTTPS on 127.0.0.1 with a self-signed certificate it
 // makes on its first start (run/cert.pem, for Mono's trust store). It keeps what it is sent in run/state.json, reads
 // orders, newsletter changes, dimensions and deleted pictures from its data folder and update info from its update
-// folder. It always reports the licence as NOT active. Settings: appsettings.json, section WebSync.
+// folder. It always reports the licence as NOT active. Settings: appsettings.json, section WebSync. The shop's active
+// warehouses are all the warehouses it holds unless the setting Site:ActiveWarehouses lists them.
 // Data folder: orders/*.json (OrderDto objects or arrays; pending while no document with their ZenrilioId was sent),
 // newsletter.json (NewsletterEmailsDto), dimensions.json ([TrackingProductDto]), deleted-pictures.json ([int]),
 // changed-warehouses.json ([int]), fillout.json (["MeasurementUnits"]); Mark* calls hide what they mark.
@@ -78,9 +79,10 @@ JsonObject Upsert(string kind, JsonObject e)
 {
 	var items = Kind(kind);
 	var subiektId = Int(e["SubiektId"]) ?? 0;
-	var id = Int(e["ZenrilioId"]) ?? items.Values.FirstOrDefault(x => Int(x["SubiektId"]) == subiektId)?["ZenrilioId"]?.GetValue<int>()
+	// SubiektId 0 names no ERP entity (documents are sent so): such entities are told apart by ZenrilioId alone.
+	var id = Int(e["ZenrilioId"]) ?? items.Values.FirstOrDefault(x => subiektId != 0 && Int(x["SubiektId"]) == subiektId)?["ZenrilioId"]?.GetValue<int>()
 		?? (state.LastIds[kind] = Math.Max(state.LastIds.GetValueOrDefault(kind), items.Keys.DefaultIfEmpty().Max()) + 1);
-	var old = items.Values.FirstOrDefault(x => Int(x["SubiektId"]) == subiektId && Int(x["ZenrilioId"]) != id);
+	var old = items.Values.FirstOrDefault(x => subiektId != 0 && Int(x["SubiektId"]) == subiektId && Int(x["ZenrilioId"]) != id);
 	if (old != null) items.Remove(Int(old["ZenrilioId"])!.Value);
 	var stored = e.DeepClone().AsObject();
 	stored["ZenrilioId"] = id;
@@ -218,6 +220,19 @@ auth.MapGet("/SyncData/GetSyncImportData", (HttpContext c, long lastSyncDate) =>
 	lock (gate)
 	{
 		var now = DateTime.UtcNow;
+		// Data last synchronized longer ago than Site:MaxSyncAgeDays: refused (403 SynchronizationDateTooOld) until a
+		// simple recovery is marked done after the refusal; that recovery lets one such request through.
+		if (lastSyncDate > 0 && new DateTime(lastSyncDate) < now.AddDays(-int.Parse(Site("MaxSyncAgeDays", "30"))))
+		{
+			if (!(state.RecoveryDone > state.SyncRefused))
+			{
+				state.SyncRefused = now;
+				Save();
+				c.Response.Headers["X-403-Subcode"] = "SynchronizationDateTooOld";
+				return Results.Json(new { Message = "Dane witryny są zbyt dawno synchronizowane. Wymagane jest odtworzenie witryny." }, statusCode: 403);
+			}
+			state.SyncRefused = null;
+		}
 		state.ClientLastSyncDate = new DateTime(lastSyncDate);
 		var documents = Kind("Documents");
 		var pending = new JsonArray(Orders().Keys.Where(id => !documents.ContainsKey(id)).Order().Select(id => (JsonNode)id).ToArray());
@@ -230,7 +245,7 @@ auth.MapGet("/SyncData/GetSyncImportData", (HttpContext c, long lastSyncDate) =>
 			["SyncSettingsDto"] = new JsonObject
 			{
 				["SynchronizationIdleTime"] = int.Parse(Site("SynchronizationIdleTime", "1")),
-				["ActiveWarehouses"] = new JsonArray(Site("ActiveWarehouses", "1").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(w => (JsonNode)int.Parse(w)).ToArray()),
+				["ActiveWarehouses"] = new JsonArray((cfg["Site:ActiveWarehouses"]?.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse) ?? Kind("Warehouses").Keys.Order()).Select(w => (JsonNode)w).ToArray()),
 				["AmountOfProducts"] = int.Parse(Site("AmountOfProducts", "1000")),
 				["AmountOfPictures"] = int.Parse(Site("AmountOfPictures", "5000")),
 				["WebsiteType"] = EnumValue("WebsiteTypeEnum", Site("WebsiteType", "Web")),
@@ -378,5 +393,6 @@ class State
 	public DateTime? LastSyncDate { get; set; }
 	public DateTime? RecoveryStarted { get; set; }
 	public DateTime? RecoveryDone { get; set; }
+	public DateTime? SyncRefused { get; set; }
 	public DateTime? PromotionsCalculationRequested { get; set; }
 }

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 using Zenrilio.Core.SyncDomain.Authorization;
 using Zenrilio.Core.SyncDomain.DTO;
@@ -23,57 +26,79 @@ namespace Zenrilio.Tests.Part002
         /// <summary>Answers one request on 127.0.0.1 with the given status, headers and body; returns what the client threw.</summary>
         private static Exception Call(int status, string body, params string[] headers)
         {
-            var port = FreePort();
-            using (var listener = new HttpListener())
+            // A plain TcpListener: Mono's HttpListener stops answering in a process that has used Microsoft.Data.SqlClient.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            Exception serverError = null;
+            var server = new Thread(() =>
             {
-                listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-                listener.Start();
-                var server = Task.Run(() =>
+                using (var connection = listener.AcceptTcpClient())
                 {
-                    var ctx = listener.GetContext();
+                    var stream = connection.GetStream();
                     try
                     {
-                        Assert.Equal("/Licenses/DeleteWebsite", ctx.Request.Url.AbsolutePath);
-                        Assert.Equal("SynchroTorrorex/1.0(InsertGT/1.2.3.4)", ctx.Request.UserAgent);
-                        Assert.Contains("admin@sklep.pl", new StreamReader(ctx.Request.InputStream).ReadToEnd());
+                        var request = ReadRequest(stream);
+                        Assert.StartsWith("POST /Licenses/DeleteWebsite HTTP/1.1\r\n", request);
+                        Assert.Contains("\r\nUser-Agent: SynchroTorrorex/1.0(InsertGT/1.2.3.4)\r\n", request);
+                        Assert.Contains("admin@sklep.pl", request);
                         // "Zenrilio " + Base64(token content) + ":" + HMAC of the content; the high-level
                         // token is cached for the whole process, so its credentials may come from another test.
-                        var auth = ctx.Request.Headers["Authorization"].Substring("Zenrilio ".Length).Split(':');
-                        var content = Encoding.UTF8.GetString(Convert.FromBase64String(auth[0]));
+                        var auth = Regex.Match(request, "\r\nAuthorization: Zenrilio ([^:\r]+):([^\r]+)\r\n");
+                        var content = Encoding.UTF8.GetString(Convert.FromBase64String(auth.Groups[1].Value));
                         Assert.StartsWith((int)ZenrilioAccessTokenType.HighLevelToken + "|", content);
-                        Assert.Equal(EncoderMarkII.GenerateHMAC(content), auth[1]);
+                        Assert.Equal(EncoderMarkII.GenerateHMAC(content), auth.Groups[2].Value);
                     }
-                    catch
+                    catch (Exception e)
                     {
+                        serverError = e;
                         status = 418;
-                        throw;
                     }
-                    finally
-                    {
-                        ctx.Response.StatusCode = status;
-                        for (int i = 0; i < headers.Length; i += 2) ctx.Response.AddHeader(headers[i], headers[i + 1]);
-                        var bytes = Encoding.UTF8.GetBytes(body ?? "");
-                        ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        ctx.Response.Close();
-                    }
-                });
+                    var bytes = Encoding.UTF8.GetBytes(body ?? "");
+                    var head = new StringBuilder($"HTTP/1.1 {status} X\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n");
+                    for (int i = 0; i < headers.Length; i += 2) head.Append($"{headers[i]}: {headers[i + 1]}\r\n");
+                    var answer = Encoding.UTF8.GetBytes(head.Append("\r\n").ToString()).Concat(bytes).ToArray();
+                    stream.Write(answer, 0, answer.Length);
+                }
+            }) { IsBackground = true };
+            server.Start();
+            try
+            {
                 var appData = new ApplicationData(new SyncLaunchArgs(), new ZenrilioCredentials("klucz", "stanowisko"));
                 var serverTime = new Fake<ISyncPublicClient>((n, a) => DateTime.Now).Object;
                 var userAgent = new Fake<IUserAgentHelper>((n, a) => "SynchroTorrorex/1.0(InsertGT/1.2.3.4)").Object;
                 var client = new SyncHighLevelClient($"http://127.0.0.1:{port}/", new ZenrilioAccessTokenManager(appData, serverTime), userAgent);
                 var ex = Record.Exception(() => Assert.True(client.DeleteWebsite(new AdminCredentialsDto { Login = "admin@sklep.pl", SecurityToken = "t" })));
-                Assert.True(server.Wait(10000));
+                Assert.True(server.Join(10000));
+                Assert.Null(serverError);
                 return ex;
+            }
+            finally
+            {
+                listener.Stop();
             }
         }
 
-        private static int FreePort()
+        /// <summary>Reads the head of a request and as many body bytes as its Content-Length says.</summary>
+        private static string ReadRequest(Stream stream)
         {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
+            var data = new List<byte>();
+            int end = -1, length = 0;
+            var buffer = new byte[4096];
+            while (end < 0 || data.Count < end + length)
+            {
+                var n = stream.Read(buffer, 0, buffer.Length);
+                if (n == 0) break;
+                data.AddRange(buffer.Take(n));
+                var text = Encoding.UTF8.GetString(data.ToArray());
+                if (end < 0 && (end = text.IndexOf("\r\n\r\n", StringComparison.Ordinal)) >= 0)
+                {
+                    end = Encoding.UTF8.GetByteCount(text.Substring(0, end + 4));
+                    var m = Regex.Match(text, @"\r\nContent-Length: (\d+)", RegexOptions.IgnoreCase);
+                    length = m.Success ? int.Parse(m.Groups[1].Value) : 0;
+                }
+            }
+            return Encoding.UTF8.GetString(data.ToArray());
         }
 
         [Fact]

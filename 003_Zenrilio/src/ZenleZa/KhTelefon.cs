@@ -6,7 +6,6 @@ namespace ZenleZa
 {
 	// Interface: KhTelefon
 	[ComImport]
-	[TypeIdentifier()]
 	[Guid("68D70EB2-D94C-4715-87CB-DA792FC2344D")]
 	public interface KhTelefon : _GTA
 	{

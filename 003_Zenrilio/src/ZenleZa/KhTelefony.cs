@@ -9,7 +9,6 @@ namespace ZenleZa
 	// Interface: KhTelefony
 	[ComImport]
 	[Guid("7F1B0DB5-EF2F-4930-906E-38D58A27F913")]
-	[TypeIdentifier()]
 	[DefaultMember("Element")]
 	public interface KhTelefony : _Kolekcja, _GTA, IEnumerable
 	{

@@ -6,7 +6,6 @@ namespace ZenleZa
 {
 	// Interface: KontrahenciManager
 	[ComImport]
-	[TypeIdentifier()]
 	[Guid("BF0A5F02-A66E-4A56-987E-AF9A8E55725D")]
 	public interface KontrahenciManager : _GTA
 	{

@@ -8,7 +8,6 @@ namespace ZenleZa
 	// Interface: Kontrahent
 	[ComImport]
 	[Guid("B0AAA426-35E6-4893-B529-16ED0991D875")]
-	[TypeIdentifier()]
 	[DefaultMember("Identyfikator")]
 	public interface Kontrahent : _Obiekt, _GTA
 	{

@@ -7,7 +7,6 @@ namespace ZenleZa
 {
 	// Interface: KontrahentJednorazowy
 	[ComImport]
-	[TypeIdentifier()]
 	[Guid("205761F0-7B2C-422C-A7CD-865607D4E1A3")]
 	[DefaultMember("Identyfikator")]
 	public interface KontrahentJednorazowy : _Obiekt, _GTA

@@ -2,7 +2,6 @@ using System.Runtime.InteropServices;
 
 namespace ZenleZa
 {
-	[TypeIdentifier("f1e91071-83cc-4766-90ba-e038b005ace5", "InsERT.StatusZamowieniaTorrorexEnum")]
 	public enum StatusZamowieniaTorrorexEnum
 	{
 		/// <summary>

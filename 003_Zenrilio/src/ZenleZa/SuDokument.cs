@@ -6,11 +6,10 @@ using System.Runtime.InteropServices;
 namespace ZenleZa
 {
     /// <summary>
-    /// COM interop view of one sales document, embedded by type equivalence, so the Guid and each
+    /// COM interop view of one sales document, shared with the host's implementation; the Guid and each
     /// DispId must match the registered type library or late-bound calls reach the wrong member.
     /// </summary>
     [ComImport]
-    [TypeIdentifier]
     [DefaultMember("Identyfikator")]
     [Guid("B87D03F2-9801-483C-AF9E-B00C2532226E")]
     public interface SuDokument : _Obiekt, _GTA

@@ -5,10 +5,9 @@ using System.Runtime.InteropServices;
 namespace ZenleZa
 {
     /// <summary>
-    /// Entry point for sales documents, interop-embedded like the document interface.
+    /// Entry point for sales documents, an interop interface like the document interface.
     /// </summary>
     [ComImport]
-    [TypeIdentifier]
     [Guid("D0253C29-C18B-466C-91FC-B0D29BF38ADB")]
     public interface SuDokumentyManager : _GTA
     {

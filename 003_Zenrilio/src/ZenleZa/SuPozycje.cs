@@ -11,7 +11,6 @@ namespace ZenleZa
     /// </summary>
     [ComImport]
     [Guid("011AE43E-3AE7-4141-8FC9-E514AB51CDB2")]
-    [TypeIdentifier]
     public interface SuPozycje : _Kolekcja, _GTA, IEnumerable
     {
         /// <summary>

@@ -8,7 +8,6 @@ namespace ZenleZa
     /// Sign-in settings for the system, and every property must be set before Uruchom is called.
     /// </summary>
     [ComImport]
-    [TypeIdentifier]
     [Guid("A60CB276-B0FB-498E-8885-33B01B4525E9")]
     public interface _GT
     {

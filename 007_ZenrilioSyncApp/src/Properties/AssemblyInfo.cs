@@ -1,2 +1,3 @@
 // log4net reads its configuration (the log4net section of App.config) when the first logger is created.
 [assembly: log4net.Config.XmlConfigurator(Watch = true)]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Zenrilio.Tests, PublicKey=0024000004800000940000000602000000240000525341310004000001000100db869cb9b5c1a0f6361703d8e42fa0e2aed5ddd531563ee97989982d9105e6dcb2287c7b215863d7fd096be4618a372f5b4f39b029816c6f60267cb4315a7b869b2751a593c892c744c14ff03762d5f8a93fc51494304f2bf2913af7ef236168ecf4acbe00b800d1688e533a388cb36b4b86175793da5ca8d6db53717410c587")]
