@@ -66,7 +66,9 @@ namespace Zenrilio.Tests.Part007App
             }
             finally
             {
+                // The shop's website and the settings row a new installation holds, for the next start.
                 AppRun.ReattachWebsite();
+                AppRun.Scalar("INSERT INTO fnx__Zenrilio (mt_SyncState, mt_ApiKey) SELECT @p0, @p1 WHERE NOT EXISTS (SELECT 1 FROM fnx__Zenrilio)", 0, "");
             }
         }
 
@@ -74,8 +76,10 @@ namespace Zenrilio.Tests.Part007App
         public void SimpleRecoveryRunsAfterTheShopRefusesOldDataAndTheAdminSignIn()
         {
             // The local data were last synchronized long ago: the shop refuses them (403 SynchronizationDateTooOld).
-            AppRun.Scalar("UPDATE fnx__Zenrilio SET mt_LastSyncDate = @p", new DateTime(2020, 1, 1));
+            AppRun.Scalar("UPDATE fnx__Zenrilio SET mt_LastSyncDate = @p0", new DateTime(2020, 1, 1));
             var started = DateTime.UtcNow;
+            try
+            {
             using (var app = new AppRun())
             {
                 Assert.Equal(Resources.ZenrilioSyncApplicationContext_RecoverWebsiteConfirmation, app.Answer("Yes"));
@@ -86,6 +90,11 @@ namespace Zenrilio.Tests.Part007App
                 Assert.True(Convert.ToInt32(AppRun.Scalar("SELECT COUNT(*) FROM fnx_TowarSynch")) > 0);
                 // The synchronization starts again and gets through to the licence check.
                 app.WaitFor(() => LicenceStopLogged(app));
+            }
+            }
+            finally
+            {
+                AppRun.Scalar("UPDATE fnx__Zenrilio SET mt_LastSyncDate = @p0 WHERE mt_LastSyncDate < @p1", DateTime.Now, new DateTime(2021, 1, 1));
             }
         }
 

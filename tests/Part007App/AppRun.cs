@@ -23,9 +23,8 @@ namespace Zenrilio.Tests.Part007App
         public static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(AppRun).Assembly.Location), "../../../.."));
         private static readonly string Dir = Path.GetDirectoryName(typeof(Program).Assembly.Location);
 
-        private readonly Thread _thread;
+        private readonly ManualResetEventSlim _done = new ManualResetEventSlim();
         private readonly HashSet<Form> _answered = new HashSet<Form>();
-        private Control _probe;
         public Exception Error;
 
         public AppRun(params string[] more) : this("GT", more) { }
@@ -55,25 +54,56 @@ namespace Zenrilio.Tests.Part007App
                 + Path.Combine(Dir, "Zenrilio.SyncGT.Connector.dll") + "\n");
             string[] args = Args(product, more);
             Log.Clear();
+            lock (typeof(AppRun)) if (_work == null) _work = StartUIThread();
+            _work.Add(() =>
+            {
+                try { Program.Main(args); }
+                catch (Exception e) { Error = e; }
+                finally
+                {
+                    // The program's named mutexes are disposed, never released: Mono keeps them owned by the thread
+                    // (Windows frees them with the handle), so the next run on this thread releases them first.
+                    foreach (string name in new[] { "TorrorexSync.LocalMutex." + ConfigName, "TorrorexSync.LocalMutex.Update",
+                        string.Format(@"Global\TorrorexSync.GlobalMutex.{0}.{1}.{2}", Environment.UserDomainName, Environment.UserName, ConfigName) })
+                    {
+                        try { using (var mutex = Mutex.OpenExisting(name)) mutex.ReleaseMutex(); }
+                        catch (Exception) { }
+                    }
+
+                    _done.Set();
+                }
+            });
+        }
+
+        /// <summary>
+        /// The program's UI thread, one for all runs: Mono's WinForms keeps per-process state (its synchronization
+        /// context's control, the message queues) that a later UI thread would not get. Runs are queued to it.
+        /// </summary>
+        private static System.Collections.Concurrent.BlockingCollection<Action> _work;
+        private static Control _probe;
+
+        private static System.Collections.Concurrent.BlockingCollection<Action> StartUIThread()
+        {
+            var work = new System.Collections.Concurrent.BlockingCollection<Action>();
             using (var ready = new ManualResetEventSlim())
             {
-                _thread = new Thread(() =>
+                var thread = new Thread(() =>
                 {
-                    // A window of the program's UI thread: the test posts window messages to this thread's queue through it.
+                    // A window of the UI thread: the tests post window messages to its queue through it.
                     _probe = new Control();
                     _probe.CreateControl();
-                    // Mono's WinForms synchronization context posts through one static control made on the process's first UI
-                    // thread; here each run of the program has a UI thread of its own.
+                    // Mono's WinForms synchronization context posts through one static control made on the first UI
+                    // thread of the process (other tests may have made it): here it is this thread's.
                     typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, _probe);
                     ready.Set();
-                    try { Program.Main(args); }
-                    catch (Exception e) { Error = e; }
-                    _probe.Dispose();
+                    foreach (Action run in work.GetConsumingEnumerable()) run();
                 }) { IsBackground = true };
-                _thread.SetApartmentState(ApartmentState.STA);
-                _thread.Start();
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
                 ready.Wait();
             }
+
+            return work;
         }
 
         /// <summary>start.sh's launch arguments for the product, then the given ones.</summary>
@@ -86,17 +116,19 @@ namespace Zenrilio.Tests.Part007App
             return args.Concat(more).ToArray();
         }
 
-        public bool Ended(int seconds = 60) => _thread.Join(TimeSpan.FromSeconds(seconds));
+        public bool Ended(int seconds = 60) => _done.Wait(TimeSpan.FromSeconds(seconds));
 
         /// <summary>Waits for an open, visible form of type T not answered before.</summary>
         public T Wait<T>(Func<T, bool> fits = null, int seconds = 120) where T : Form
         {
-            for (var until = DateTime.Now.AddSeconds(seconds); DateTime.Now < until && _thread.IsAlive; Thread.Sleep(200))
+            for (var until = DateTime.Now.AddSeconds(seconds); DateTime.Now < until && !_done.IsSet; Thread.Sleep(200))
             {
                 T form;
                 try { form = System.Windows.Forms.Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !_answered.Contains(f) && (fits == null || fits(f))); }
                 catch (InvalidOperationException) { continue; }
                 if (form != null) return form;
+                Form box = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && !_answered.Contains(f));
+                if (box != null && typeof(T) != typeof(Form)) throw new InvalidOperationException("Message: " + Text(box));
             }
 
             throw new TimeoutException("No " + typeof(T).Name + " opened; " + (Error == null ? "the program runs" : Error.ToString()));
@@ -106,7 +138,7 @@ namespace Zenrilio.Tests.Part007App
         public void WaitFor(Func<bool> condition, int seconds = 120)
         {
             for (var until = DateTime.Now.AddSeconds(seconds); !condition(); Thread.Sleep(200))
-                if (DateTime.Now > until || !_thread.IsAlive) throw new TimeoutException(Error == null ? "the program runs" : Error.ToString());
+                if (DateTime.Now > until || _done.IsSet) throw new TimeoutException(Error == null ? "the program runs" : Error.ToString());
         }
 
         public static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
@@ -123,12 +155,14 @@ namespace Zenrilio.Tests.Part007App
             }));
         }
 
+        private static string Text(Form box) => (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+
         /// <summary>Answers the next message box with its button of that text (Mono's English ones) and returns the box's text.</summary>
         public string Answer(string button = "OK")
         {
             Form box = Wait<Form>(f => f.GetType().Name == "MessageBoxForm");
             _answered.Add(box);
-            string text = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+            string text = Text(box);
             box.Invoke(new Action(() => All(box).OfType<Button>().First(b => b.Text == button).PerformClick()));
             return text;
         }
@@ -147,20 +181,20 @@ namespace Zenrilio.Tests.Part007App
 
         public void Dispose()
         {
-            if (_thread.IsAlive)
+            if (!_done.IsSet)
             {
                 Post(WindowMessages.Close);
                 Ended();
             }
         }
 
-        /// <summary>Runs SQL on the ERP database with the value as @p.</summary>
-        public static object Scalar(string sql, object p = null)
+        /// <summary>Runs SQL on the ERP database with the values as @p0, @p1, ….</summary>
+        public static object Scalar(string sql, params object[] values)
         {
             using (var connection = new SqlConnection(Connection))
             using (var command = new SqlCommand(sql, connection))
             {
-                if (p != null) command.Parameters.AddWithValue("@p", p);
+                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("@p" + i, values[i]);
                 connection.Open();
                 return command.ExecuteScalar();
             }
