@@ -16,6 +16,9 @@ nohup dotnet bin/out/WebSync.dll < /dev/null > run/websync.log 2>&1 &
 echo $! > run/websync.pid
 for i in $(seq 1 120); do
   if (exec 3<>/dev/tcp/127.0.0.1/$PORT) 2>/dev/null; then
+    # A certificate made by an earlier run (another checkout) has the same subject and would shadow this one in
+    # Mono's stores: drop those first.
+    grep -l "WebSync stand-in" "$HOME"/.config/.mono/certs/Trust/* "$HOME"/.config/.mono/new-certs/Trust/* 2>/dev/null | xargs -r rm -f
     cert-sync --user run/cert.pem > run/cert-sync.log 2>&1 || { cat run/cert-sync.log; exit 1; }
     echo "WebSync stand-in listening on https://127.0.0.1:$PORT/ (pid $(cat run/websync.pid))"; exit 0
   fi
