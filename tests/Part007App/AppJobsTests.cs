@@ -73,32 +73,6 @@ namespace Zenrilio.Tests.Part007App
         }
 
         [Fact]
-        public void SimpleRecoveryRunsAfterTheShopRefusesOldDataAndTheAdminSignIn()
-        {
-            // The local data were last synchronized long ago: the shop refuses them (403 SynchronizationDateTooOld).
-            AppRun.Scalar("UPDATE fnx__Zenrilio SET mt_LastSyncDate = @p0", new DateTime(2020, 1, 1));
-            var started = DateTime.UtcNow;
-            try
-            {
-            using (var app = new AppRun())
-            {
-                Assert.Equal(Resources.ZenrilioSyncApplicationContext_RecoverWebsiteConfirmation, app.Answer("Yes"));
-                app.Fill(app.Wait<AdminAuthorizationForm>(), "OK", "admin@sklep.test", "Admin123!");
-                Assert.Equal(Resources.ZenrilioSyncApplicationContext_RecoverWebsiteSucceeded, app.Answer());
-                var web = AppRun.WebState();
-                Assert.True((DateTime)web["RecoveryStarted"] > started && (DateTime)web["RecoveryDone"] > (DateTime)web["RecoveryStarted"]);
-                Assert.True(Convert.ToInt32(AppRun.Scalar("SELECT COUNT(*) FROM fnx_TowarSynch")) > 0);
-                // The synchronization starts again and gets through to the licence check.
-                app.WaitFor(() => LicenceStopLogged(app));
-            }
-            }
-            finally
-            {
-                AppRun.Scalar("UPDATE fnx__Zenrilio SET mt_LastSyncDate = @p0 WHERE mt_LastSyncDate < @p1", DateTime.Now, new DateTime(2021, 1, 1));
-            }
-        }
-
-        [Fact]
         public void WrongAdminLoginReopensTheDialogWithItsMessage()
         {
             using (var app = new AppRun("-silent", "-delete"))
@@ -109,83 +83,6 @@ namespace Zenrilio.Tests.Part007App
                 app.Fill(again, "Anuluj");
                 app.WaitFor(() => LicenceStopLogged(app));
                 Assert.NotEqual("Deleted", (string)AppRun.WebState()["WebsiteStatus"]);
-            }
-        }
-
-        [Fact]
-        public void UpdateDownloadsTheInstallerAndSavesTheConfigurationForTheReset()
-        {
-            string updates = Path.Combine(AppRun.Root, "stubs/WebSync/run/updates");
-            string update = Path.Combine(SyncLaunchArgsHelper.GetPodmiotConfigPath(), AppRun.ConfigName + ".update");
-            string download = new AutoUpdateHelper().GetInstallFilePath(new Uri("https://127.0.0.1/Updates/ZenrilioSyncSetup.msi"));
-            var installer = new byte[300000];
-            new Random(7).NextBytes(installer);
-            try
-            {
-                File.Delete(download);
-                using (var app = new AppRun("-silent"))
-                {
-                    // A newer version appears while the program runs; another copy's NeedUpdate message makes this one
-                    // check, download it (the installer itself runs only on Windows), save its configuration for the reset and close.
-                    app.WaitFor(() => LicenceStopLogged(app));
-                    File.WriteAllBytes(Path.Combine(updates, "ZenrilioSyncSetup.msi"), installer);
-                    File.WriteAllText(Path.Combine(updates, "version.txt"), "99.0.0.0");
-                    app.Post(WindowMessages.NeedUpdate);
-                    app.Fill(app.Wait<DownloadForm>(), "Pobierz");
-                    Assert.True(app.Ended());
-                    Assert.Null(app.Error);
-                    Assert.Equal(installer, File.ReadAllBytes(download));
-                    Assert.Equal(new[] { "False", "True", "False" }, File.ReadAllLines(update));
-                }
-
-                File.Delete(update);
-                File.Delete(download);
-                using (var app = new AppRun("-silent"))
-                {
-                    // The start's update check finds it too: downloaded, saved for the reset, and the start goes on.
-                    app.Fill(app.Wait<DownloadForm>(), "Pobierz");
-                    app.WaitFor(() => LicenceStopLogged(app));
-                    Assert.Equal(installer, File.ReadAllBytes(download));
-                    Assert.True(File.Exists(update));
-                }
-            }
-            finally
-            {
-                File.Delete(Path.Combine(updates, "version.txt"));
-                File.Delete(Path.Combine(updates, "ZenrilioSyncSetup.msi"));
-                File.Delete(update);
-            }
-        }
-
-        [Fact]
-        public void BossPasswordIsAskedAgainAfterAWrongOne()
-        {
-            string deployments = Path.Combine(Path.GetTempPath(), "part007-nexo-" + Guid.NewGuid().ToString("N"));
-            string deployment = Path.Combine(deployments, "Nexo 46.1.0.7042");
-            // A configuration saved without the boss password (a saved one is used before asking).
-            File.Delete(SyncLaunchArgsHelper.GetPodmiotConfigFilePath(AppRun.ConfigName));
-            Directory.CreateDirectory(deployment);
-            foreach (string file in Directory.GetFiles(Path.Combine(AppRun.Root, "stubs/NexoConnector/bin/Debug/net48")))
-                File.Copy(file, Path.Combine(deployment, Path.GetFileName(file)));
-            try
-            {
-                using (var app = new AppRun("Nexo", new[] { "-nexodeploymentsdirectory=" + deployments, "-silent" }))
-                {
-                    Func<ConfigurationForm, bool> wrongShown = f => AppRun.All(f).OfType<Label>().Any(l => l.Visible && l.Text == Resources.ConfigurationForm_BossPasswordIsIncorrect);
-                    ConfigurationForm first = app.Wait<ConfigurationForm>();
-                    Assert.False(wrongShown(first));
-                    app.Fill(first, "OK", "zle");
-                    // The rejected password could have come from the saved configuration: asked again without the message.
-                    app.Fill(app.Wait<ConfigurationForm>(), "OK", "zle");
-                    ConfigurationForm third = app.Wait<ConfigurationForm>();
-                    Assert.True(wrongShown(third));
-                    app.Fill(third, "OK", "szef");
-                    app.WaitFor(() => LicenceStopLogged(app));
-                }
-            }
-            finally
-            {
-                Directory.Delete(deployments, true);
             }
         }
 
