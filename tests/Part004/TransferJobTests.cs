@@ -14,7 +14,7 @@ namespace Zenrilio.Tests.Part004
 {
     public class TransferJobTests
     {
-        static readonly string Worker = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TransferWorker.exe");
+        static readonly string Worker = Path.Combine(Path.GetDirectoryName(typeof(TransferJobTests).Assembly.Location), "TransferWorker.exe");
 
         [Fact]
         public void JobDefinitionRoundTripsThroughXml()
