@@ -44,6 +44,15 @@ namespace Zenrilio.Tests.JobsGT
             SyncLaunchArgs launchArgs;
             SyncLaunchCommands commands;
             SyncLaunchArgsHelper.TryReadLaunchArguments(Args, out launchArgs, out commands, true);
+            return Kernel(launchArgs, commands);
+        }
+
+        /// <summary>
+        /// The program's kernel for these launch arguments: the bindings Program and SyncApplication make before the
+        /// context starts.
+        /// </summary>
+        public static IKernel Kernel(SyncLaunchArgs launchArgs, SyncLaunchCommands commands)
+        {
             IKernel kernel = new StandardKernel(new SyncAppModule(), new NinjectFuncModule());
             kernel.Bind<SyncLaunchArgs>().ToConstant(launchArgs);
             kernel.Bind<SyncLaunchCommands>().ToConstant(commands);

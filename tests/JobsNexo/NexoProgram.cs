@@ -52,15 +52,7 @@ namespace Zenrilio.Tests.JobsNexo
             launchArgs.SubiektUserPass = "szef";
             SyncLaunchArgsHelper.SaveLaunchArguments(launchArgs, true);
             SyncLaunchArgsHelper.TryReadLaunchArguments(new[] { "-config", AppRun.ConfigName }, out launchArgs, out commands, true);
-            IKernel kernel = new StandardKernel(new SyncAppModule(), new NinjectFuncModule());
-            kernel.Bind<SyncLaunchArgs>().ToConstant(launchArgs);
-            kernel.Bind<SyncLaunchCommands>().ToConstant(commands);
-            kernel.Bind<SqlConnection>().ToConstant(kernel.Get<IDatabaseConnectionCreator>().CreateConnection(launchArgs));
-            kernel.Get<IKernelLoader>().LoadProductModules(kernel);
-            var credentials = kernel.Get<IZenrilioCredentialsCreator>().CreateCredentials();
-            kernel.Bind<ZenrilioCredentials>().ToConstant(credentials);
-            kernel.Bind<IApplicationData>().ToConstant(new ApplicationData(launchArgs, credentials));
-            return kernel;
+            return JobsGT.GtProgram.Kernel(launchArgs, commands);
         }
 
         public void Dispose()
