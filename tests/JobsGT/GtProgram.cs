@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Ninject;
 using Zenrilio.Core.Infrastructure.Dependency;
@@ -39,7 +37,7 @@ namespace Zenrilio.Tests.JobsGT
         /// </summary>
         public static IKernel Kernel()
         {
-            UseProgramSettings();
+            Part007App.AppRun.ProgramSettings();
             WriteInstalledComponents();
             SyncLaunchArgs launchArgs;
             SyncLaunchCommands commands;
@@ -74,18 +72,6 @@ namespace Zenrilio.Tests.JobsGT
             string dir = Path.GetDirectoryName(typeof(Program).Assembly.Location);
             File.WriteAllText(Path.Combine(dir, "msi-components.txt"), "{5A15D512-011B-451E-BBC4-0EE4EFE9AF0C} {00000000-0000-0000-0000-00000000A001} "
                 + Path.Combine(dir, "Zenrilio.SyncGT.Connector.dll") + "\n");
-        }
-
-        /// <summary>
-        /// The test host reads its own configuration file: the program's settings (its App.config) are added to the
-        /// one the configuration system has loaded (Mono's client configuration system).
-        /// </summary>
-        private static void UseProgramSettings()
-        {
-            object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var loaded = (System.Configuration.Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
-            foreach (KeyValueConfigurationElement e in ConfigurationManager.OpenExeConfiguration(typeof(GtProgram).Assembly.Location).AppSettings.Settings)
-                if (loaded.AppSettings.Settings[e.Key] == null) loaded.AppSettings.Settings.Add(e.Key, e.Value);
         }
 
         /// <summary>Runs the program (Zenrilio.Sync.App.exe in the tests' folder) with Mono in a LocalAppData of its own.</summary>

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Xunit;
+using Zenrilio.Tests.Part007App;
 using ZenleZa.Quaralix.BackupTransfer;
 using ZenleZa.Quaralix.BackupTransfer.Monitor;
 
@@ -63,7 +64,7 @@ namespace Zenrilio.Tests.Part004
             Assert.Equal(contents, File.ReadAllBytes(Path.Combine(folder, "target", "firma.bak")));
             Assert.Equal("Wysłano 300 z 300 KB", control.progressBar1.Caption);
             Assert.False(definitionLock.CanRead); // released on success
-            control.FindForm().Dispose();
+            AppRun.OnUIThread(() => control.FindForm().Dispose());
         }
 
         [Fact]
@@ -82,7 +83,7 @@ namespace Zenrilio.Tests.Part004
             Assert.False(control.progressBar1.Visible);
             Assert.True(definitionLock.CanRead); // kept for a retry
             definitionLock.Dispose();
-            control.FindForm().Dispose();
+            AppRun.OnUIThread(() => control.FindForm().Dispose());
         }
 
         static string NewFolder()
@@ -101,6 +102,12 @@ namespace Zenrilio.Tests.Part004
             var definitionLock = File.Open(jobFile, FileMode.Open, FileAccess.Read, FileShare.Read);
             var job = new TransferJob(TransferJobDefinition.FromXElement(XElement.Load(definitionLock)), definitionLock, null);
             observe?.Invoke(job);
+            // On the UI thread the synchronizer's tests use (Part007App's AppRun).
+            return AppRun.OnUIThread(() => Show(job, definitionLock));
+        }
+
+        static (TransferJob, TransferJobControl, FileStream) Show(TransferJob job, FileStream definitionLock)
+        {
             var form = new Form();
             var control = new TransferJobControl();
             form.Controls.Add(control);

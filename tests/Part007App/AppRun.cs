@@ -35,24 +35,35 @@ namespace Zenrilio.Tests.Part007App
         /// </summary>
         static AppRun()
         {
-            object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var loaded = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
-            foreach (KeyValueConfigurationElement e in ConfigurationManager.OpenExeConfiguration(typeof(AppRun).Assembly.Location).AppSettings.Settings)
-                if (loaded.AppSettings.Settings[e.Key] == null) loaded.AppSettings.Settings.Add(e.Key, e.Value);
+            ProgramSettings();
             // Its log as its log4net section sets it up, and kept here for the tests to read.
             log4net.LogManager.GetLogger(typeof(Program));
             log4net.Config.XmlConfigurator.Configure(new FileInfo(typeof(AppRun).Assembly.Location + ".config"));
             ((log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository()).Root.AddAppender(Log);
         }
 
+        /// <summary>The settings the program reads (ConfigurationManager.AppSettings), with its App.config's added.</summary>
+        public static KeyValueConfigurationCollection ProgramSettings()
+        {
+            object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var loaded = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system);
+            foreach (KeyValueConfigurationElement e in ConfigurationManager.OpenExeConfiguration(typeof(AppRun).Assembly.Location).AppSettings.Settings)
+                if (loaded.AppSettings.Settings[e.Key] == null) loaded.AppSettings.Settings.Add(e.Key, e.Value);
+            return loaded.AppSettings.Settings;
+        }
+
         private static readonly log4net.Appender.MemoryAppender Log = new log4net.Appender.MemoryAppender();
 
+        /// <summary>A run with start.sh's arguments for the product and the given ones; without a product, the given ones alone.</summary>
         public AppRun(string product, string[] more)
         {
             // The installer stand-in (MSI.dll) reports the GT connector's folder from this file beside it, as start.sh writes it.
             File.WriteAllText(Path.Combine(Dir, "msi-components.txt"), "{5A15D512-011B-451E-BBC4-0EE4EFE9AF0C} {00000000-0000-0000-0000-00000000A001} "
                 + Path.Combine(Dir, "Zenrilio.SyncGT.Connector.dll") + "\n");
-            string[] args = Args(product, more);
+            string[] args = product == null ? more : Args(product, more);
+            if (_last != null && !_last.Ended(10))
+                throw new InvalidOperationException("An earlier run has not ended: " + string.Join("\n", Log.GetEvents().Select(e => e.RenderedMessage)));
+            _last = this;
             Log.Clear();
             lock (typeof(AppRun)) if (_work == null) _work = StartUIThread();
             _work.Add(() =>
@@ -70,6 +81,8 @@ namespace Zenrilio.Tests.Part007App
                         catch (Exception) { }
                     }
 
+                    // The run's message filter (its notifications) would stay on this thread and answer the next run's messages.
+                    ((System.Collections.IList)typeof(System.Windows.Forms.Application).GetField("message_filters", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
                     _done.Set();
                 }
             });
@@ -81,6 +94,7 @@ namespace Zenrilio.Tests.Part007App
         /// </summary>
         private static System.Collections.Concurrent.BlockingCollection<Action> _work;
         private static Control _probe;
+        private static AppRun _last;
 
         private static System.Collections.Concurrent.BlockingCollection<Action> StartUIThread()
         {
@@ -105,6 +119,32 @@ namespace Zenrilio.Tests.Part007App
 
             return work;
         }
+
+        /// <summary>
+        /// Runs the work on the program's UI thread between runs: the other tests' forms live there too, since Mono's
+        /// WinForms stops waking a later UI thread for its posted messages once another thread has run forms.
+        /// </summary>
+        public static T OnUIThread<T>(Func<T> work)
+        {
+            lock (typeof(AppRun)) if (_work == null) _work = StartUIThread();
+            T result = default(T);
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                _work.Add(() =>
+                {
+                    try { result = work(); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                });
+                if (!done.Wait(TimeSpan.FromMinutes(2))) throw new TimeoutException("The UI thread is busy");
+            }
+
+            if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+            return result;
+        }
+
+        public static void OnUIThread(Action work) => OnUIThread(() => { work(); return 0; });
 
         /// <summary>start.sh's launch arguments for the product, then the given ones.</summary>
         public static string[] Args(string product, params string[] more)
@@ -131,7 +171,7 @@ namespace Zenrilio.Tests.Part007App
                 if (box != null && typeof(T) != typeof(Form)) throw new InvalidOperationException("Message: " + Text(box));
             }
 
-            throw new TimeoutException("No " + typeof(T).Name + " opened; " + (Error == null ? "the program runs" : Error.ToString()));
+            throw new TimeoutException("No " + typeof(T).Name + " opened; " + (Error == null ? "the program runs" : Error.ToString()) + string.Join("\n", Log.GetEvents().Select(e => e.RenderedMessage)));
         }
 
         /// <summary>Waits until the condition holds while the program runs.</summary>
