@@ -13,6 +13,7 @@ using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.SyncCore.Common.Interfaces;
 using Zenrilio.SyncCore.Common.Services;
 using Zenrilio.SyncCore.Common.WebSyncClient;
+using Zenrilio.Tests.Part007App;
 
 namespace Zenrilio.Tests.JobsGT
 {
@@ -33,7 +34,7 @@ namespace Zenrilio.Tests.JobsGT
             var log = new List<string>();
             try
             {
-                using (var other = new SqlConnection(GtProgram.Connection + ";Pooling=false"))
+                using (var other = new SqlConnection(AppRun.Connection + ";Pooling=false"))
                 using (var take = new SqlCommand("sp_getapplock", other) { CommandType = CommandType.StoredProcedure })
                 {
                     other.Open();
@@ -67,8 +68,8 @@ namespace Zenrilio.Tests.JobsGT
                 var at = steps.Select(s => log.FindIndex(l => l.Contains(s))).ToList();
                 Assert.DoesNotContain(-1, at);
                 Assert.Equal(at.OrderBy(i => i), at);
-                Assert.True((DateTime)GtProgram.WebState()["SyncStarted"] >= started);
-                Assert.Equal((int)LicenseStatusAPI.NotActivated, Convert.ToInt32(GtProgram.Scalar("SELECT mt_LicenseStatus FROM fnx__Zenrilio")));
+                Assert.True((DateTime)AppRun.WebState()["SyncStarted"] >= started);
+                Assert.Equal((int)LicenseStatusAPI.NotActivated, Convert.ToInt32(AppRun.Scalar("SELECT mt_LicenseStatus FROM fnx__Zenrilio")));
             }
             finally
             {
@@ -88,7 +89,7 @@ namespace Zenrilio.Tests.JobsGT
             {
                 var localDb = kernel.Get<ISyncBaseLocalDB>();
                 Assert.True(kernel.Get<ISynchronizationService>().PrepareFirstRun());
-                GtProgram.Scalar("UPDATE sl_GrupaTw SET grt_Nazwa = grt_Nazwa; UPDATE tw__Towar SET tw_Nazwa = tw_Nazwa; UPDATE tw_Cena SET tc_CenaNetto1 = tc_CenaNetto1; "
+                AppRun.Scalar("UPDATE sl_GrupaTw SET grt_Nazwa = grt_Nazwa; UPDATE tw__Towar SET tw_Nazwa = tw_Nazwa; UPDATE tw_Cena SET tc_CenaNetto1 = tc_CenaNetto1; "
                     + "UPDATE tw_Stan SET st_Stan = st_Stan; UPDATE kh__Kontrahent SET kh_EMail = kh_EMail");
                 var failed = new FailedSynchroObjects();
                 for (int pass = 0; pass < 2; pass++)
@@ -102,7 +103,7 @@ namespace Zenrilio.Tests.JobsGT
             // Tracking table, its ERP key as the shop knows it, the shop id column, the shop's kind of data; prices and
             // stock of the products the shop sells (tw_SklepInternet).
             const string ofShopProducts = " AND mt_SubiektProductId IN (SELECT tw_Id FROM tw__Towar WHERE tw_SklepInternet = 1)";
-            var shop = GtProgram.WebState()["Entities"];
+            var shop = AppRun.WebState()["Entities"];
             var sent = new[]
             {
                 new[] { "fnx_GrupaTwSynch", "mt_SubiektId", "mt_MultiStoreId", "Groups", "" },
@@ -118,7 +119,7 @@ namespace Zenrilio.Tests.JobsGT
                 Assert.NotEmpty(rows);
                 foreach (var row in rows)
                     Assert.Equal(row[0], (int?)shop[s[3]]?[row[1].ToString()]?["SubiektId"]);
-                Assert.Equal(0, Convert.ToInt32(GtProgram.Scalar($"SELECT COUNT(*) {tracked} AND (mt_LastSynchDate IS NULL OR mt_LastSynchDate <= mt_LastChangeDate)")));
+                Assert.Equal(0, Convert.ToInt32(AppRun.Scalar($"SELECT COUNT(*) {tracked} AND (mt_LastSynchDate IS NULL OR mt_LastSynchDate <= mt_LastChangeDate)")));
             }
         }
 
@@ -133,14 +134,14 @@ namespace Zenrilio.Tests.JobsGT
             {
                 var service = kernel.Get<ISynchronizationService>();
                 Assert.True(service.PrepareFirstRun());
-                GtProgram.Scalar("UPDATE fnx__Zenrilio SET mt_WizardAddress = NULL, mt_SyncState = " + (int)SynchronizationStateEnumAPI.InProgress);
+                AppRun.Scalar("UPDATE fnx__Zenrilio SET mt_WizardAddress = NULL, mt_SyncState = " + (int)SynchronizationStateEnumAPI.InProgress);
                 service.SendDataToWizard();
-                var address = (string)GtProgram.Scalar("SELECT mt_WizardAddress FROM fnx__Zenrilio");
-                Assert.Equal((int)SynchronizationStateEnumAPI.Completed, Convert.ToInt32(GtProgram.Scalar("SELECT mt_SyncState FROM fnx__Zenrilio")));
+                var address = (string)AppRun.Scalar("SELECT mt_WizardAddress FROM fnx__Zenrilio");
+                Assert.Equal((int)SynchronizationStateEnumAPI.Completed, Convert.ToInt32(AppRun.Scalar("SELECT mt_SyncState FROM fnx__Zenrilio")));
                 string upgradeAddress = service.SendDataToUpgradeWizard();
-                Assert.Equal(address, (string)GtProgram.Scalar("SELECT mt_WizardAddress FROM fnx__Zenrilio"));
+                Assert.Equal(address, (string)AppRun.Scalar("SELECT mt_WizardAddress FROM fnx__Zenrilio"));
 
-                var wizard = GtProgram.WebState()["Wizard"];
+                var wizard = AppRun.WebState()["Wizard"];
                 foreach (var sentTo in new[] { new { Address = address, Kind = "SendRequiredData" }, new { Address = upgradeAddress, Kind = "SendRequiredUpgradeData" } })
                 {
                     var data = wizard[sentTo.Address.Substring(sentTo.Address.LastIndexOf('/') + 1)];

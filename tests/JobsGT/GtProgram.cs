@@ -12,6 +12,7 @@ using Zenrilio.Sync.App;
 using Zenrilio.SyncCore.Common;
 using Zenrilio.SyncCore.Common.Interfaces;
 using Zenrilio.SyncCore.Common.ServiceArguments;
+using Zenrilio.Tests.Part007App;
 
 namespace Zenrilio.Tests.JobsGT
 {
@@ -21,9 +22,6 @@ namespace Zenrilio.Tests.JobsGT
     /// </summary>
     internal static class GtProgram
     {
-        public const string Connection = "Data Source=127.0.0.1,14330;Initial Catalog=erp;User ID=sa;Password=sa;Encrypt=False";
-        public static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(GtProgram).Assembly.Location), "../../../.."));
-
         // start.sh's arguments; the parser (SyncLaunchArgsHelper's Arguments) splits a value at '=' and ':', so the
         // base64 boss password goes in the --name=value form.
         public static readonly string[] Args = { "-params", "-raw", "-product", "GT", "-datasource", "127.0.0.1,14330", "-initialcatalog", "erp",
@@ -37,7 +35,7 @@ namespace Zenrilio.Tests.JobsGT
         /// </summary>
         public static IKernel Kernel()
         {
-            Part007App.AppRun.ProgramSettings();
+            AppRun.ProgramSettings();
             WriteInstalledComponents();
             SyncLaunchArgs launchArgs;
             SyncLaunchCommands commands;
@@ -68,7 +66,7 @@ namespace Zenrilio.Tests.JobsGT
         /// </summary>
         private static void WriteInstalledComponents()
         {
-            Scalar("INSERT INTO fnx__Zenrilio (mt_SyncState, mt_ApiKey) SELECT 0, '' WHERE NOT EXISTS (SELECT 1 FROM fnx__Zenrilio)");
+            AppRun.Scalar("INSERT INTO fnx__Zenrilio (mt_SyncState, mt_ApiKey) SELECT 0, '' WHERE NOT EXISTS (SELECT 1 FROM fnx__Zenrilio)");
             string dir = Path.GetDirectoryName(typeof(Program).Assembly.Location);
             File.WriteAllText(Path.Combine(dir, "msi-components.txt"), "{5A15D512-011B-451E-BBC4-0EE4EFE9AF0C} {00000000-0000-0000-0000-00000000A001} "
                 + Path.Combine(dir, "Zenrilio.SyncGT.Connector.dll") + "\n");
@@ -99,20 +97,10 @@ namespace Zenrilio.Tests.JobsGT
             return false;
         }
 
-        public static object Scalar(string sql)
-        {
-            using (var connection = new SqlConnection(Connection))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                return command.ExecuteScalar();
-            }
-        }
-
         public static List<object[]> Rows(string sql)
         {
             var rows = new List<object[]>();
-            using (var connection = new SqlConnection(Connection))
+            using (var connection = new SqlConnection(AppRun.Connection))
             using (var command = new SqlCommand(sql, connection))
             {
                 connection.Open();
@@ -126,9 +114,5 @@ namespace Zenrilio.Tests.JobsGT
             }
             return rows;
         }
-
-        /// <summary>The web stand-in's kept state (stubs/WebSync/run/state.json).</summary>
-        public static Newtonsoft.Json.Linq.JObject WebState() =>
-            Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Root, "stubs/WebSync/run/state.json")));
     }
 }

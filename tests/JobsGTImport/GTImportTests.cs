@@ -11,6 +11,7 @@ using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.SyncCore.Common.Interfaces;
 using Zenrilio.SyncCore.Common.Services;
 using Zenrilio.SyncCore.Common.WebSyncClient;
+using Zenrilio.Tests.Part007App;
 
 namespace Zenrilio.Tests.JobsGTImport
 {
@@ -19,7 +20,7 @@ namespace Zenrilio.Tests.JobsGTImport
     // (JobsGT.GtProgram: start.sh's launch arguments, the connector in the folder the installer stand-in reports).
     public class GTImportTests
     {
-        internal const string ConnectionString = JobsGT.GtProgram.Connection;
+        internal const string ConnectionString = AppRun.Connection;
 
         internal static object Scalar(string sql, params object[] args)
         {
@@ -68,7 +69,7 @@ namespace Zenrilio.Tests.JobsGTImport
             export.StandardSynchronization(settings.SyncSettingsDto, new FailedSynchroObjects());
             var shopWarehouse = Convert.ToInt32(Scalar("SELECT mt_MultiStoreId FROM fnx_MagazynSynch WHERE mt_SubiektId = 1"));
 
-            var dataDir = Environment.GetEnvironmentVariable("WebSync__DataDir") ?? Path.Combine(JobsGT.GtProgram.Root, "stubs/WebSync/run/data");
+            var dataDir = Environment.GetEnvironmentVariable("WebSync__DataDir") ?? Path.Combine(AppRun.Root, "stubs/WebSync/run/data");
             int orderId = 700000000 + (int)(DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond % 100000000), cardOrderId = orderId + 1;
             string email = $"anna.{orderId}@example.com", orderFile = Path.Combine(dataDir, "orders", $"gt-import-{orderId}.json");
             string cardOrderFile = Path.Combine(dataDir, "orders", $"gt-import-{cardOrderId}.json"), newsletterFile = Path.Combine(dataDir, "newsletter.json");
