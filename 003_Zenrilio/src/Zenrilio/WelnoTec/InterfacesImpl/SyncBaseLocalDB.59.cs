@@ -36,41 +36,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             SecurityVerifier.VerifyAccess(_initializationPassed);
 
             Log.Info("Proste odzyskiwanie");
-            using (SqlConnection sqlCon = new SqlConnection(_serviceArgs.GetConnectionString()))
-            {
-                sqlCon.Open();
-
-                // RemoveData and FillData get the command that carries this transaction, so
-                // deleting and refilling commit or roll back together. ProcessPaymentMethods gets
-                // no command, so its work is not shown to be part of this transaction.
-                SqlTransaction transaction = sqlCon.BeginTransaction();
-                try
-                {
-                    // These session options are set on the same connection before any data
-                    // statements run.
-                    SqlCommand cmd = new SqlCommand("SET ANSI_NULLS ON", sqlCon);
-                    cmd.Transaction = transaction;
-                    cmd.ExecuteNonQuery();
-
-                    cmd.CommandText = "SET QUOTED_IDENTIFIER ON";
-                    cmd.ExecuteNonQuery();
-
-                    RemoveData(cmd, false);
-                    ProcessPaymentMethods();
-                    FillData(cmd);
-
-                    transaction.Commit();
-                    return true;
-                }
-                catch (Exception ex)
-                {
-                    // Failures are logged and reported through the false return value rather than
-                    // rethrown.
-                    ExceptionUtilities.LogException(Log, ex, true);
-                    transaction.Rollback();
-                    return false;
-                }
-            }
+            return RunInTransaction(RefillData);
         }
 
         public bool Fillout()
@@ -91,38 +57,20 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             }
 
             Log.Info("Fillout - dane nie istnieją, wypełnianie danymi");
-            using (SqlConnection sqlCon = new SqlConnection(_serviceArgs.GetConnectionString()))
-            {
-                sqlCon.Open();
-
-                SqlTransaction transaction = sqlCon.BeginTransaction();
-                try
-                {
-                    SqlCommand cmd = new SqlCommand("SET ANSI_NULLS ON", sqlCon);
-                    cmd.Transaction = transaction;
-                    cmd.ExecuteNonQuery();
-
-                    cmd.CommandText = "SET QUOTED_IDENTIFIER ON";
-                    cmd.ExecuteNonQuery();
-
-                    // This is the same remove-then-fill sequence that SimpleRecovery runs, inside
-                    // one transaction.
-                    RemoveData(cmd, false);
-                    ProcessPaymentMethods();
-                    FillData(cmd);
-
-                    transaction.Commit();
-
-                    return true;
-                }
-                catch (Exception ex)
-                {
-                    ExceptionUtilities.LogException(Log, ex, true);
-                    transaction.Rollback();
-                    return false;
-                }
-            }
+            // This is the same remove-then-fill sequence that SimpleRecovery runs, inside one
+            // transaction.
+            return RunInTransaction(RefillData);
         }
 
+        /// <summary>
+        /// RemoveData and FillData get the command that carries the transaction, so deleting and refilling commit or
+        /// roll back together. ProcessPaymentMethods gets no command, so its work is not shown to be part of it.
+        /// </summary>
+        private void RefillData(SqlCommand cmd)
+        {
+            RemoveData(cmd, false);
+            ProcessPaymentMethods();
+            FillData(cmd);
+        }
     }
 }

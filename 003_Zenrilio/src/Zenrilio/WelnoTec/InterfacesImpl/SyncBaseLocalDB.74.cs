@@ -38,6 +38,10 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             });
         }
 
+        /// <summary>
+        /// Runs the work with a command on one transaction of a new connection: committed when it succeeds, rolled back
+        /// (and logged) when it fails.
+        /// </summary>
         private bool RunInTransaction(Action<SqlCommand> work)
         {
             using (SqlConnection sqlCon = new SqlConnection(_serviceArgs.GetConnectionString()))
@@ -47,6 +51,8 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 SqlTransaction transaction = sqlCon.BeginTransaction();
                 try
                 {
+                    // These session options are set on the same connection before any data
+                    // statements run.
                     SqlCommand cmd = new SqlCommand("SET ANSI_NULLS ON", sqlCon);
                     cmd.Transaction = transaction;
                     cmd.ExecuteNonQuery();
@@ -61,6 +67,8 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 }
                 catch (Exception ex)
                 {
+                    // Failures are logged and reported through the false return value rather than
+                    // rethrown.
                     ExceptionUtilities.LogException(Log, ex, true);
                     transaction.Rollback();
                     return false;
