@@ -91,6 +91,9 @@ namespace Zenrilio.Tests.JobsGT
                 Assert.True(kernel.Get<ISynchronizationService>().PrepareFirstRun());
                 AppRun.Scalar("UPDATE sl_GrupaTw SET grt_Nazwa = grt_Nazwa; UPDATE tw__Towar SET tw_Nazwa = tw_Nazwa; UPDATE tw_Cena SET tc_CenaNetto1 = tc_CenaNetto1; "
                     + "UPDATE tw_Stan SET st_Stan = st_Stan; UPDATE kh__Kontrahent SET kh_EMail = kh_EMail");
+                // A new product with no price on the second level (NULL, as the ERP's table allows).
+                AppRun.Scalar("INSERT INTO tw__Towar (tw_Id, tw_Symbol, tw_Nazwa, tw_IdGrupa, tw_SklepInternet) VALUES (51, 'MISKA', 'Miska bambusowa', 1, 1); "
+                    + "INSERT INTO tw_Cena (tc_Id, tc_IdTowar, tc_CenaNetto1, tc_CenaBrutto1) VALUES (51, 51, 15, 18.45); INSERT INTO tw_Stan VALUES (51, 1, 7)");
                 var failed = new FailedSynchroObjects();
                 for (int pass = 0; pass < 2; pass++)
                 {
@@ -121,6 +124,10 @@ namespace Zenrilio.Tests.JobsGT
                     Assert.Equal(row[0], (int?)shop[s[3]]?[row[1].ToString()]?["SubiektId"]);
                 Assert.Equal(0, Convert.ToInt32(AppRun.Scalar($"SELECT COUNT(*) {tracked} AND (mt_LastSynchDate IS NULL OR mt_LastSynchDate <= mt_LastChangeDate)")));
             }
+            // The new product's first price reaches the shop; the level without a price sends none.
+            var missing = GtProgram.Rows("SELECT mt_MultiStoreId1, mt_MultiStoreId2 FROM fnx_CenaTwSynch WHERE mt_SubiektId = 51").Single();
+            Assert.Equal(18.45m, (decimal)shop["ProductPrices"][missing[0].ToString()]["GrossPrice"]);
+            Assert.Equal(DBNull.Value, missing[1]);
         }
 
         /// <summary>

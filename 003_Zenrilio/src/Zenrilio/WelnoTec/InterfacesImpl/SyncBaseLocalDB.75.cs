@@ -46,7 +46,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
         /// <summary>
         /// Ceny towarów będących w sklepie, zmienione od ostatniej synchronizacji: po jednej na każdy poziom cen
-        /// w PLN, który jest w sklepie. SubiektId = tc_Id * 100 + numer poziomu (tak jak czyta go MarkProductPricesUpdated).
+        /// w PLN, który jest w sklepie i na którym towar ma cenę. SubiektId = tc_Id * 100 + numer poziomu (tak jak czyta go MarkProductPricesUpdated).
         /// </summary>
         public IList<ProductPriceDtoAPI> GetProductPricesToAddUpdate(DateTime syncTime)
         {
@@ -97,6 +97,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         {
                             foreach (var level in levels)
                             {
+                                if (reader["tc_CenaNetto" + level.Key] is DBNull || reader["tc_CenaBrutto" + level.Key] is DBNull) continue;
                                 object zenrilioId = reader["mt_MultiStoreId" + level.Key];
                                 prices.Add(new ProductPriceDtoAPI
                                 {
