@@ -157,7 +157,7 @@ partial class Session
             case "rollback": if (s.A != null && _savepoints.Contains(s.A)) Pg("ROLLBACK TO SAVEPOINT " + Ident(s.A)); else EndTran(false, true); break;
             case "save": Pg("SAVEPOINT " + Ident(s.A)); _savepoints.Add(s.A); break;
             case "error": throw new SqlError(50000, s.A);
-            case "backup": Backup(s.A.StartsWith("@") ? pars.FirstOrDefault(p => p.Key == s.A.Substring(1).ToLowerInvariant())?.Value as string : s.A); break;
+            case "backup": Backup(Arg(s.A, pars), Arg(s.Sql, pars)); break;
             case "if":
                 var cond = RunScalar(s.Sql, pars);
                 if (cond is bool b && b) ExecStep(s.Inner, pars, doneToken);
@@ -388,10 +388,16 @@ partial class Session
         }
     }
 
-    void Backup(string file)
+    static string Arg(string a, List<Par> pars) => a.StartsWith("@") ? pars.FirstOrDefault(p => p.Key == a.Substring(1).ToLowerInvariant())?.Value as string : a;
+
+    /// <summary>The PostgreSQL database that a catalog names (SQL Server compares names without regard to case); null when there is none.</summary>
+    string PgDatabase(string name) => PgScalar("SELECT datname FROM pg_database WHERE lower(datname) = lower(@p0) AND NOT datistemplate", name) as string;
+
+    void Backup(string file, string database)
     {
         if (string.IsNullOrEmpty(file)) throw new SqlError(3201, "Cannot open backup device ''.");
-        var b = new NpgsqlConnectionStringBuilder(Program.PgConnectionString);
+        var b = new NpgsqlConnectionStringBuilder(Program.PgConnectionString) { Database = PgDatabase(database ?? "") };
+        if (b.Database == null) throw new SqlError(911, "Database '" + database + "' does not exist. Make sure that the name is entered correctly.");
         var psi = new ProcessStartInfo(Program.PgDump) { RedirectStandardError = true, UseShellExecute = false };
         foreach (var a in new[] { "-h", b.Host, "-p", b.Port.ToString(), "-U", b.Username, "-f", file, b.Database }) psi.ArgumentList.Add(a);
         if (b.Password != null) psi.Environment["PGPASSWORD"] = b.Password;

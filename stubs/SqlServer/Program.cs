@@ -1,7 +1,7 @@
 // Stand-in for SQL Server (runs and tests only): a TDS listener on 127.0.0.1 that speaks enough of the protocol
 // for System.Data.SqlClient (pre-login without encryption, login, SQL batches, RPC, transaction manager requests,
 // attention) and hands every command on to PostgreSQL through Npgsql after the T-SQL rewrite in Rewriter.cs.
-// Settings: appsettings.json beside the program (Port, Postgres, PgDump), or --port N --pg "connection string".
+// Settings: appsettings.json beside the program (Port, Postgres, PgDump, User, Password), or --port N --pg "connection string".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +15,7 @@ static class Program
 {
     public static string PgConnectionString = "Host=127.0.0.1;Port=54330;Username=postgres;Database=erp;Pooling=false";
     public static string PgDump = "pg_dump";
+    public static string User = "sa", Password = "sa";
 
     static int Main(string[] args)
     {
@@ -27,6 +28,8 @@ static class Program
             if (root.TryGetProperty("Port", out var p)) port = p.GetInt32();
             if (root.TryGetProperty("Postgres", out var c)) PgConnectionString = c.GetString();
             if (root.TryGetProperty("PgDump", out var d)) PgDump = d.GetString();
+            if (root.TryGetProperty("User", out var u)) User = u.GetString();
+            if (root.TryGetProperty("Password", out var w)) Password = w.GetString();
         }
         string load = null;
         for (int i = 0; i + 1 < args.Length; i += 2)
@@ -226,10 +229,28 @@ partial class Session
         r.P = 8;
         int requested = r.I32();
         if (requested >= 512 && requested <= 32767) _packetSize = requested;
+        // SQL Server's checks: user and password (the password's bytes are sent with their nibbles swapped and
+        // XOR 0xA5), then the catalog; a login without one goes to the default database.
+        r.P = 40;
+        int userOffset = r.U16(), userLength = r.U16(), passwordOffset = r.U16(), passwordLength = r.U16();
+        var user = Encoding.Unicode.GetString(r.B, userOffset, userLength * 2);
+        var password = new byte[passwordLength * 2];
+        for (int i = 0; i < password.Length; i++) { int b = r.B[passwordOffset + i] ^ 0xA5; password[i] = (byte)((b << 4 | b >> 4) & 0xFF); }
+        if (!user.Equals(Program.User, StringComparison.OrdinalIgnoreCase) || Encoding.Unicode.GetString(password) != Program.Password) Refuse(user);
         r.P = 68;
         int dbOffset = r.U16(), dbLength = r.U16();
         if (dbLength > 0) _database = Encoding.Unicode.GetString(r.B, dbOffset, dbLength * 2);
         OpenPg();
+        if (dbLength > 0)
+        {
+            var name = PgDatabase(_database);
+            if (name == null)
+            {
+                Error(4060, "Cannot open database \"" + _database + "\" requested by the login. The login failed.", 11);
+                Refuse(user);
+            }
+            _pg.ChangeDatabase(name);
+        }
         EnvChange(1, _database, "master");
         EnvChange(2, "us_english", "");
         _w.Write((byte)0xE3); _w.Write((ushort)8); _w.Write((byte)7); _w.Write((byte)5); _w.Write(Collation); _w.Write((byte)0);
@@ -240,6 +261,15 @@ partial class Session
         BVarChar(prog); _w.Write(new byte[] { 13, 0, 0x0F, 0xA0 });
         EnvChange(4, _packetSize.ToString(), _packetSize.ToString());
         Done(0xFD, 0, 0, 0);
+    }
+
+    /// <summary>A refused login as SQL Server sends it (error 18456 after any other error), then the connection ends.</summary>
+    void Refuse(string user)
+    {
+        Error(18456, "Login failed for user '" + user + "'.", 14);
+        Done(0xFD, 2, 0, 0);
+        Flush();
+        throw new IOException("login refused");
     }
 
     // ---- token writers ----

@@ -188,7 +188,7 @@ static class Rewriter
                     int disk = t.FindIndex(x => x.Is("DISK"));
                     if (W(1) != "DATABASE" || disk < 0 || disk + 2 >= t.Count) return Error("Only BACKUP DATABASE … TO DISK = … is supported.");
                     var target = t[disk + 2];
-                    return new Step { Kind = "backup", A = target.K == TK.Var ? target.S : target.S };
+                    return new Step { Kind = "backup", A = target.K == TK.Var ? target.S : target.S, Sql = t[2].S };
                 }
             case "EXEC": case "EXECUTE": return Exec(t);
             case "IF":
