@@ -249,7 +249,7 @@ partial class Session
                 Error(4060, "Cannot open database \"" + _database + "\" requested by the login. The login failed.", 11);
                 Refuse(user);
             }
-            _pg.ChangeDatabase(name);
+            if (name != _pg.Database) _pg.ChangeDatabase(name);
         }
         EnvChange(1, _database, "master");
         EnvChange(2, "us_english", "");
