@@ -2,6 +2,7 @@ using System;
 using Xunit;
 using Zenrilio.Core.SyncDomain.Authorization;
 using Zenrilio.Core.SyncDomain.DTO;
+using Zenrilio.Core.SyncDomain.Enums;
 
 namespace Zenrilio.Tests.Part001
 {
@@ -44,6 +45,13 @@ namespace Zenrilio.Tests.Part001
             Assert.NotEqual(token.Content, later.Content);
             Assert.EndsWith(":sig", token.AuthHeader);
             Assert.Contains(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(token.Content)), token.AuthHeader);
+        }
+
+        [Fact]
+        public void ByteBackedEnumsConvertToAndFromInt()
+        {
+            Assert.Equal(SynchronizationStateEnum.WizardPending, EnumUtilities.ConvertIntToEnum<SynchronizationStateEnum>(1));
+            Assert.Equal(3, EnumUtilities.ConvertEnumToInt(SynchronizationStateEnum.StandardSynchronizationStarted));
         }
     }
 }

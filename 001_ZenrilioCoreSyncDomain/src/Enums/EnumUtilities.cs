@@ -163,9 +163,8 @@ namespace Zenrilio.Core.SyncDomain.Enums
         {
             AssertTypeIsAnEnum<TEnum>();
 
-            // The unbox to int works only when the underlying type is int; any other underlying
-            // type throws InvalidCastException.
-            return (int)(object)enumValue;
+            // Converted through IConvertible, so enums of any underlying type give their value.
+            return enumValue.ToInt32(null);
         }
 
         public static TEnum ConvertIntToEnum<TEnum>(int intValue)
@@ -173,8 +172,9 @@ namespace Zenrilio.Core.SyncDomain.Enums
         {
             AssertTypeIsAnEnum<TEnum>();
 
-            // Any int is accepted, even one that matches no declared value.
-            return (TEnum)(object)intValue;
+            // Any int is accepted, even one that matches no declared value; Enum.ToObject fits it
+            // to the enum's underlying type.
+            return (TEnum)Enum.ToObject(typeof(TEnum), intValue);
         }
     }
 }
