@@ -25,7 +25,6 @@ case "$product" in
     echo "{5A15D512-011B-451E-BBC4-0EE4EFE9AF0C} {00000000-0000-0000-0000-00000000A001} $gt/Zenrilio.SyncGT.Connector.dll" > "$app/msi-components.txt"
     # The GT host stand-in (stubs/Sfera) beside the connector, where CreateObject("InsERT.GT") finds it.
     cp stubs/Sfera/bin/Debug/net48/Sfera.dll "$gt/"
-    # "=" form: the argument parser splits a bare value at its base64 padding ("=").
     args+=("--subiektuserpassb64=$(printf szef | base64)")
     ;;
   Nexo)

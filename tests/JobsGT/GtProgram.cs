@@ -22,8 +22,7 @@ namespace Zenrilio.Tests.JobsGT
     /// </summary>
     internal static class GtProgram
     {
-        // start.sh's arguments; the parser (SyncLaunchArgsHelper's Arguments) splits a value at '=' and ':', so the
-        // base64 boss password goes in the --name=value form.
+        // start.sh's arguments.
         public static readonly string[] Args = { "-params", "-raw", "-product", "GT", "-datasource", "127.0.0.1,14330", "-initialcatalog", "erp",
             "-databaseuserusername", "sa", "-databaseuserpassword", "sa", "-integratedsecurity", "false", "-podmiotname", "Firma demo",
             "--subiektuserpassb64=" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("szef")) };

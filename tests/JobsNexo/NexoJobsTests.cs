@@ -23,14 +23,15 @@ namespace Zenrilio.Tests.JobsNexo
     public class NexoJobsTests : NexoProgram
     {
         /// <summary>
-        /// The start command (Program.Main with start.sh's Nexo arguments): no password given, so the boss password form
-        /// asks; a wrong one is refused by the connector, which ExternalWorkflow finds in the launcher's deployment, and
-        /// the form asks again; with the right one the connector prepares its data and the sync loop stops at the licence
-        /// check. The saved configuration keeps the password for the next start (-config).
+        /// The start command (Program.Main with start.sh's Nexo arguments), the first (no saved configuration): no
+        /// password given, so the boss password form asks; a wrong one is refused by the connector, which ExternalWorkflow
+        /// finds in the launcher's deployment, and the form asks again; with the right one the connector prepares its data
+        /// and the sync loop stops at the licence check. The saved configuration keeps the password for the next start.
         /// </summary>
         [Fact]
         public void StartAsksTheBossPasswordUntilTheConnectorTakesItAndKeepsIt()
         {
+            File.Delete(SyncLaunchArgsHelper.GetPodmiotConfigFilePath(AppRun.ConfigName));
             using (var app = new AppRun("Nexo", new[] { DeploymentsArg, "-silent" }))
             {
                 // Asked before the kernel loads, then again when the connector refuses it, then with the wrong password message.

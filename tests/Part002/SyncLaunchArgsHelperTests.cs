@@ -16,7 +16,7 @@ namespace Zenrilio.Tests.Part002
             var host = "T002_" + Guid.NewGuid().ToString("N");
             var args = new[] { "-params", "-raw", "-product", "GT", "-datasource", host, "/initialcatalog:Sklep",
                 "--databaseuserusername=sa", "-databaseuserpasswordb64=" + Convert.ToBase64String(Encoding.UTF8.GetBytes("tajne")),
-                "-integratedsecurity", "-subiektsingleuser", "true", "-PodmiotName", "Firma Testowa", "-send" };
+                "-integratedsecurity", "-subiektsingleuser", "true", "-PodmiotName", "Firma Testowa", "-nexodeploymentsdirectory", @"C:\Nexo", "-send" };
             string file = null;
             try
             {
@@ -29,6 +29,7 @@ namespace Zenrilio.Tests.Part002
                 Assert.True(launch.IntegratedSecurity); // a switch without a value
                 Assert.True(launch.SubiektSingleUser);
                 Assert.Equal("Firma Testowa", launch.PodmiotName);
+                Assert.Equal(@"C:\Nexo", launch.NexoDeploymentsDirectory);
                 Assert.True(commands.SendWizardData);
                 Assert.False(commands.Delete || commands.Reset || commands.AttachToExistingWebsite);
 
@@ -62,11 +63,30 @@ namespace Zenrilio.Tests.Part002
                 Assert.Equal(host, launch.DataSource);
                 Assert.Equal("Firma Testowa", launch.PodmiotName);
                 Assert.Equal("p", launch.DatabaseUserPassword);
+                Assert.Contains("Data Source=" + host, launch.GetConnectionString()); // no database user name
                 Assert.True(commands.AttachToExistingWebsite);
             }
             finally
             {
                 File.Delete(SyncLaunchArgsHelper.GetPodmiotConfigFilePath(host + "_Sklep"));
+            }
+        }
+
+        [Fact]
+        public void NexoParamsKeepTheBossPasswordOfTheSavedConfiguration()
+        {
+            var host = "T002_" + Guid.NewGuid().ToString("N");
+            var file = SyncLaunchArgsHelper.GetPodmiotConfigFilePath(host + "_Sklep");
+            try
+            {
+                SyncLaunchArgsHelper.SaveLaunchArguments(new SyncLaunchArgs { Product = ProductEnum.Nexo, DataSource = host, InitialCatalog = "Sklep", SubiektUserPass = "szef" }, false);
+                Assert.True(SyncLaunchArgsHelper.TryReadLaunchArguments(new[] { "-params", "-raw", "-product", "Nexo", "-datasource", host, "-initialcatalog", "Sklep", "-subiektuserpass", "inne" },
+                    out var launch, out _, false));
+                Assert.Equal("szef", launch.SubiektUserPass);
+            }
+            finally
+            {
+                File.Delete(file);
             }
         }
 

@@ -9,6 +9,7 @@ using Zenrilio.SyncCore.Common;
 using Zenrilio.SyncCore.Common.Exceptions;
 using Zenrilio.SyncCore.Common.Interfaces;
 using Zenrilio.SyncCore.Common.Interfaces.DbOperations;
+using Zenrilio.SyncCore.Common.ServiceArguments;
 using Zenrilio.SyncCore.Common.Services;
 using Zenrilio.SyncCore.Common.WebSyncClient;
 
@@ -53,6 +54,18 @@ namespace Zenrilio.Tests.Part002
             Assert.DoesNotContain("SetSynchroStatus", _localDb.Calls);
             Assert.Empty(_import.Calls);
             Assert.Empty(_export.Calls);
+        }
+
+        [Fact]
+        public void AFailingDatabaseUpdateStepStopsTheStepsWithItsError()
+        {
+            var step = new Fake<IDbOperation>((name, args) => throw new InvalidOperationException("krok"));
+            var provider = new Fake<IDbOperationProvider>((name, args) => new[] { step.Object, step.Object });
+            var launch = new SyncLaunchArgs { DataSource = "127.0.0.1,14330", InitialCatalog = "erp", DatabaseUserUserName = "sa", DatabaseUserPassword = "sa" };
+
+            Assert.Equal("krok", Assert.Throws<InvalidOperationException>(() => new DbOperationManager(launch, provider.Object).RunPendingOperations()).Message);
+            Assert.Equal(new[] { "Up" }, step.Calls);
+            Assert.Equal(new[] { "GetPendingOperations" }, provider.Calls);
         }
 
         [Fact]

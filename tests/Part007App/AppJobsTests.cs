@@ -196,6 +196,8 @@ namespace Zenrilio.Tests.Part007App
 
                 File.Delete(update);
                 File.Delete(download);
+                // A version of two parts (the service sends its unset build and revision as -1).
+                File.WriteAllText(Path.Combine(updates, "version.txt"), "99.1");
                 using (var app = new AppRun("-silent"))
                 {
                     // The start's update check finds it too: downloaded, saved for the reset, and the start goes on.

@@ -5,6 +5,7 @@ using Xunit;
 using Zenrilio.Core.Infrastructure.ClientVersion;
 using Zenrilio.SyncCore.Common.Services.GT;
 using Zenrilio.SyncCore.Common.Services.Nexo;
+using Zenrilio.Tests.Part007App;
 
 namespace Zenrilio.Tests.SqlServerStandIn
 {
@@ -54,6 +55,25 @@ namespace Zenrilio.Tests.SqlServerStandIn
 
             Assert.Equal(new Version(46, 1, 0, 7042), version.Version);
             Assert.Equal(ClientType.InsertNexo, version.ClientType);
+        }
+
+        /// <summary>The settings row as installed, before any key was saved (NULL), gives an empty key (GT and Nexo).</summary>
+        [Fact]
+        public void ANullStoredKeyReadsAsEmpty()
+        {
+            AppRun.Scalar("INSERT INTO fnx__Zenrilio (mt_SyncState, mt_ApiKey) SELECT 0, '' WHERE NOT EXISTS (SELECT 1 FROM fnx__Zenrilio)");
+            var gtKey = AppRun.Scalar("SELECT mt_ApiKey FROM fnx__Zenrilio");
+            var nexoKey = AppRun.Scalar("SELECT ApiKey FROM ModelDanychContainer.Torrorex_UstawieniaSynchronizacji");
+            try
+            {
+                AppRun.Scalar("UPDATE fnx__Zenrilio SET mt_ApiKey = NULL; UPDATE ModelDanychContainer.Torrorex_UstawieniaSynchronizacji SET ApiKey = NULL");
+                Assert.Equal(string.Empty, new GTProductDBApi().GetApiKey(_sql.ConnectionString));
+                Assert.Equal(string.Empty, new NexoProductDBApi().GetApiKey(_sql.ConnectionString));
+            }
+            finally
+            {
+                AppRun.Scalar("UPDATE fnx__Zenrilio SET mt_ApiKey = @p0; UPDATE ModelDanychContainer.Torrorex_UstawieniaSynchronizacji SET ApiKey = @p1", gtKey, nexoKey);
+            }
         }
     }
 }

@@ -34,8 +34,8 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
             foreach (string Txt in Args)
             {
                 // Look for new parameters (-,/ or --) and a
-                // possible enclosed value (=,:)
-                string[] Parts = Spliter.Split(Txt, 3);
+                // possible enclosed value (=,:); any other token is a value, kept whole
+                string[] Parts = Txt.StartsWith("-") || Txt.StartsWith("/") ? Spliter.Split(Txt, 3) : new[] { Txt };
                 switch (Parts.Length)
                 {
                     // Found a value (for the last parameter 

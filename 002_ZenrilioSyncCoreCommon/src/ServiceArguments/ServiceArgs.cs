@@ -266,8 +266,8 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
                 DataSource = this.DataSource,
                 InitialCatalog = this.InitialCatalog,
                 IntegratedSecurity = this.IntegratedSecurity,
-                Password=this.DataBaseUserPassword,
-                UserID=DataBaseUserUserName,
+                Password=this.DataBaseUserPassword ?? string.Empty,
+                UserID=DataBaseUserUserName ?? string.Empty,
                 Encrypt=EncryptDataBaseUserPass
             };
             
@@ -286,8 +286,8 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
             {
                 DataSource = this.DataSource,
                 IntegratedSecurity = this.IntegratedSecurity,
-                Password = this.DataBaseUserPassword,
-                UserID = DataBaseUserUserName
+                Password = this.DataBaseUserPassword ?? string.Empty,
+                UserID = DataBaseUserUserName ?? string.Empty
             };
             
             return builder.ToString();

@@ -106,8 +106,8 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
                 DataSource = DataSource,
                 InitialCatalog = InitialCatalog,
                 IntegratedSecurity = IntegratedSecurity,
-                Password = DatabaseUserPassword,
-                UserID = DatabaseUserUserName,
+                Password = DatabaseUserPassword ?? string.Empty,
+                UserID = DatabaseUserUserName ?? string.Empty,
                 Encrypt = EncryptDatabaseUserPass,
                 ConnectTimeout = 60
             };

@@ -134,9 +134,8 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
                 // file is kept, or null if there is none.
                 if (launchArguments.Product == ProductEnum.Nexo)
                 {
-                    // The "config" key is read from the parsed parameters; if it is absent,
-                    // GetPodmiotConfigFilePath is called with null.
-                    string configFilePath = GetPodmiotConfigFilePath(arguments["config"]);
+                    // The file is the one SaveLaunchArguments writes for these settings.
+                    string configFilePath = GetPodmiotConfigFilePath(launchArguments.ConfigName);
                     if (File.Exists(configFilePath))
                     {
                         SyncLaunchArgs oldConfig = GetLaunchArgumentsFromConfigFile(configFilePath);

@@ -43,9 +43,8 @@ namespace Zenrilio.SyncCore.Common.Services
                 catch (Exception)
                 {
                     // The first failure rolls back its transaction and stops the run, so later
-                    // operations never run ahead of one that failed; the exception is swallowed
-                    // here.
-                    return;
+                    // operations never run ahead of one that failed; the caller gets the error.
+                    throw;
                 }
             }
         }

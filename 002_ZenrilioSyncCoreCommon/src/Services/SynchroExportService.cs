@@ -1005,9 +1005,10 @@ namespace Zenrilio.SyncCore.Common.Services
                             {
                                 var pictureToAdd = pictures.FirstOrDefault(e => e.SubiektId == pictureUrl.SubiektId);
                                 // A picture without bytes is neither uploaded nor marked, so it
-                                // stays pending.
+                                // stays pending; like a failed upload, it counts as omitted.
                                 if (pictureToAdd.Picture == null)
                                 {
+                                    amountOfOmittedEntities++;
                                     continue;
                                 }
                                 CloudBlockBlob blob = new CloudBlockBlob(new Uri(pictureUrl.Url));

@@ -146,7 +146,7 @@ namespace Zenrilio.SyncCore.Common.Services
                         pendingOrders.Orders.Take(ordersPackageSize).ToList();
                     while (ordersIds.Count > 0)
                     {
-                        OnProgressChanged(progressIterator++ / pendingOrders.Orders.Count);
+                        OnProgressChanged((double)(progressIterator++ * ordersPackageSize) / pendingOrders.Orders.Count);
 
                         Log.Info($"    Pakiet {packageIterator}: {ordersIds.Count} zamówień");
 

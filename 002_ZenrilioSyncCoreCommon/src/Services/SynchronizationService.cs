@@ -289,7 +289,9 @@ namespace Zenrilio.SyncCore.Common.Services
             // result is returned.
             if (_exportService.DeleteWebsite(credentials))
             {
-                return ClearLocalDB();
+                var cleared = ClearLocalDB();
+                OnProgressDisable();
+                return cleared;
             }
             else
             {

@@ -23,7 +23,7 @@ namespace Zenrilio.SyncCore.Common.Tasks
         protected readonly ISyncHighLevelClient _highClient;
 
         private Task internalTask;
-        private readonly CancellationTokenSource _cancellationTokenSource;
+        private CancellationTokenSource _cancellationTokenSource;
 
         public AutoResetEvent ImmediateStartResetEvent { get;  set; }
         public ManualResetEvent StopActivityResetEvent { get;  set; }
@@ -108,8 +108,8 @@ namespace Zenrilio.SyncCore.Common.Tasks
         }
 
         /// <summary>
-        /// The guard tests internalTask, which this method never assigns, so the check does not
-        /// stop a second start. The taskCreationOptions parameter is also not passed on.
+        /// A second start before Cancel throws. After Cancel a new token source lets the task
+        /// start again.
         /// </summary>
         public virtual void Start(TaskCreationOptions taskCreationOptions = TaskCreationOptions.AttachedToParent)
         {
@@ -118,12 +118,17 @@ namespace Zenrilio.SyncCore.Common.Tasks
                 throw new Exception("Task jest już uruchomiony");
             }
 
-            Task.Factory.StartNew(
+            if (_cancellationTokenSource.IsCancellationRequested)
+            {
+                _cancellationTokenSource = new CancellationTokenSource();
+            }
+
+            internalTask = Task.Factory.StartNew(
                 () => {
                     Run(null);
                 },
                 _cancellationTokenSource.Token,
-                TaskCreationOptions.AttachedToParent,
+                taskCreationOptions,
                 TaskScheduler.Default);
         }
 

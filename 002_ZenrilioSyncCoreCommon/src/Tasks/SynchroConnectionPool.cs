@@ -52,9 +52,8 @@ namespace Zenrilio.SyncCore.Common.Tasks
         }
         public static void Add(ServiceArgs serviceArgs)
         {
-            // The check allows up to two entries, because it throws only once the count is already
-            // above one.
-            if (ServiceArgsDictionary.Count > 1)
+            // Only one database is allowed: another key is refused once one entry is stored.
+            if (ServiceArgsDictionary.Count > 0 && !ServiceArgsDictionary.ContainsKey(serviceArgs.GetUniqueKey()))
             {
                 throw new System.NotImplementedException("Na razie wspierana jest tylko jedna baza danych na raz");
             }

@@ -138,10 +138,11 @@ namespace Zenrilio.SyncCore.Common.Utils
                     if (this.StartedAsAdmin())
                     { 
                         // Uses WMI Win32_Service.Change; a null argument leaves that setting as it
-                        // is, and only the account name and password are changed.
+                        // is, and only the account name and password are changed. A return code
+                        // other than 0 means the account was not changed.
                         using (var userController = new ManagementObject(new ManagementPath(name)))
                         {                           
-                            userController.InvokeMethod("Change", new object[]
+                            changingLogOnSucceed = 0 == Convert.ToUInt32(userController.InvokeMethod("Change", new object[]
                             {
                                 null, //DesktopInteract
                                 null, //DisplayName
@@ -154,14 +155,15 @@ namespace Zenrilio.SyncCore.Common.Utils
                                 null, //PathName
                                 null, //ServiceDependencies
                                 null, //ServiceType
-                            });
+                            }), CultureInfo.InvariantCulture);
                         }
                     }
                 }
                 catch 
                 {
                     // Failure to change the account is reported through the return value, yet the
-                    // service is still restarted under its current account.
+                    // service is still restarted under its current account, as after a non-zero
+                    // return code.
                     changingLogOnSucceed = false;
                 }
                

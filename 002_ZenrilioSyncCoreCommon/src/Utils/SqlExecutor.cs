@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Zenrilio.Core.Infrastructure.ExtensionMethods;
 using log4net;
 
@@ -95,15 +97,15 @@ namespace Zenrilio.SyncCore.Common.Utils
         /// <param name="transaction">The transaction.</param>
         public void Execute(string script, SqlTransaction transaction = null)
         {
-            // The separators below need CRLF before an upper-case GO. At each position they are
-            // tried in the order listed, so the forms ending in CRLF come first and consume that
-            // line break. Empty fragments, such as those from back-to-back separators, are
+            // A separator is CRLF and an upper-case GO (or GO;) standing alone up to whitespace or
+            // the end, so GOTO or an identifier starting with GO is no separator; a CRLF after it
+            // is consumed. Empty fragments, such as those from back-to-back separators, are
             // dropped.
             using (SqlCommand command = Connection.CreateCommand())
             {
                 // For MSSQL command "GO" is used to separate different commands in the script.
                 // To be able to execute whole script command text is split by "GO" and every fragment is run separately.
-                var splittedScript = script.Split(new[]{"\r\nGO\r\n", "\r\nGO;\r\n", "\r\nGO", "\r\nGO;"}, StringSplitOptions.RemoveEmptyEntries);
+                var splittedScript = Regex.Split(script, @"\r\nGO;?(?:\r\n|(?!\S))").Where(part => part.Length > 0);
 
                 // SqlClient requires a command on a connection with a pending local transaction to
                 // carry that transaction, or execution throws; null leaves the command outside any

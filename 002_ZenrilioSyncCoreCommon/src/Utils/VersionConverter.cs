@@ -74,13 +74,14 @@ namespace Zenrilio.SyncCore.Common.Utils
                 }
             }
 
-            // Major and minor are required; build and revision are only used when present, and
-            // revision only together with build.
+            // Major and minor are required; build and revision are only used when present and
+            // set (System.Version writes an unset part as -1), and revision only together with
+            // build.
             if (majorVersion.HasValue && minorVersion.HasValue)
             {
-                if (buildVersion.HasValue)
+                if (buildVersion.HasValue && buildVersion.Value >= 0)
                 {
-                    if (revisionVersion.HasValue)
+                    if (revisionVersion.HasValue && revisionVersion.Value >= 0)
                     {
                         return new Version(majorVersion.Value, minorVersion.Value, buildVersion.Value, revisionVersion.Value);
                     }

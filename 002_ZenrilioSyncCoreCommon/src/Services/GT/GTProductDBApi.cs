@@ -29,9 +29,9 @@ namespace Zenrilio.SyncCore.Common.Services.GT
                     connection.Open();
                     using (var reader = cmd.ExecuteReader())
                     {
-                        if (reader.Read())
+                        // A NULL key column, as before any key was saved, leaves the key empty.
+                        if (reader.Read() && !reader.IsDBNull(0))
                         {
-                            // A NULL key column makes GetString throw instead of returning empty.
                             encodedKey = reader.GetString(0);
                         }
                     }

@@ -28,10 +28,9 @@ namespace Zenrilio.SyncCore.Common.Services.Nexo
                 connection.Open();
                 using (var reader = cmd.ExecuteReader())
                 {
-                    if (reader.Read())
+                    // A NULL key column, as before any key was saved, leaves the key empty.
+                    if (reader.Read() && !reader.IsDBNull(0))
                     {
-                        // GetString throws on a NULL column, so a row with no stored key fails
-                        // here rather than returning empty.
                         encodedKey = reader.GetString(0);
                     }
                 }
