@@ -21,7 +21,7 @@ namespace Simple.Data
         }
     }
 
-    /// <summary>The database: members are tables (or schemas), methods are FindAll(expr) or stored procedures.</summary>
+    /// <summary>The database: members are tables (or schemas), methods are stored procedures.</summary>
     public class DataStrategy : DynamicObject
     {
         private static readonly Dictionary<string, string[]> KeyCache = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
@@ -37,12 +37,6 @@ namespace Simple.Data
 
         public override bool TryInvokeMember(InvokeMemberBinder binder, object[] args, out object result)
         {
-            if (binder.Name == "FindAll" && args.Length == 1 && args[0] is SimpleExpression)
-            {
-                var e = (SimpleExpression)args[0];
-                result = new SimpleQuery(e.Table, e, null);
-                return true;
-            }
             result = RunProcedure(Quote(binder.Name), args);
             return true;
         }

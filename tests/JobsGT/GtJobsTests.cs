@@ -4,6 +4,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using AutoMapper;
 using Ninject;
 using Xunit;
@@ -79,8 +81,9 @@ namespace Zenrilio.Tests.JobsGT
 
         /// <summary>
         /// Export as the sync loop runs it behind the licence check (settings from the shop saved, then the export
-        /// service), two passes: the ERP's changed groups, products, prices, stock and customers reach the shop and
-        /// their tracking rows keep the shop's ids and are no longer waiting.
+        /// service), two passes: the ERP's changed groups, products, prices, stock, customers and features of feature
+        /// keys reach the shop and their tracking rows keep the shop's ids and are no longer waiting; a picture without
+        /// its bytes ends no pass. A price changed after the sync time it was marked with still waits.
         /// </summary>
         [Fact]
         public void ExportSendsTheChangedErpDataToTheShopAndMarksIt()
@@ -93,14 +96,29 @@ namespace Zenrilio.Tests.JobsGT
                     + "UPDATE tw_Stan SET st_Stan = st_Stan; UPDATE kh__Kontrahent SET kh_EMail = kh_EMail");
                 // A new product with no price on the second level (NULL, as the ERP's table allows).
                 AppRun.Scalar("INSERT INTO tw__Towar (tw_Id, tw_Symbol, tw_Nazwa, tw_IdGrupa, tw_SklepInternet) VALUES (51, 'MISKA', 'Miska bambusowa', 1, 1); "
-                    + "INSERT INTO tw_Cena (tc_Id, tc_IdTowar, tc_CenaNetto1, tc_CenaBrutto1) VALUES (51, 51, 15, 18.45); INSERT INTO tw_Stan VALUES (51, 1, 7)");
+                    + "INSERT INTO tw_Cena (tc_Id, tc_IdTowar, tc_CenaNetto1, tc_CenaBrutto1) VALUES (51, 51, 15, 18.45); INSERT INTO tw_Stan VALUES (51, 1, 7); "
+                    + "INSERT INTO tw_ZdjecieTw (zd_Id, zd_IdTowar, zd_Zdjecie) VALUES (51, 51, NULL); "
+                    + "INSERT INTO sl_WlasciwCechTw VALUES (1, 'Kolor'); INSERT INTO sl_WlasciwoscCecha VALUES (1, 1, 1, 'Nowość')");
                 var failed = new FailedSynchroObjects();
-                for (int pass = 0; pass < 2; pass++)
+                Assert.True(Task.Run(() =>
                 {
-                    var settings = kernel.Get<ISyncDataClient>().GetSyncSettings(localDb.GetLastSyncDate()).SyncSettingsDto;
-                    localDb.SaveAndProcessSyncSettings(Mapper.Map<SyncSettingsDtoAPI>(settings));
-                    kernel.Get<ISynchroExportService>().StandardSynchronization(settings, failed);
-                }
+                    for (int pass = 0; pass < 2; pass++)
+                    {
+                        var settings = kernel.Get<ISyncDataClient>().GetSyncSettings(localDb.GetLastSyncDate()).SyncSettingsDto;
+                        localDb.SaveAndProcessSyncSettings(Mapper.Map<SyncSettingsDtoAPI>(settings));
+                        kernel.Get<ISynchroExportService>().StandardSynchronization(settings, failed);
+                    }
+                }).Wait(TimeSpan.FromMinutes(3)), "the export passes end");
+
+                // The export marks a price with the time its run started; a price changed since still waits.
+                var syncTime = DateTime.Now;
+                Thread.Sleep(50);
+                AppRun.Scalar("UPDATE tw_Cena SET tc_CenaBrutto1 = 19.68 WHERE tc_Id = 51");
+                int priceId = Convert.ToInt32(AppRun.Scalar("SELECT mt_MultiStoreId1 FROM fnx_CenaTwSynch WHERE mt_SubiektId = 51"));
+                localDb.MarkProductPricesUpdated(new[] { new IdPairAPI(51 * 100 + 1, priceId) }, syncTime);
+                Assert.Equal(1, Convert.ToInt32(AppRun.Scalar("SELECT COUNT(*) FROM fnx_CenaTwSynch WHERE mt_SubiektId = 51 AND mt_LastSynchDate < mt_LastChangeDate")));
+                Thread.Sleep(50);
+                localDb.MarkProductPricesUpdated(new[] { new IdPairAPI(51 * 100 + 1, priceId) }, DateTime.Now);
             }
 
             // Tracking table, its ERP key as the shop knows it, the shop id column, the shop's kind of data; prices and
@@ -114,6 +132,7 @@ namespace Zenrilio.Tests.JobsGT
                 new[] { "fnx_CenaTwSynch", "mt_SubiektId * 100 + 1", "mt_MultiStoreId1", "ProductPrices", ofShopProducts },
                 new[] { "fnx_StanSynch", "mt_Id", "mt_MultiStoreId", "ProductAmounts", ofShopProducts },
                 new[] { "fnx_KontrahentSklepuSynch", "mt_SubiektId", "mt_MultiStoreId", "Customers", "" },
+                new[] { "fnx_SlWlasciwoscCechaTwSynch", "mt_SubiektId", "mt_MultiStoreId", "FeatureKeyFeatures", "" },
             };
             foreach (var s in sent)
             {

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using Xunit;
 using Zenrilio.ConnectorAPI.DTO;
+using Zenrilio.WelnoTec.ExtensionMethods;
 using Zenrilio.WelnoTec.InterfacesImpl;
 
 namespace Zenrilio.Tests.Part003
@@ -35,6 +36,13 @@ namespace Zenrilio.Tests.Part003
             var call = type.CreateType().GetMethod("Call");
             var ex = Record.Exception(() => call.Invoke(null, new object[] { new SyncBaseLocalDB(), Args() }));
             Assert.IsType<MethodAccessException>(ex.InnerException);
+        }
+
+        // The connector's object dump (its extended log) lists plain properties and passes over indexers.
+        [Fact]
+        public void ObjectDumpListsPropertiesOfAnObjectWithAnIndexer()
+        {
+            Assert.Contains("-> Length = 3", "abc".ToDescriptiveString());
         }
     }
 }

@@ -37,6 +37,10 @@ namespace Zenrilio.WelnoTec.ExtensionMethods
 
             for (int i = 0; i < infos.Length; ++i)
             {
+                // Indexers take arguments, so they have no single value to list.
+                if (infos[i].GetIndexParameters().Length > 0)
+                    continue;
+
                 // Exceptions thrown by a property getter are not caught, so one failing getter
                 // ends the whole dump.
                 var value = infos[i].GetValue(obj, null);

@@ -6,6 +6,7 @@ using Simple.Data;
 
 using Zenrilio.ConnectorAPI.Interfaces;
 using Zenrilio.ConnectorAPI.DTO;
+using Zenrilio.WelnoTec.ExtensionMethods;
 using Zenrilio.SyncGT.Connector.Security;
 using Zenrilio.SyncGT.Connector.Clients;
 using Torrorex.WelnoTec.Sfera;
@@ -47,8 +48,8 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         if (String.IsNullOrEmpty(emailDto.Email))
                             continue; //--|
 
-                        // Failures are swallowed per address and per client, so one bad record
-                        // does not stop the batch and nothing is reported back.
+                        // Failures are logged per address (per client by MarkKhNewsletter), so
+                        // one bad record does not stop the batch; nothing is reported back.
                         try
                         {
                             // The row is inserted before matching clients are updated, so it
@@ -80,9 +81,9 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                                 }
                             }
                         }
-                        catch
+                        catch (Exception ex)
                         {
-
+                            ExceptionUtilities.LogException(Log, ex, true);
                         }
                     }
                 }

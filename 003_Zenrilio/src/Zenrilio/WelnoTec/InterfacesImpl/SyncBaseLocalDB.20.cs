@@ -35,7 +35,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl {
                 var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
                 // Only rows in StateId 1 or 2 are read, which are the links waiting to be added or
                 // updated; rows in any other state are left out.
-                var rows = db.FindAll(db.vwZenrilioSlWlasciwoscCechaTwSync.StateId == 1 ||
+                var rows = db.vwZenrilioSlWlasciwoscCechaTwSync.FindAll(db.vwZenrilioSlWlasciwoscCechaTwSync.StateId == 1 ||
                                       db.vwZenrilioSlWlasciwoscCechaTwSync.StateId == 2);
                 foreach (var row in rows) {
                     int? subiektId = row.SubiektId;

@@ -20,7 +20,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
         /// <summary>
         /// Returns true only when a dok__Dokument row carries this order id in dok_TorrorexId; any
-        /// failure while opening or querying is logged and reported as false.
+        /// failure while opening or querying is logged and rethrown.
         /// </summary>
         public bool DocForOrderExists(int orderId)
         {
@@ -47,8 +47,9 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             {
                 ExceptionUtilities.LogException(Log, ex, true);
 
-                // A database error is treated as "no document" rather than passed to the caller.
-                return false;
+                // A database error is passed to the caller, so no second document is made for
+                // an order whose document could not be looked up.
+                throw;
             }
 
             return result;

@@ -16,8 +16,8 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
         //ISyncBaseLocalDB_V9
         public void MarkProductPricesUpdated(IList<IdPairAPI> fids, DateTime syncTime)
         {
-            // Access is checked once before any entry is processed; the syncTime argument is not
-            // used, and each row is stamped with the local clock at the moment of its write.
+            // Access is checked once before any entry is processed; each row is stamped with the
+            // caller's syncTime, so a price changed after it is still waiting afterwards.
             SecurityVerifier.VerifyAccess(_initializationPassed);
             // Each entry opens its own connection, so entries are written independently and there
             // is no transaction across the batch.
@@ -50,7 +50,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                             // Find returns null when no row matches, so an identifier not yet
                             // linked to any slot is left untouched; only the sync date is written
                             // here, never a slot column.
-                            if (find0 != null && find0.mt_Id != null) dbconn0.fnx_CenaTwSynch.UpdateBymt_Id(mt_Id: find0.mt_Id, mt_LastSynchDate: DateTime.Now);
+                            if (find0 != null && find0.mt_Id != null) dbconn0.fnx_CenaTwSynch.UpdateBymt_Id(mt_Id: find0.mt_Id, mt_LastSynchDate: syncTime);
                             break;
                         // Slots 1 to 10 differ only in which mt_MultiStoreIdN column receives
                         // ZenrilioId, so the slot number must stay equal to the column suffix.
@@ -59,52 +59,52 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                             dbcon1 = Database.OpenConnection(_serviceArgs.GetConnectionString());
                             // The update is keyed by mt_SubiektId alone, so every row sharing that
                             // key gets this ZenrilioId and sync date.
-                            dbcon1.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId1: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon1.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId1: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                         case 2:
                             dynamic dbcon2;
                             dbcon2 = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                            dbcon2.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId2: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon2.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId2: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                         case 3:
                             dynamic dbcon3;
                             dbcon3 = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                            dbcon3.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId3: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon3.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId3: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                         case 4:
                             dynamic dbcon4;
                             dbcon4 = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                            dbcon4.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId4: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon4.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId4: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                         case 5:
                             dynamic dbcon5;
                             dbcon5 = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                            dbcon5.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId5: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon5.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId5: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                         case 6:
                             dynamic dbcon6;
                             dbcon6 = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                            dbcon6.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId6: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon6.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId6: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                         case 7:
                             dynamic dbcon7;
                             dbcon7 = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                            dbcon7.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId7: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon7.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId7: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                         case 8:
                             dynamic dbcon8;
                             dbcon8 = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                            dbcon8.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId8: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon8.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId8: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                         case 9:
                             dynamic dbcon9;
                             dbcon9 = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                            dbcon9.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId9: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon9.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId9: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                         case 10:
                             dynamic dbcon10;
                             dbcon10 = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                            dbcon10.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId10: fid.ZenrilioId, mt_LastSynchDate: DateTime.Now);
+                            dbcon10.fnx_CenaTwSynch.UpdateBymt_SubiektId(mt_SubiektId: fid.SubiektId/100, mt_MultiStoreId10: fid.ZenrilioId, mt_LastSynchDate: syncTime);
                             break;
                     }
                 }

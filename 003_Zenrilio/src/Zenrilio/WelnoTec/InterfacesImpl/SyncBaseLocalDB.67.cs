@@ -63,11 +63,10 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             Log.Info(Assembly.GetExecutingAssembly().FullName);
             Log.Info(Assembly.GetCallingAssembly().FullName);
 
-            // The flag is set before the version check so that the check can run. If
-            // VerifyDBVersion throws, the flag stays true but _serviceArgs remains unset for the
-            // other methods.
-            _initializationPassed = true;
+            // The flag is set only after the version check, so a failed check leaves the other
+            // methods refusing access.
             VerifyDBVersion(serviceArgs);
+            _initializationPassed = true;
             _serviceArgs = serviceArgs;
         }
 
@@ -104,9 +103,9 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     }
                     sqlDataReader.Close();
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // ignored
+                    Log.LogException(ex, true);
                 }
             }
 

@@ -161,6 +161,23 @@ namespace Zenrilio.SyncGT.Connector.Clients
                     // The identifier exists only after Zapisz, so the fnx_KlientSynch link has to
                     // come after the save.
                     newCustomerId = (int)kh.Identyfikator;
+                    // TransferData wrote the newsletter tracking rows before the save, while the
+                    // customer had no id (0); they are linked to it now.
+                    var trackingIds = (order.ShippingData as OrderShippingDataDtoAPI_V2)?.NewsletterTrackingZenrilioIds;
+                    if (trackingIds != null && !String.IsNullOrEmpty(order.ShippingData.Email))
+                    {
+                        using (var cl = new SqlConnection(_connectionString))
+                        {
+                            cl.Open();
+                            foreach (var trackingId in trackingIds)
+                            {
+                                SqlCommand cmd = new SqlCommand("UPDATE fnx_Newsletter SET mt_SubiektId = @SubiektId WHERE mt_SubiektId = 0 AND mt_ZenrilioId = @ZenrilioId AND mt_Direction = 0", cl);
+                                cmd.Parameters.AddWithValue("@SubiektId", newCustomerId);
+                                cmd.Parameters.AddWithValue("@ZenrilioId", trackingId);
+                                cmd.ExecuteNonQuery();
+                            }
+                        }
+                    }
                     if (order.UserId.HasValue)
                     {
                         using (var cl = new SqlConnection(_connectionString))
@@ -355,8 +372,8 @@ namespace Zenrilio.SyncGT.Connector.Clients
                             foreach (var ZenrilioId in shipingDataApiV2.NewsletterTrackingZenrilioIds)
                             {
                                 SqlCommand cmd = new SqlCommand("INSERT INTO fnx_Newsletter VALUES (@SubiektId, @ZenrilioId, @Direction, @Email, @DoSubscribe)", cl);
-                                // For a new customer this runs before Zapisz, so kh.Identyfikator
-                                // may not yet hold the final id when the tracking row is written.
+                                // For a new customer this runs before Zapisz, while kh.Identyfikator
+                                // is still 0; AddLocalRegularCustomer links the row after the save.
                                 cmd.Parameters.AddWithValue("@SubiektId", kh.Identyfikator);
                                 cmd.Parameters.AddWithValue("@ZenrilioId", ZenrilioId);
                                 cmd.Parameters.AddWithValue("@Direction", 0); // 1- przyszła aktualizacja od sklepu, 0- przyszła od innych modułów i zaktualizowała dane w Subiekcie
@@ -557,9 +574,8 @@ namespace Zenrilio.SyncGT.Connector.Clients
                         cl.Open();
                         SqlCommand cmd = new SqlCommand("INSERT INTO fnx_Newsletter VALUES (@SubiektId, @ZenrilioId, @Direction, @Email, @DoSubscribe)", cl);
                         cmd.Parameters.AddWithValue("@SubiektId", kh_Id);
-                        // A null zenrilio_Id is passed as a CLR null, which AddWithValue does not
-                        // turn into DBNull.
-                        cmd.Parameters.AddWithValue("@ZenrilioId", zenrilio_Id);
+                        // A null zenrilio_Id is stored as NULL.
+                        cmd.Parameters.AddWithValue("@ZenrilioId", (object)zenrilio_Id ?? DBNull.Value);
                         cmd.Parameters.AddWithValue("@Direction", 0); // 1- przyszła aktualizacja od sklepu, 0- przyszła od innych modułów i zaktualizowała dane w Subiekcie
                         cmd.Parameters.AddWithValue("@Email", email);
                         cmd.Parameters.AddWithValue("@DoSubscribe", newsletterToSet);
