@@ -32,8 +32,9 @@ namespace Zenrilio.Sync.App {
             // log.
             Log.InfoFormat(CultureInfo.InvariantCulture, "Próba połączenia z bazą danych. ConnectionString: {0}", syncLaunchArgs.GetConnectionStringWithoutPassword());
 
+            SqlConnection sqlConnection = null;
             try {
-                SqlConnection sqlConnection = new SqlConnection(syncLaunchArgs.GetConnectionString());
+                sqlConnection = new SqlConnection(syncLaunchArgs.GetConnectionString());
                 // The connection is returned open; the caller owns it and must dispose it.
                 sqlConnection.Open();
                 return sqlConnection;
@@ -42,6 +43,7 @@ namespace Zenrilio.Sync.App {
                 // Logged here before wrapping, with detail controlled by the ExtendedLogging
                 // setting.
                 Log.LogException(exception, _syncAppSettingsService.ExtendedLogging);
+                sqlConnection?.Dispose();
                 // The message repeats the password-free string, never the full one, since users
                 // see it.
                 throw new CannotCreateDatabaseConnectionException(string.Format(CultureInfo.InvariantCulture, "Nie można połączyć się z bazą danych. ConnectionString: {0}", syncLaunchArgs.GetConnectionStringWithoutPassword()), ShowErrorInfoToUser.Always, exception);

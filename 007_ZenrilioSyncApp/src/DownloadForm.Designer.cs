@@ -23,6 +23,10 @@ namespace Zenrilio.Sync.App
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                _webClient.Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -42,6 +46,7 @@ namespace Zenrilio.Sync.App
             CancelBtn.TabIndex = 0;
             CancelBtn.Text = "Anuluj";
             CancelBtn.UseVisualStyleBackColor = true;
+            CancelBtn.Click += CancelBtn_Click;
             DownloadBtn.Location = new System.Drawing.Point(274, 104);
             DownloadBtn.Name = "DownloadBtn";
             DownloadBtn.Size = new System.Drawing.Size(75, 23);

@@ -112,7 +112,7 @@ namespace Zenrilio.Sync.App
 		 * Funkcja udokumentowana jest w Microsoft Platform SDK.
 		 */
 		[DllImport("MSI.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-		internal static extern Int64 MsiGetProductCode(string strComponent, StringBuilder sbProductBuf);
+		internal static extern uint MsiGetProductCode(string strComponent, StringBuilder sbProductBuf);
 
 		/* 
 		 * Szuka ścieżki komponentu w systemie.

@@ -119,6 +119,16 @@ namespace Zenrilio.Tests.JobsNexo
             }
         }
 
+        /// <summary>A deployment without the connector file: resolving the connector's database object tells which file is missing.</summary>
+        [Fact]
+        public void AMissingConnectorFileIsReportedWithItsPath()
+        {
+            string connector = Path.Combine(Deployments, "Nexo 46.1.0.7042", "InsERT.Moria.Torrorex.Connector.dll");
+            File.Delete(connector);
+            using (IKernel kernel = Kernel())
+                Assert.EndsWith("InsERT.Moria.Torrorex.Connector.dll' nie istnieje.", Assert.Throws<InvalidOperationException>(() => kernel.Get<ISyncBaseLocalDB>()).Message);
+        }
+
         private static void Export(IKernel kernel)
         {
             var localDb = kernel.Get<ISyncBaseLocalDB>();

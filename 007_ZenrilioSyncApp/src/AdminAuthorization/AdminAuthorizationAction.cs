@@ -108,6 +108,8 @@ namespace Zenrilio.Sync.App.AdminAuthorization
                         }
                         else
                         {
+                            executionFinishedWithoutSuccess = false;
+
                             OnActionFailure();
                         }
                     }
@@ -128,6 +130,8 @@ namespace Zenrilio.Sync.App.AdminAuthorization
                         }
                         else
                         {
+                            executionFinishedWithoutSuccess = false;
+
                             OnOtherSyncApiForbiddenException(e);
                         }
                     }

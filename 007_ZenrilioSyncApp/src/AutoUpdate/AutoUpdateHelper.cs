@@ -44,8 +44,8 @@ namespace Zenrilio.Sync.App.AutoUpdate
                         localSyncArgs.SendWizardUpgradeData = bool.Parse(inputFile.ReadLine());
                     }
                     string configName = Path.GetFileNameWithoutExtension(filePath);
-                    string arguments = String.Format(CultureInfo.InvariantCulture, "-config {0} {1} {2}", configName, localSyncArgs.SendWizardData ? "-send" : "",
-                        localSyncArgs.SilentMode ? "-silent" : "");
+                    string arguments = String.Format(CultureInfo.InvariantCulture, "-config {0} {1} {2} {3}", configName, localSyncArgs.SendWizardData ? "-send" : "",
+                        localSyncArgs.SilentMode ? "-silent" : "", localSyncArgs.SendWizardUpgradeData ? "-sendUpgrade" : "");
                     Process.Start(Application.ExecutablePath, arguments);
 
                     File.Delete(filePath);

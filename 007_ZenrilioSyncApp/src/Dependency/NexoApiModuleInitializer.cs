@@ -173,9 +173,10 @@ namespace Zenrilio.Sync.App.Dependency
                             throw new InvalidDBVersionException("Wystąpił błąd ładowania konektora. Nieobsługiwana wersja bazy danych.");
                         }
 
-                        // Any other InvalidOperationException yields null; CreateAndReturn then
-                        // does not cache it, so a later resolution tries again.
-                        return null;
+                        // Any other InvalidOperationException reaches the code that resolved the
+                        // service with its own message; nothing is cached, so a later resolution
+                        // tries again.
+                        throw;
                     }
                 }
                 catch (InvalidBossPasswordException)
@@ -279,7 +280,7 @@ namespace Zenrilio.Sync.App.Dependency
             if (false == File.Exists(targetFilePath))
             {
                 // The message is Polish user-facing text; it does not contain any text the
-                // password loop matches, so it is turned into a null result there rather than a
+                // password loop matches, so it reaches the caller as it is rather than as a
                 // specific exception.
                 throw new InvalidOperationException(String.Format(CultureInfo.InvariantCulture, "Nie można załadować zewnętrznego systemu. Plik '{0}' nie istnieje.", targetFilePath));
             }

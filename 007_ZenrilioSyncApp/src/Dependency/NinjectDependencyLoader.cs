@@ -39,6 +39,8 @@ namespace Zenrilio.Sync.App.Dependency
                 {
                     throw new InvalidDBVersionException("Wystąpił błąd ładowania konektora. Nieobsługiwana wersja bazy danych.");
                 }
+
+                throw;
             }
             catch (MethodAccessException)
             {

@@ -1,7 +1,8 @@
 namespace Zenrilio.Sync.App.Locking
 {
     /// <summary>
-    /// Returns false when the lock is not acquired. The out lock is only meaningful on true.
+    /// Throws AppLockNotAcquiredException when another session holds the lock. The out lock is
+    /// only meaningful on true.
     /// </summary>
     public interface ISqlLockManager
     {
