@@ -17,7 +17,8 @@ namespace ZenleZa.Quaralix.ExternalLauncher
                 // The reader must already be past the header line that Write puts first. The
                 // header is not JSON, and parsing it would raise a JsonException, so Read would
                 // return null.
-                JsonElement root = JsonDocument.Parse(reader.ReadToEnd()).RootElement;
+                using JsonDocument document = JsonDocument.Parse(reader.ReadToEnd());
+                JsonElement root = document.RootElement;
                 ArtifactIdentity product;
                 bool productDatabaseIntegratedSecurity;
                 bool productDatabaseEncryptedConnection;

@@ -46,7 +46,7 @@ namespace ZenleZa.Quaralix.ExternalLauncher.Tools
                 // Flatten lifts nested AggregateExceptions, so every leaf exception appears once,
                 // side by side, under a single InnerExceptions element.
                 var flattenedException = asAggregate.Flatten();
-                var element = MakeSingleExceptionElement(flattenedException, false);
+                var element = MakeSingleExceptionElement(asAggregate, isInnerException);
                 var innerExceptions = new XElement(XML_EXCEPTION_INNEREXCEPTIONS);
                 foreach (Exception innerException in flattenedException.InnerExceptions)
                     innerExceptions.Add(ToXElement(innerException, true));

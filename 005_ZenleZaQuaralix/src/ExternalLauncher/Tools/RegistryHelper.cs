@@ -89,8 +89,8 @@ namespace ZenleZa.Quaralix.ExternalLauncher.Tools
         /// </summary>
         public static void Delete(string keyName, string subfolder = "")
         {
-            var folder = Registry.CurrentUser.CreateSubKey(GetPath(subfolder));
-            folder?.DeleteValue(keyName, false);
+            using (var folder = Registry.CurrentUser.CreateSubKey(GetPath(subfolder)))
+                folder?.DeleteValue(keyName, false);
         }
 
         /// <summary>
