@@ -212,7 +212,7 @@ namespace Simple.Data
 
         private static SimpleExpression Compare(ObjectReference c, string op, object value)
         {
-            return new SimpleExpression(c.Table, c, op, value);
+            return new SimpleExpression(c, op, value);
         }
 
         public static SimpleExpression operator ==(ObjectReference c, object v) { return Compare(c, "=", v); }
@@ -238,18 +238,17 @@ namespace Simple.Data
     /// </summary>
     public class SimpleExpression
     {
-        internal readonly DynamicTable Table;
         private readonly object _left;
         private readonly string _op;
         private readonly object _right;
 
-        internal SimpleExpression(DynamicTable table, object left, string op, object right)
+        internal SimpleExpression(object left, string op, object right)
         {
-            Table = table; _left = left; _op = op; _right = right;
+            _left = left; _op = op; _right = right;
         }
 
-        public static SimpleExpression operator &(SimpleExpression a, SimpleExpression b) { return new SimpleExpression(a.Table, a, "AND", b); }
-        public static SimpleExpression operator |(SimpleExpression a, SimpleExpression b) { return new SimpleExpression(a.Table, a, "OR", b); }
+        public static SimpleExpression operator &(SimpleExpression a, SimpleExpression b) { return new SimpleExpression(a, "AND", b); }
+        public static SimpleExpression operator |(SimpleExpression a, SimpleExpression b) { return new SimpleExpression(a, "OR", b); }
         public static bool operator true(SimpleExpression e) { return false; }
         public static bool operator false(SimpleExpression e) { return false; }
 
