@@ -70,10 +70,10 @@ namespace Zenrilio.Core.SyncDomain.ImageProcessing
                 }
                 // Copying from outStream starts at its current position, so the bytes returned
                 // depend on where Save left that position.
-                using (var outStream2 = new MemoryStream())
+                using (var copyStream = new MemoryStream())
                 {
-                    outStream.CopyTo(outStream2);
-                    outputBytes = outStream2.ToArray();
+                    outStream.CopyTo(copyStream);
+                    outputBytes = copyStream.ToArray();
                 }
             }
             return outputBytes;
