@@ -11,11 +11,9 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class CustomerDtoConverter : ITypeConverter<CustomerDtoAPI, CustomerDto>
     {
-        public CustomerDto Convert(CustomerDtoAPI sourceValue, CustomerDto destination, ResolutionContext context)
+        public CustomerDto Convert(CustomerDtoAPI apiObj, CustomerDto destination, ResolutionContext context)
         {
-            // A source that is not a CustomerDtoAPI becomes null and fails on the first property
-            // read.
-            var apiObj = sourceValue as CustomerDtoAPI;
+            // A null source fails on the first property read.
             var coreObj = new CustomerDto
             {
                 SubiektId = apiObj.SubiektId,

@@ -12,9 +12,8 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class DocumentDtoConverter : ITypeConverter<DocumentDtoAPI, DocumentDto>
     {
-        public DocumentDto Convert(DocumentDtoAPI sourceValue, DocumentDto destination, ResolutionContext context)
+        public DocumentDto Convert(DocumentDtoAPI apiObj, DocumentDto destination, ResolutionContext context)
         {
-            var apiObj = sourceValue as DocumentDtoAPI;
             var coreObj = new DocumentDto
             {
                 Description = apiObj.Description,

@@ -11,11 +11,9 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class OrderDtoAPIConverter : ITypeConverter<OrderDto, OrderDtoAPI>
     {
-        public OrderDtoAPI Convert(OrderDto sourceValue, OrderDtoAPI destination, ResolutionContext context)
+        public OrderDtoAPI Convert(OrderDto source, OrderDtoAPI destination, ResolutionContext context)
         {
-            // Unlike a cast, "as" gives null for a source that is not an OrderDto, and the
-            // initializer below then throws a NullReferenceException.
-            var source = sourceValue as OrderDto;
+            // A null source makes the initializer below throw a NullReferenceException.
             // CustomerId.Value throws InvalidOperationException when the order has no customer.
             // The nested Mapper.Map calls need their AutoMapper maps registered.
             var target = new OrderDtoAPI_V3

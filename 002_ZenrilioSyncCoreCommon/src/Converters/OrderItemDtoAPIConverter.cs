@@ -10,9 +10,8 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class OrderItemDtoAPIConverter : ITypeConverter<OrderItemDto, OrderItemDtoAPI>
     {
-        public OrderItemDtoAPI Convert(OrderItemDto sourceValue, OrderItemDtoAPI destination, ResolutionContext context)
+        public OrderItemDtoAPI Convert(OrderItemDto source, OrderItemDtoAPI destination, ResolutionContext context)
         {
-            var source = sourceValue as OrderItemDto;
             // Copies every field one to one with no rounding, so price and discount values pass
             // unchanged; a null source throws here.
             var target = new OrderItemDtoAPI_V3

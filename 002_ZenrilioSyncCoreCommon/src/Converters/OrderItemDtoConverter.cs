@@ -11,9 +11,8 @@ namespace Zenrilio.SyncCore.Common.Converters
         /// taken from the source when it is the V2 subtype, so older API items map with no
         /// promotion.
         /// </summary>
-        public OrderItemDto Convert(OrderItemDtoAPI sourceValue, OrderItemDto destination, ResolutionContext context)
+        public OrderItemDto Convert(OrderItemDtoAPI source, OrderItemDto destination, ResolutionContext context)
         {
-            var source = sourceValue as OrderItemDtoAPI;
             var orderItemDto = new OrderItemDto
                 {
                     Amount = source.Amount,
@@ -27,8 +26,7 @@ namespace Zenrilio.SyncCore.Common.Converters
                     Vat = source.Vat,
                     PromotionValue = 0
                 };
-            // A V2 item still passes the base-type cast above. Only this check tells the two
-            // apart.
+            // Only this check tells a V2 item apart from a base one.
             var sourceV2 = source as OrderItemDtoAPI_V2;
             if (sourceV2 != null)
             {

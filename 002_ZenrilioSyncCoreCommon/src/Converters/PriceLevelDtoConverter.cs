@@ -12,9 +12,8 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class PriceLevelDtoConverter : ITypeConverter<PriceLevelDtoAPI, PriceLevelDto>
     {
-        public PriceLevelDto Convert(PriceLevelDtoAPI sourceValue, PriceLevelDto destination, ResolutionContext context)
+        public PriceLevelDto Convert(PriceLevelDtoAPI source, PriceLevelDto destination, ResolutionContext context)
         {
-            var source = sourceValue as PriceLevelDtoAPI;
             var priceLevelDto = new PriceLevelDto
             {
                 SubiektId = source.SubiektId,

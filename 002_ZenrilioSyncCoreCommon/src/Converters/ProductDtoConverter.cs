@@ -9,10 +9,8 @@ namespace Zenrilio.SyncCore.Common.Converters
     public class ProductDtoConverter : ITypeConverter<ProductDtoAPI, ProductDto>
     {
 
-        public ProductDto Convert(ProductDtoAPI sourceValue, ProductDto destination, ResolutionContext context)
+        public ProductDto Convert(ProductDtoAPI source, ProductDto destination, ResolutionContext context)
         {
-            var source = sourceValue as ProductDtoAPI;
-
             var productDto = new ProductDto();
             // Copies every readable source property onto a writable ProductDto property of the
             // same name. The V2 and V3 blocks below then set their members explicitly.

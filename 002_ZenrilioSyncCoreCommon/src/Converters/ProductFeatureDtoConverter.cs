@@ -10,10 +10,8 @@ namespace Zenrilio.SyncCore.Common.Converters
     /// </summary>
     public class ProductFeatureDtoConverter : ITypeConverter<ProductFeatureDtoAPI, ProductFeatureDto>
     {
-        public ProductFeatureDto Convert(ProductFeatureDtoAPI sourceValue, ProductFeatureDto destination, ResolutionContext context)
+        public ProductFeatureDto Convert(ProductFeatureDtoAPI source, ProductFeatureDto destination, ResolutionContext context)
         {
-            var source = sourceValue as ProductFeatureDtoAPI;
-
             var productFeatureDto = new ProductFeatureDto()
             {
                 SubiektId = source.SubiektId,

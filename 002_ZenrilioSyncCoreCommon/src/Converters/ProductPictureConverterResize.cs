@@ -12,13 +12,8 @@ namespace Zenrilio.SyncCore.Common.Converters
     public class ProductPictureConverterResize : ITypeConverter<ProductPictureDtoAPI, ProductPictureDto>
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(ProductPictureConverterResize));
-        /// <summary>
-        /// The explicit cast throws InvalidCastException for a wrong source type, instead of
-        /// yielding null as the other converters do.
-        /// </summary>
-        public ProductPictureDto Convert(ProductPictureDtoAPI sourceValue, ProductPictureDto destination, ResolutionContext context)
+        public ProductPictureDto Convert(ProductPictureDtoAPI source, ProductPictureDto destination, ResolutionContext context)
         {
-            var source = (ProductPictureDtoAPI)sourceValue;
             var productPictureDto = new ProductPictureDto()
             {
                 ZenrilioId = source.ZenrilioId,
