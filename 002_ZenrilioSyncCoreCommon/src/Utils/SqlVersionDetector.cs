@@ -171,7 +171,7 @@ namespace Zenrilio.SyncCore.Common.Utils
                 // Localization-fix:
                 var systemSid = new SecurityIdentifier("S-1-5-18");
                 var user = (NTAccount)systemSid.Translate(typeof(NTAccount));
-                var localizedSYSTEMRoleName = user.Value.ToString();  
+                var localizedSYSTEMRoleName = user.Value;  
 
                 using (var conn = new SqlConnection(serviceArgs.GetConnectionString()))
                 {

@@ -35,7 +35,7 @@ namespace Zenrilio.SyncCore.Common.WebSyncClient
 
 		protected IRestResponse ExecuteRequest(RestRequest request)
 		{
-			var response = (IRestResponse) _restClient.Execute(request);
+			var response = _restClient.Execute(request);
 			HandleThrowException(response);
 			return response;
 		}

@@ -42,7 +42,7 @@ namespace Zenrilio.SyncCore.Common.Services.GT
             }
             if (encodedKey.Length > 0)
             {
-                apiKey = new EncoderMarkII().Decrypt(encodedKey.ToString());
+                apiKey = new EncoderMarkII().Decrypt(encodedKey);
             }
             return apiKey;
         }

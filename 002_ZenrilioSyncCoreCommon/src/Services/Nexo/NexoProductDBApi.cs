@@ -37,7 +37,7 @@ namespace Zenrilio.SyncCore.Common.Services.Nexo
             }
             if (encodedKey.Length > 0)
             {
-                apiKey = new EncoderMarkII().Decrypt(encodedKey.ToString());
+                apiKey = new EncoderMarkII().Decrypt(encodedKey);
             }
             return apiKey;
         }
