@@ -28,10 +28,9 @@ namespace Zenrilio.SyncCore.Common.Converters
                 PaymentDate = apiObj.PaymentDate,
             };
 
-            // The variable holds the API object, not the core one.
-            if (apiObj is DocumentDtoAPI_V2 coreObjV2)
+            if (apiObj is DocumentDtoAPI_V2 apiObjV2)
             {
-                coreObj.WarehousesIds = coreObjV2.WarehousesIds;
+                coreObj.WarehousesIds = apiObjV2.WarehousesIds;
             }
             // Older versions, or a null list, end up as an empty list so callers never get null
             // here.

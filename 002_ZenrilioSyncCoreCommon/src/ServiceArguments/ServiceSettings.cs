@@ -126,7 +126,7 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
             try
             {
                 string path = _settingsFilePath;
-                var serializablerServiceArgs = new ServiceArgsXmlSerialize(serviceArgs);
+                var serializableServiceArgs = new ServiceArgsXmlSerialize(serviceArgs);
 
                 var serializer = new XmlSerializer(typeof(ServiceArgsXmlSerialize));
                 // FileMode.Create truncates the existing file first. If encryption then fails, the
@@ -136,7 +136,7 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
                 {
                     // The XML is built in memory and then handed to the encoder. The stream is not
                     // rewound before Encrypt, so the encoder must read it from wherever it starts.
-                    serializer.Serialize(memStream, serializablerServiceArgs);
+                    serializer.Serialize(memStream, serializableServiceArgs);
 
                     var encoder = new EncoderMarkII();
                     byte[] enc = encoder.Encrypt(memStream);

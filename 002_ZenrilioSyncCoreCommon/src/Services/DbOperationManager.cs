@@ -11,9 +11,9 @@ namespace Zenrilio.SyncCore.Common.Services
         private readonly SyncLaunchArgs _syncLaunchArgs;
         private readonly IDbOperationProvider _operationProvider;
 
-        public DbOperationManager(SyncLaunchArgs syncLaungArgs, IDbOperationProvider operationProvider)
+        public DbOperationManager(SyncLaunchArgs syncLaunchArgs, IDbOperationProvider operationProvider)
         {
-            _syncLaunchArgs = syncLaungArgs;
+            _syncLaunchArgs = syncLaunchArgs;
             _operationProvider = operationProvider;
         }
 

@@ -73,8 +73,8 @@ namespace Zenrilio.SyncCore.Common.Services
                 SaveImportedDimensions(syncChangedData.Dimensions);
             }
 
-            var timeStop = DateTime.Now - timeStart;
-            Log.Warn($"Zakonczenie standardowego synchronizowania danych - import, całkowity czas trwania: {timeStop}");
+            var duration = DateTime.Now - timeStart;
+            Log.Warn($"Zakonczenie standardowego synchronizowania danych - import, całkowity czas trwania: {duration}");
         }
 
         /// <summary>

@@ -60,8 +60,8 @@ namespace Zenrilio.SyncCore.Common.Tasks
         {
             // Takes a fresh local DB object from the locator and disposes it, then waits 10
             // minutes (600000 ms) before the caller retries.
-            var synchroLocalConnector = _synchroLocalDBLocator();
-            synchroLocalConnector.Dispose();
+            var synchroLocalDB = _synchroLocalDBLocator();
+            synchroLocalDB.Dispose();
             int time = 10*60*GetOneSecond();
             Sleep(time);
         }
@@ -78,9 +78,9 @@ namespace Zenrilio.SyncCore.Common.Tasks
         {
             // Writes the error to the local database first and then to log4net. Afterwards it
             // backs off for 60000 ms.
-            var connector = _synchroLocalDBLocator();
+            var localDB = _synchroLocalDBLocator();
             string errorText = text;
-            connector.AddErrorLog(errorText, exception);
+            localDB.AddErrorLog(errorText, exception);
 
             Log.LogException(exception, _extendedLogging);
             Sleep(60*GetOneSecond());

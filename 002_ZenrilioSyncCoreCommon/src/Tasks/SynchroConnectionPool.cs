@@ -46,9 +46,9 @@ namespace Zenrilio.SyncCore.Common.Tasks
         }
         public static ServiceArgs Get(string key)
         {
-            ServiceArgs _serviceArgs = null;
-            ServiceArgsDictionary.TryGetValue(key, out _serviceArgs);
-            return _serviceArgs;
+            ServiceArgs serviceArgs = null;
+            ServiceArgsDictionary.TryGetValue(key, out serviceArgs);
+            return serviceArgs;
         }
         public static void Add(ServiceArgs serviceArgs)
         {

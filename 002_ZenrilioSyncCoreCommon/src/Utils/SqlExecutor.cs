@@ -196,8 +196,8 @@ namespace Zenrilio.SyncCore.Common.Utils
                     {
                         while (roleNames.Read())
                         {
-                            object someobject = roleNames.GetValue(0);
-                            string role = someobject as string;
+                            object value = roleNames.GetValue(0);
+                            string role = value as string;
 
                             // NULL and non-string values are skipped, so the list can be shorter
                             // than the row count; no rows give an empty list.

@@ -114,11 +114,11 @@ namespace Zenrilio.SyncCore.Common.WebSyncClient
 
 					case HttpStatusCode.BadRequest:
 						// Only the header's presence matters, not its value.
-						int fbdgWrongDBVersionHeadersCount = response.Headers.Where(
+						int wrongDBVersionHeadersCount = response.Headers.Where(
 							h => h.Name == "X-400-WrongDBWersion")
 							.Count();
 
-						if (fbdgWrongDBVersionHeadersCount > 0)
+						if (wrongDBVersionHeadersCount > 0)
 						{
 							throw new SyncApiException(
 								"Nie można uruchomić synchronizacji na zarchiwizowanym podmiocie.",
