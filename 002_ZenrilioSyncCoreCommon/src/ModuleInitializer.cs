@@ -95,9 +95,8 @@ namespace Zenrilio.SyncCore.Common
                     }
                     sb.AppendLine();
                 }
-                string errorMessage = sb.ToString();
                 // The original exception is kept as the inner exception.
-                throw new Exception(errorMessage, ex);
+                throw new Exception(sb.ToString(), ex);
             }
         }
 

@@ -16,7 +16,7 @@ namespace Zenrilio.SyncCore.Common.Converters
             // A null source makes the initializer below throw a NullReferenceException.
             // CustomerId.Value throws InvalidOperationException when the order has no customer.
             // The nested Mapper.Map calls need their AutoMapper maps registered.
-            var target = new OrderDtoAPI_V3
+            return new OrderDtoAPI_V3
             {
                 CreateDate = source.CreateDate,
                 DeliveryPrice = source.DeliveryPrice,
@@ -37,7 +37,6 @@ namespace Zenrilio.SyncCore.Common.Converters
                 CustomerId = source.CustomerId.Value,
                 IsUserRegistered = source.IsUserRegistered
             };
-            return target;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Zenrilio.SyncCore.Common.Converters
         {
             // Copies every field one to one with no rounding, so price and discount values pass
             // unchanged; a null source throws here.
-            var target = new OrderItemDtoAPI_V3
+            return new OrderItemDtoAPI_V3
             {
                 Id = source.Id,
                 ProductId = source.ProductId,
@@ -32,7 +32,6 @@ namespace Zenrilio.SyncCore.Common.Converters
                 DiscountType = source.DiscountType,
                 DiscountValue = source.DiscountValue,
             };
-            return target;
         }
     }
 }

@@ -28,9 +28,7 @@ namespace Zenrilio.SyncCore.Common.ExtensionMethods
             sb.Append(" ConnectionString: ").Append(serviceArgs.GetConnectionStringWithoutPassword());
             sb.Append(" SyncStartCommand: ").Append(serviceArgs.SyncStartCommand);
 
-            var msg = sb.ToString();
-
-            log.Info(msg);
+            log.Info(sb.ToString());
         }
     }
 }

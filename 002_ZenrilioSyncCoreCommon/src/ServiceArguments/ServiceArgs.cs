@@ -239,9 +239,7 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
         /// <returns></returns>
         public string GetConnectionString()
         {
-            
-            var builder=GetConnectionStringBuilder();
-            return builder.ToString();
+            return GetConnectionStringBuilder().ToString();
         }
 
         /// <summary>
@@ -261,7 +259,7 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
         {
             // A null DataSource or InitialCatalog makes SqlConnectionStringBuilder throw on
             // assignment.
-            var builder = new System.Data.SqlClient.SqlConnectionStringBuilder()
+            return new System.Data.SqlClient.SqlConnectionStringBuilder()
             {
                 DataSource = this.DataSource,
                 InitialCatalog = this.InitialCatalog,
@@ -270,8 +268,6 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
                 UserID=DataBaseUserUserName ?? string.Empty,
                 Encrypt=EncryptDataBaseUserPass
             };
-            
-            return builder;
         }
 
         /// <summary>

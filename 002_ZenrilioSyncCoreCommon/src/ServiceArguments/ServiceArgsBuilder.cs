@@ -183,8 +183,7 @@ namespace Zenrilio.SyncCore.Common.ServiceArguments
                     list[i] += " " + arg;
                 }
             }
-            string[] result = list.Where(arg => !string.IsNullOrEmpty(arg)).ToArray();
-            return result;
+            return list.Where(arg => !string.IsNullOrEmpty(arg)).ToArray();
         }
     }
 }

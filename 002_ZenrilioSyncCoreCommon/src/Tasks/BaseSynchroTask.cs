@@ -62,16 +62,14 @@ namespace Zenrilio.SyncCore.Common.Tasks
             // minutes (600000 ms) before the caller retries.
             var synchroLocalDB = _synchroLocalDBLocator();
             synchroLocalDB.Dispose();
-            int time = 10*60*GetOneSecond();
-            Sleep(time);
+            Sleep(10*60*GetOneSecond());
         }
 
         protected void ConnectionErrorAction()
         {
             Log.Warn("Brak połączenia z bazą danych");
             // 5 minutes, which is 300000 ms.
-            int time = 5*60*GetOneSecond();
-            Sleep(time);
+            Sleep(5*60*GetOneSecond());
         }
 
         protected void ErrorHandleAction(Exception exception, string text)
@@ -79,8 +77,7 @@ namespace Zenrilio.SyncCore.Common.Tasks
             // Writes the error to the local database first and then to log4net. Afterwards it
             // backs off for 60000 ms.
             var localDB = _synchroLocalDBLocator();
-            string errorText = text;
-            localDB.AddErrorLog(errorText, exception);
+            localDB.AddErrorLog(text, exception);
 
             Log.LogException(exception, _extendedLogging);
             Sleep(60*GetOneSecond());

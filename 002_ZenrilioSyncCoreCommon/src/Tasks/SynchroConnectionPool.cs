@@ -69,21 +69,18 @@ namespace Zenrilio.SyncCore.Common.Tasks
 
         public static List<string> GetAllKeys()
         {
-            var keys = ServiceArgsDictionary.Select(x =>
+            return ServiceArgsDictionary.Select(x =>
             {
                 return x.Key;
             }).ToList();
-
-            return keys;
         }
 
         public static List<ServiceArgs> GetAllDatabaseInfo()
         {
-            List<ServiceArgs> result = ServiceArgsDictionary.Select(x =>
+            return ServiceArgsDictionary.Select(x =>
             {
                 return x.Value;
             }).ToList();
-            return result;
         }
     }
 }

@@ -48,8 +48,7 @@ namespace Zenrilio.SyncCore.Common.Utils
 
                     // The text is read before the writers are disposed; the indented writer has
                     // already written the whole object.
-                    var result = stringWriter.ToString();
-                    return result;
+                    return stringWriter.ToString();
                 }
             }
         }

@@ -60,8 +60,7 @@ namespace Zenrilio.SyncCore.Common.Utils
         private ServiceController CreateServiceController()
         {
             // "." addresses the local machine.
-            var controller = new ServiceController { MachineName = ".", ServiceName = this.ServiceName };
-            return controller;
+            return new ServiceController { MachineName = ".", ServiceName = this.ServiceName };
         }
 
         /// <summary>
@@ -199,8 +198,7 @@ namespace Zenrilio.SyncCore.Common.Utils
         {
             WindowsIdentity identity = WindowsIdentity.GetCurrent();
             WindowsPrincipal principal = new WindowsPrincipal(identity);
-            bool result = principal.IsInRole(WindowsBuiltInRole.Administrator);
-            return result;
+            return principal.IsInRole(WindowsBuiltInRole.Administrator);
         }
     }
 

@@ -27,9 +27,7 @@ namespace Zenrilio.SyncCore.Common.WebSyncClient
 
             var response = ExecuteRequest(request);
 
-            var result = JsonConvert.DeserializeObject<StartSyncDto>(response.Content);
-
-            return result;
+            return JsonConvert.DeserializeObject<StartSyncDto>(response.Content);
         }
         
         public SyncSettingsDto GetSyncSettings(DateTime? lastSyncDate)
@@ -42,9 +40,7 @@ namespace Zenrilio.SyncCore.Common.WebSyncClient
 
             var response = ExecuteRequest(request);
 
-            var result = JsonConvert.DeserializeObject<SyncSettingsDto>(response.Content);
-
-            return result;
+            return JsonConvert.DeserializeObject<SyncSettingsDto>(response.Content);
         }
 
         public void SaveLastSyncDate(DateTime lastSyncDate)
@@ -68,9 +64,7 @@ namespace Zenrilio.SyncCore.Common.WebSyncClient
 
             // The body is JSON, so the URL arrives as a quoted string and must be deserialized
             // rather than read raw.
-            var result = JsonConvert.DeserializeObject<String>(response.Content);
-
-            return result;
+            return JsonConvert.DeserializeObject<String>(response.Content);
         }
 
         #endregion

@@ -21,9 +21,7 @@ namespace Zenrilio.SyncCore.Common.WebSyncClient
 		public string GetUserAgent()
 		{
 			ClientVersion desktopVersion = _dbApi.GetDesktopApplicationVersion(_appData.LaunchArguments.GetConnectionString());
-			string userAgent = string.Format("SynchroTorrorex/{0}({1}/{2})", Assembly.GetEntryAssembly().GetName().Version, desktopVersion.ClientType, desktopVersion.Version);
-
-			return userAgent;
+			return string.Format("SynchroTorrorex/{0}({1}/{2})", Assembly.GetEntryAssembly().GetName().Version, desktopVersion.ClientType, desktopVersion.Version);
 		}
 	}
 }
