@@ -328,7 +328,7 @@ namespace Zenrilio.SyncCore.Common.Services
                         // cleared, filled and tracked, so a failure in any of those leaves them
                         // unchanged.
                         _productDbApi.UpdateApiKey(connection, apiKey);
-                        _productDbApi.UpdateSyncStatus(connection, 3);
+                        _productDbApi.UpdateSyncStatus(connection, (int)SynchronizationStateEnumAPI.Completed);
 
                         Log.Warn("Podłączanie do istniejącej witryny zakończone");
                         OnProgressDisable();
