@@ -47,8 +47,6 @@ namespace Zenrilio.SyncCore.Common.Utils
             if (serviceArgs == null)
                 throw new ArgumentNullException("serviceArgs");
 
-            var servName = string.Empty;
-            
             var connectionString = serviceArgs.GetConnectionString();
 
             try
@@ -176,7 +174,6 @@ namespace Zenrilio.SyncCore.Common.Utils
                 using (var conn = new SqlConnection(serviceArgs.GetConnectionString()))
                 {
                     conn.Open();
-                    var statusMessage = string.Empty;
 
                     using (SqlCommand cmd = conn.CreateCommand())
                     {
