@@ -1,4 +1,23 @@
-using System;using System.Collections.Generic;using System.Linq;using System.Text;using Simple.Data;using Zenrilio.ConnectorAPI.Interfaces; using Zenrilio.ConnectorAPI.DTO; using Zenrilio.WelnoTec.ExtensionMethods; using System.Globalization; using System.IO; using System.IO.IsolatedStorage;using Zenrilio.SyncGT.Connector; using Zenrilio.SyncGT.Connector.Security; using Zenrilio.ConnectorAPI; using System.Reflection;using log4net;namespace Zenrilio.WelnoTec.InterfacesImpl{    public partial class SyncBaseLocalDB
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Simple.Data;
+using Zenrilio.ConnectorAPI.Interfaces;
+using Zenrilio.ConnectorAPI.DTO;
+using Zenrilio.WelnoTec.ExtensionMethods;
+using System.Globalization;
+using System.IO;
+using System.IO.IsolatedStorage;
+using Zenrilio.SyncGT.Connector;
+using Zenrilio.SyncGT.Connector.Security;
+using Zenrilio.ConnectorAPI;
+using System.Reflection;
+using log4net;
+
+namespace Zenrilio.WelnoTec.InterfacesImpl
+{
+    public partial class SyncBaseLocalDB
     {
         #region ISyncBaseLocalDB_V2
         /// <summary>
