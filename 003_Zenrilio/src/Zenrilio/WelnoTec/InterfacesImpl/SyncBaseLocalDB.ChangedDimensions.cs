@@ -33,12 +33,12 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                                                     && db.fnx_TowarSynch.mt_MultiStoreId != null
                                                     && db.fnx_TowarSynch.mt_DimensionsChanged != null
                                                     && db.fnx_TowarSynch.mt_DimensionsChanged > db.fnx_TowarSynch.mt_LastSynchDate);
-                foreach (var it in iFirst)
+                foreach (var row in iFirst)
                 {
                     TrackingProductDtoAPI trackingProduct = new TrackingProductDtoAPI();
 
-                    trackingProduct.ZenrilioProductId = (int)it.mt_HistoryMultiStoreId;
-                    trackingProduct.TimestampUTC = (DateTime)LocalSqlTimeToUTC(it.mt_DimensionsChanged);
+                    trackingProduct.ZenrilioProductId = (int)row.mt_HistoryMultiStoreId;
+                    trackingProduct.TimestampUTC = (DateTime)LocalSqlTimeToUTC(row.mt_DimensionsChanged);
                     items.Add(trackingProduct);
                 }
             }

@@ -82,15 +82,15 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                             // The centre is looked up again in every branch because an earlier
                             // branch may have just created it. This way at most one centre is
                             // added per run. A result of zero or less means not found.
-                            int here = FindFinancialCenter("TORROREXFINANSE");
-                            if (here <= 0)
+                            int financialCenterId = FindFinancialCenter("TORROREXFINANSE");
+                            if (financialCenterId <= 0)
                             {
                                 Log.Info("Dodawanie centrum finansowego torrorex");
-                                here = AddFinancialCenter(sfera.GetCustomers());
+                                financialCenterId = AddFinancialCenter(sfera.GetCustomers());
                             }
 
                             // The centre id becomes fp_CentId of the new payment method.
-                            AddPAYU(here);
+                            AddPAYU(financialCenterId);
                         }
                         else
                         {
@@ -100,14 +100,14 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         if (!CheckPayPal())
                         {
                             Log.Info("Dodawanie płatności PayPal");
-                            int here = FindFinancialCenter("TORROREXFINANSE");
-                            if (here <= 0)
+                            int financialCenterId = FindFinancialCenter("TORROREXFINANSE");
+                            if (financialCenterId <= 0)
                             {
                                 Log.Info("Dodawanie centrum finansowego torrorex");
-                                here = AddFinancialCenter(sfera.GetCustomers());
+                                financialCenterId = AddFinancialCenter(sfera.GetCustomers());
                             }
 
-                            AddPayPal(here);
+                            AddPayPal(financialCenterId);
                         }
                         else
                         {
@@ -117,14 +117,14 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         if (!CheckDotPay())
                         {
                             Log.Info("Dodawanie płatności Dotpay");
-                            int here = FindFinancialCenter("TORROREXFINANSE");
-                            if (here <= 0)
+                            int financialCenterId = FindFinancialCenter("TORROREXFINANSE");
+                            if (financialCenterId <= 0)
                             {
                                 Log.Info("Dodawanie centrum finansowego torrorex");
-                                here = AddFinancialCenter(sfera.GetCustomers());
+                                financialCenterId = AddFinancialCenter(sfera.GetCustomers());
                             }
 
-                            AddDotPay(here);
+                            AddDotPay(financialCenterId);
                         }
                         else
                         {
@@ -134,14 +134,14 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         if (!CheckCredit())
                         {
                             Log.Info("Dodawanie płatności kredyt");
-                            int here = FindFinancialCenter("TORROREXFINANSE");
-                            if (here <= 0)
+                            int financialCenterId = FindFinancialCenter("TORROREXFINANSE");
+                            if (financialCenterId <= 0)
                             {
                                 Log.Info("Dodawanie centrum finansowego torrorex");
-                                here = AddFinancialCenter(sfera.GetCustomers());
+                                financialCenterId = AddFinancialCenter(sfera.GetCustomers());
                             }
 
-                            AddCredit(here);
+                            AddCredit(financialCenterId);
                         }
                         else
                         {
@@ -151,14 +151,14 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         if (!CheckCOD())
                         {
                             Log.Info("Dodawanie płatności za pobraniem");
-                            int here = FindFinancialCenter("TORROREXFINANSE");
-                            if (here <= 0)
+                            int financialCenterId = FindFinancialCenter("TORROREXFINANSE");
+                            if (financialCenterId <= 0)
                             {
                                 Log.Info("Dodawanie centrum finansowego torrorex");
-                                here = AddFinancialCenter(sfera.GetCustomers());
+                                financialCenterId = AddFinancialCenter(sfera.GetCustomers());
                             }
 
-                            AddCOD(here);
+                            AddCOD(financialCenterId);
                         }
                         else
                         {

@@ -43,12 +43,12 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 if (company != null)
                 {
                     // Zmienne tymczasowe używane w dalszych konstrukcjach
-                    string tmpString;
+                    string columnValue;
               
                     // Pobierz APIKEY jeżeli jest
-                    tmpString = company.mt_ApiKey;
-                    if (!string.IsNullOrEmpty(tmpString))
-                      getCompanyResult.APIKey = tmpString;
+                    columnValue = company.mt_ApiKey;
+                    if (!string.IsNullOrEmpty(columnValue))
+                      getCompanyResult.APIKey = columnValue;
                 }
 
               // Only the first row is read; if the view returns several companies, the rest are
@@ -67,120 +67,120 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 getCompanyResult.ZenrilioId = companyDtoApi.MultiStoreId;
 
                 // Zmienne tymczasowe używane w dalszych konstrukcjach
-                string tmpString;
+                string columnValue;
 
                 //Regon
-                tmpString = companyDtoApi.pd_Regon;
+                columnValue = companyDtoApi.pd_Regon;
                 // Each text column is copied only when non-empty, so an empty string in the
                 // database leaves the DTO property at its default instead of overwriting it with
                 // "".
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.REGON = tmpString;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.REGON = columnValue;
 
                 // Pobierz WWW
-                tmpString = companyDtoApi.pd_WWW;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.WWW = tmpString;
+                columnValue = companyDtoApi.pd_WWW;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.WWW = columnValue;
 
                 // Pobierz e-mail
-                tmpString = companyDtoApi.pd_Email;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Email = tmpString;
+                columnValue = companyDtoApi.pd_Email;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Email = columnValue;
 
                 // Pobierz nazwę
-                tmpString = companyDtoApi.adr_Nazwa;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Name = tmpString;
+                columnValue = companyDtoApi.adr_Nazwa;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Name = columnValue;
 
                 // Pobierz pełną nazwę
-                tmpString = companyDtoApi.adr_NazwaPelna;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.FullName = tmpString;
+                columnValue = companyDtoApi.adr_NazwaPelna;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.FullName = columnValue;
 
                 // Pobierz telefon
-                tmpString = companyDtoApi.adr_Telefon;
-                if (!string.IsNullOrEmpty(tmpString))
-                  getCompanyResult.Phone = tmpString;
+                columnValue = companyDtoApi.adr_Telefon;
+                if (!string.IsNullOrEmpty(columnValue))
+                  getCompanyResult.Phone = columnValue;
 
                 // Pobierz FAX
-                tmpString = companyDtoApi.adr_Faks;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Fax = tmpString;
+                columnValue = companyDtoApi.adr_Faks;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Fax = columnValue;
 
                 // Pobierz NIP
-                tmpString = companyDtoApi.adr_NIP;
-                if (!string.IsNullOrEmpty(tmpString))
-                  getCompanyResult.NIP = tmpString;
+                columnValue = companyDtoApi.adr_NIP;
+                if (!string.IsNullOrEmpty(columnValue))
+                  getCompanyResult.NIP = columnValue;
 
                 // Pobierz symbol
-                tmpString = companyDtoApi.adr_Symbol;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Symbol = tmpString;
+                columnValue = companyDtoApi.adr_Symbol;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Symbol = columnValue;
 
                 // Pobierz nazwę banku
-                tmpString = companyDtoApi.NazwaBanku;
-                if (!string.IsNullOrEmpty(tmpString))
-                  getCompanyResult.BankName = tmpString;
+                columnValue = companyDtoApi.NazwaBanku;
+                if (!string.IsNullOrEmpty(columnValue))
+                  getCompanyResult.BankName = columnValue;
 
                 // Pobierz nazwę rachunku
-                tmpString = companyDtoApi.NazwaRachunku;
-                if (!string.IsNullOrEmpty(tmpString))
-                  getCompanyResult.BankAccountName = tmpString;
+                columnValue = companyDtoApi.NazwaRachunku;
+                if (!string.IsNullOrEmpty(columnValue))
+                  getCompanyResult.BankAccountName = columnValue;
 
                 // Pobierz nr rachunku
-                tmpString = companyDtoApi.NumerRachunku;
-                if (!string.IsNullOrEmpty(tmpString))
-                  getCompanyResult.BankAccountNumber = tmpString;
+                columnValue = companyDtoApi.NumerRachunku;
+                if (!string.IsNullOrEmpty(columnValue))
+                  getCompanyResult.BankAccountNumber = columnValue;
 
                 // Pobierz ulicę
-                tmpString = companyDtoApi.adr_Ulica;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Address.Street = tmpString;
+                columnValue = companyDtoApi.adr_Ulica;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Address.Street = columnValue;
 
                 // Pobierz nr domu
-                tmpString = companyDtoApi.adr_NrDomu;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Address.StreetNumber = tmpString;
+                columnValue = companyDtoApi.adr_NrDomu;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Address.StreetNumber = columnValue;
 
                 // Pobierz nr lokalu
-                tmpString = companyDtoApi.adr_NrLokalu;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Address.LocalNumber = tmpString;
+                columnValue = companyDtoApi.adr_NrLokalu;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Address.LocalNumber = columnValue;
 
                 // Pobierz kod pocztowy
-                tmpString = companyDtoApi.adr_Kod;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Address.PostCode = tmpString;
+                columnValue = companyDtoApi.adr_Kod;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Address.PostCode = columnValue;
 
                 // Pobierz miejscowość
-                tmpString = companyDtoApi.adr_Miejscowosc;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Address.City = tmpString;
+                columnValue = companyDtoApi.adr_Miejscowosc;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Address.City = columnValue;
 
                 // Pobierz pocztę
-                tmpString = companyDtoApi.adr_Poczta;
-                if (!string.IsNullOrEmpty(tmpString))
-                  getCompanyResult.Address.Post = tmpString;
+                columnValue = companyDtoApi.adr_Poczta;
+                if (!string.IsNullOrEmpty(columnValue))
+                  getCompanyResult.Address.Post = columnValue;
 
                 // Pobierz gminę
-                tmpString = companyDtoApi.adr_Gmina;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Address.Community = tmpString;
+                columnValue = companyDtoApi.adr_Gmina;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Address.Community = columnValue;
 
                 // Pobierz powiat
-                tmpString = companyDtoApi.adr_Powiat;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Address.Township = tmpString;
+                columnValue = companyDtoApi.adr_Powiat;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Address.Township = columnValue;
 
                 // Pobierz województwo
-                tmpString = companyDtoApi.NazwaWojewodztwa;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Address.County = tmpString;
+                columnValue = companyDtoApi.NazwaWojewodztwa;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Address.County = columnValue;
 
                 // Pobierz państwo
-                tmpString = companyDtoApi.NazwaPanstwa;
-                if (!string.IsNullOrEmpty(tmpString))
-                    getCompanyResult.Address.Country = tmpString;
+                columnValue = companyDtoApi.NazwaPanstwa;
+                if (!string.IsNullOrEmpty(columnValue))
+                    getCompanyResult.Address.Country = columnValue;
 
                 // The count is fixed at 1 because at most one company row is ever returned.
                 Log.Info("      Liczba firm do dodania/aktualizacji: 1");

@@ -31,13 +31,13 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 // change time must happen in the view or not at all.
                 foreach (var rabat in Database.OpenConnection(_serviceArgs.GetConnectionString()).vwZenrilioSlRabatSync.All())
                 {
-                    var r = new DiscountDtoAPI();
-                    r.SubiektId = rabat.SubiektId;
-                    r.ZenrilioId = rabat.MultiStoreId;
-                    r.DiscountType = DiscountTypeAPI.TransactionDiscount;
-                    r.Name = rabat.NazwaRabatu; ;
-                    r.Percent = rabat.ProcentRabatu;
-                    discountsDtoToAddUpdate.Add(r);
+                    var discount = new DiscountDtoAPI();
+                    discount.SubiektId = rabat.SubiektId;
+                    discount.ZenrilioId = rabat.MultiStoreId;
+                    discount.DiscountType = DiscountTypeAPI.TransactionDiscount;
+                    discount.Name = rabat.NazwaRabatu; ;
+                    discount.Percent = rabat.ProcentRabatu;
+                    discountsDtoToAddUpdate.Add(discount);
                 }
 
                 // Nothing is logged when the view returns no rows.

@@ -65,21 +65,21 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                     // Each pair runs in its own try block, so one failing row is logged and the
                     // rest of the list is still processed.
-                    foreach (IdPairAPI f in fids)
+                    foreach (IdPairAPI fid in fids)
                     {
                         try
                         {
                             // A positive SubiektId stores the link. Zero or a negative value
                             // instead clears the link found by the platform id.
-                            if (f.SubiektId > 0)
+                            if (fid.SubiektId > 0)
                             {
                                 // Rows unchanged since syncTime get the platform id and are
                                 // stamped as synchronised.
                                 var command = new SqlCommand("UPDATE " + table + " SET mt_MultiStoreId = @mid, mt_LastSynchDate = CURRENT_TIMESTAMP " +
                                                     "WHERE (mt_LastChangeDate IS NULL OR mt_LastChangeDate <= @date) AND " + subiektKeyColumn + " = @sid", sql);
 
-                                command.Parameters.Add(new SqlParameter("@mid", f.ZenrilioId));
-                                command.Parameters.Add(new SqlParameter("@sid", f.SubiektId));
+                                command.Parameters.Add(new SqlParameter("@mid", fid.ZenrilioId));
+                                command.Parameters.Add(new SqlParameter("@sid", fid.SubiektId));
                                 command.Parameters.Add(new SqlParameter("@date", FormatDateToSql(syncTime)));
 
                                 command.ExecuteNonQuery();
@@ -90,8 +90,8 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                                 command = new SqlCommand("UPDATE " + table + " SET mt_MultiStoreId = @mid " +
                                                     "WHERE (mt_LastChangeDate IS NOT NULL AND mt_LastChangeDate > @date) AND " + subiektKeyColumn + " = @sid", sql);
 
-                                command.Parameters.Add(new SqlParameter("@mid", f.ZenrilioId));
-                                command.Parameters.Add(new SqlParameter("@sid", f.SubiektId));
+                                command.Parameters.Add(new SqlParameter("@mid", fid.ZenrilioId));
+                                command.Parameters.Add(new SqlParameter("@sid", fid.SubiektId));
                                 command.Parameters.Add(new SqlParameter("@date", FormatDateToSql(syncTime)));
 
                                 command.ExecuteNonQuery();
@@ -104,7 +104,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                                                 "WHERE (mt_LastChangeDate IS NULL OR mt_LastChangeDate <= @date) AND mt_MultiStoreId = @mid", sql)
                                 {
                                     Parameters = {
-                                                    new SqlParameter("@mid", f.ZenrilioId),
+                                                    new SqlParameter("@mid", fid.ZenrilioId),
                                                     new SqlParameter("@date", FormatDateToSql(syncTime))
                                                 }
                                 }.ExecuteNonQuery();

@@ -46,9 +46,9 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 }
 
             }
-            catch (Exception x)
+            catch (Exception ex)
             {
-                Log.LogException(x, true);
+                Log.LogException(ex, true);
             }
 
             return result;

@@ -57,47 +57,47 @@ namespace Zenrilio.WelnoTec.InterfacesImpl {
                 {
                     // tutaj logika podmiany, gdy SubiektCenaId==0
 
-                    foreach (var x in fids)
+                    foreach (var fid in fids)
                     {
                         // Only the first slot holding this ZenrilioId is cleared. If the same
                         // ZenrilioId sits in two slots, the later one keeps it.
-                        if (mt_MultiStoreId1 == x.ZenrilioId)
+                        if (mt_MultiStoreId1 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId1 = null;
                         }
-                        else if (mt_MultiStoreId2 == x.ZenrilioId)
+                        else if (mt_MultiStoreId2 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId2 = null;
                         }
-                        else if (mt_MultiStoreId3 == x.ZenrilioId)
+                        else if (mt_MultiStoreId3 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId3 = null;
                         }
-                        else if (mt_MultiStoreId4 == x.ZenrilioId)
+                        else if (mt_MultiStoreId4 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId4 = null;
                         }
-                        else if (mt_MultiStoreId5 == x.ZenrilioId)
+                        else if (mt_MultiStoreId5 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId5 = null;
                         }
-                        else if (mt_MultiStoreId6 == x.ZenrilioId)
+                        else if (mt_MultiStoreId6 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId6 = null;
                         }
-                        else if (mt_MultiStoreId7 == x.ZenrilioId)
+                        else if (mt_MultiStoreId7 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId7 = null;
                         }
-                        else if (mt_MultiStoreId8 == x.ZenrilioId)
+                        else if (mt_MultiStoreId8 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId8 = null;
                         }
-                        else if (mt_MultiStoreId9 == x.ZenrilioId)
+                        else if (mt_MultiStoreId9 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId9 = null;
                         }
-                        else if (mt_MultiStoreId10 == x.ZenrilioId)
+                        else if (mt_MultiStoreId10 == fid.ZenrilioId)
                         {
                             mt_MultiStoreId10 = null;
                         }
@@ -107,49 +107,49 @@ namespace Zenrilio.WelnoTec.InterfacesImpl {
                 {
                     // tutaj logika jak bylo
 
-                    foreach (var x in fids)
+                    foreach (var fid in fids)
                     {
                         // SubiektId picks slot 1 to 10 directly. Any other value is ignored. When
                         // two entries name the same slot, the later entry wins.
-                        if (x.SubiektId == 1)
+                        if (fid.SubiektId == 1)
                         {
-                        mt_MultiStoreId1 = x.ZenrilioId;
+                        mt_MultiStoreId1 = fid.ZenrilioId;
                         }
-                        else if (x.SubiektId == 2)
+                        else if (fid.SubiektId == 2)
                         {
-                            mt_MultiStoreId2 = x.ZenrilioId;
+                            mt_MultiStoreId2 = fid.ZenrilioId;
                         }
-                        else if (x.SubiektId == 3)
+                        else if (fid.SubiektId == 3)
                         {
-                            mt_MultiStoreId3 = x.ZenrilioId;
+                            mt_MultiStoreId3 = fid.ZenrilioId;
                         }
-                        else if (x.SubiektId == 4)
+                        else if (fid.SubiektId == 4)
                         {
-                            mt_MultiStoreId4 = x.ZenrilioId;
+                            mt_MultiStoreId4 = fid.ZenrilioId;
                         }
-                        else if (x.SubiektId == 5)
+                        else if (fid.SubiektId == 5)
                         {
-                            mt_MultiStoreId5 = x.ZenrilioId;
+                            mt_MultiStoreId5 = fid.ZenrilioId;
                         }
-                        else if (x.SubiektId == 6)
+                        else if (fid.SubiektId == 6)
                         {
-                            mt_MultiStoreId6 = x.ZenrilioId;
+                            mt_MultiStoreId6 = fid.ZenrilioId;
                         }
-                        else if (x.SubiektId == 7)
+                        else if (fid.SubiektId == 7)
                         {
-                            mt_MultiStoreId7 = x.ZenrilioId;
+                            mt_MultiStoreId7 = fid.ZenrilioId;
                         }
-                        else if (x.SubiektId == 8)
+                        else if (fid.SubiektId == 8)
                         {
-                            mt_MultiStoreId8 = x.ZenrilioId;
+                            mt_MultiStoreId8 = fid.ZenrilioId;
                         }
-                        else if (x.SubiektId == 9)
+                        else if (fid.SubiektId == 9)
                         {
-                            mt_MultiStoreId9 = x.ZenrilioId;
+                            mt_MultiStoreId9 = fid.ZenrilioId;
                         }
-                        else if (x.SubiektId == 10)
+                        else if (fid.SubiektId == 10)
                         {
-                            mt_MultiStoreId10 = x.ZenrilioId;
+                            mt_MultiStoreId10 = fid.ZenrilioId;
                         }
                     }
                 }

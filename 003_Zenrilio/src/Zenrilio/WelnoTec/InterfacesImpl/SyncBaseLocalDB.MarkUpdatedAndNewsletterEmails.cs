@@ -45,7 +45,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 using (var sqlConn = new SqlConnection(_serviceArgs.GetConnectionString()))
                 {
                     sqlConn.Open();
-                    foreach (var f in fids)
+                    foreach (var fid in fids)
                     {
                         // Each document is updated on its own, so a failing id is logged and the
                         // rest are still marked.
@@ -57,7 +57,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                             var sqlCmd = new SqlCommand(
                                 "UPDATE fnx_DocSynch SET mt_LastSynchDate = CURRENT_TIMESTAMP WHERE (mt_LastChangeDate IS NULL OR mt_LastChangeDate <= @date) AND mt_MultiStoreId = @mid",
                                 sqlConn);
-                            sqlCmd.Parameters.Add(new SqlParameter("@mid", f.ZenrilioId));
+                            sqlCmd.Parameters.Add(new SqlParameter("@mid", fid.ZenrilioId));
                             // syncTime goes in through FormatDateToSql rather than as a DateTime,
                             // so the comparison with mt_LastChangeDate depends on that format.
                             sqlCmd.Parameters.Add(new SqlParameter("@date", FormatDateToSql(syncTime)));
@@ -237,13 +237,13 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 // Only rows with mt_Direction 0 are collected, which are the same rows
                 // MarkChangedNewsletterEmailsIdsByZenrilioId deletes.
                 var newsletter = db.fnx_Newsletter.FindAll(db.fnx_Newsletter.mt_Direction == 0);
-                foreach (var n in newsletter)
+                foreach (var row in newsletter)
                 {
                     // Rows without mt_ZenrilioId are skipped, so they are never returned and never
                     // deleted by id.
-                    if (n.mt_ZenrilioId != null)
+                    if (row.mt_ZenrilioId != null)
                     {
-                        changedNewsletterEmailsIds.Add(n.mt_ZenrilioId);
+                        changedNewsletterEmailsIds.Add(row.mt_ZenrilioId);
                     }
                 }
             }

@@ -54,19 +54,19 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 {
                     PaymentMethodDtoAPI paymentMethod = new PaymentMethodDtoAPI();
 
-                    int? tmpVal;
+                    int? subiektId;
 
                     // SubiektId is copied only when present, so a null column leaves the DTO
                     // default.
-                    tmpVal = row.SubiektId;
-                    if (tmpVal.HasValue) paymentMethod.SubiektId = tmpVal.Value;
+                    subiektId = row.SubiektId;
+                    if (subiektId.HasValue) paymentMethod.SubiektId = subiektId.Value;
 
                     // ZenrilioId stays nullable, so a row with no MultiStoreId keeps null.
                     paymentMethod.ZenrilioId = (int?)row.MultiStoreId;
 
-                    string tmpString = row.fp_Nazwa;
+                    string name = row.fp_Nazwa;
                     // A null or empty name leaves Name at its default.
-                    if (!string.IsNullOrEmpty(tmpString)) paymentMethod.Name = tmpString;
+                    if (!string.IsNullOrEmpty(name)) paymentMethod.Name = name;
 
                     // Other is the default, kept when fp_Typ is null or any value except 1 and 3.
                     paymentMethod.PaymentMethodType = PaymentMethodTypeAPI.Other;

@@ -20,41 +20,41 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             // Generic message kept for payment types not listed below, which fall through to
             // false.
             errorMessage = "Wystąpił błąd sposobu płatności";
-            dynamic x;
+            dynamic paymentSetting;
             switch (paymentType)
             {
                 case PaymentTypeAPI.Credit:
                 case PaymentTypeAPI.CreditUsed:
                     // Reads the first settings row; a null flag counts as switched off, the same
                     // as false.
-                    x = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_KredytSpr;
-                    if (x != null && (bool)x)
+                    paymentSetting = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_KredytSpr;
+                    if (paymentSetting != null && (bool)paymentSetting)
                         return true;
                     errorMessage = "W Subiekcie wyłączony jest parametr sprzedaży na kredyt";
                     break;
                 case PaymentTypeAPI.Transfer:
-                    x = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_PrzelewSpr;
-                    if (x != null && (bool)x)
+                    paymentSetting = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_PrzelewSpr;
+                    if (paymentSetting != null && (bool)paymentSetting)
                         return true;
                     errorMessage = "W Subiekcie wyłączony jest parametr płatności przelewem";
                     break;
                 case PaymentTypeAPI.Card:
-                    x = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_KartaSpr;
-                    if (x != null && (bool)x)
+                    paymentSetting = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_KartaSpr;
+                    if (paymentSetting != null && (bool)paymentSetting)
                         return true;
                     errorMessage = "W Subiekcie wyłączony jest parametr płatności kartami";
                     break;
                 case PaymentTypeAPI.CardUsed:
-                    x = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_KartaSpr;
-                    if (x != null && (bool)x)
+                    paymentSetting = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_KartaSpr;
+                    if (paymentSetting != null && (bool)paymentSetting)
                         return true;
                     errorMessage = "W Subiekcie wyłączony jest parametr płatności kartami";
                     break;
                 // Other is checked against the card setting, so it is refused with the card
                 // message whenever card payments are off.
                 case PaymentTypeAPI.Other:
-                    x = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_KartaSpr;
-                    if (x != null && (bool)x)
+                    paymentSetting = Database.OpenConnection(_serviceArgs.GetConnectionString()).su_Parametr.All().FirstOrDefault().su_KartaSpr;
+                    if (paymentSetting != null && (bool)paymentSetting)
                         return true;
                     errorMessage = "W Subiekcie wyłączony jest parametr płatności kartami";
                     break;

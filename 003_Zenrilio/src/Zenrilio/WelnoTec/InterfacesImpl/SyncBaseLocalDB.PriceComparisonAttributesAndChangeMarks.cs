@@ -26,39 +26,39 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 			{
 				var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
 
-				foreach (var p in db.vwZenrilioTowarKodySync.All())
+				foreach (var row in db.vwZenrilioTowarKodySync.All())
 				{
 					var dto = new ProductAttributesOfPriceComparisonSitesDtoAPI();
 
 					// ID
-					dto.SubiektId = p.SubiektId;
+					dto.SubiektId = row.SubiektId;
 					// ZenrilioId is taken from MultiStoreId rather than SubiektId, so it cannot
 					// collide with identifiers coming from external connectors.
-					dto.ZenrilioId = p.MultiStoreId; // nie zwracamy SubiektowegoID bo to mogłoby kolidować przy spotkaniu z konektorami zewnetrznymi
+					dto.ZenrilioId = row.MultiStoreId; // nie zwracamy SubiektowegoID bo to mogłoby kolidować przy spotkaniu z konektorami zewnetrznymi
 
 					// dane
-					string tmp = p.Producent;
-					if (!string.IsNullOrEmpty(tmp))
-						dto.Producer = tmp;
+					string columnValue = row.Producent;
+					if (!string.IsNullOrEmpty(columnValue))
+						dto.Producer = columnValue;
 					// ProducerCode is reset to empty before the optional copy below, so a product
 					// without a producer code is sent as "" rather than keeping whatever value the
 					// DTO starts with; the other codes stay unset when empty.
 					dto.ProducerCode = ""; // jeśli nie jest ustawione w wartości przykładowej to przed podstawieniem wartości trzeba wyczyścić
-					tmp = p.KodEAN;
-					if (!string.IsNullOrEmpty(tmp))
-						dto.EAN = tmp;
-					tmp = p.KodISBN;
-					if (!string.IsNullOrEmpty(tmp))
-						dto.ISBN = tmp;
-					tmp = p.KodBLOZ7;
-					if (!string.IsNullOrEmpty(tmp))
-						dto.BLOZ7 = tmp;
-					tmp = p.KodBLOZ12;
-					if (!string.IsNullOrEmpty(tmp))
-						dto.BLOZ12 = tmp;
-					tmp = p.KodUProducenta;
-					if (!string.IsNullOrEmpty(tmp))
-						dto.ProducerCode = tmp;
+					columnValue = row.KodEAN;
+					if (!string.IsNullOrEmpty(columnValue))
+						dto.EAN = columnValue;
+					columnValue = row.KodISBN;
+					if (!string.IsNullOrEmpty(columnValue))
+						dto.ISBN = columnValue;
+					columnValue = row.KodBLOZ7;
+					if (!string.IsNullOrEmpty(columnValue))
+						dto.BLOZ7 = columnValue;
+					columnValue = row.KodBLOZ12;
+					if (!string.IsNullOrEmpty(columnValue))
+						dto.BLOZ12 = columnValue;
+					columnValue = row.KodUProducenta;
+					if (!string.IsNullOrEmpty(columnValue))
+						dto.ProducerCode = columnValue;
 
 					res.Add(dto);
 				}

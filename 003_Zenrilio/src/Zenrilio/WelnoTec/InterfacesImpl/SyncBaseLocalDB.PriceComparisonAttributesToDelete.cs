@@ -44,9 +44,9 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         dynDB.fnx_TowarKodySynch.mt_MultiStoreId != null)
                     .Select(dynDB.fnx_TowarKodySynch.mt_MultiStoreId);
 
-                foreach (dynamic x in deleted)
+                foreach (dynamic row in deleted)
                 {
-                    idsToDelete.Add(x.mt_MultiStoreId);
+                    idsToDelete.Add(row.mt_MultiStoreId);
                 }
 
                 // Logs only when there is something to delete, keeping empty sync runs quiet.

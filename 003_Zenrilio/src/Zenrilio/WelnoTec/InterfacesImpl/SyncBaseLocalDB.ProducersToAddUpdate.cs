@@ -35,72 +35,72 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
 
                 // Only rows with StateId 1 or 2 are read; other states never reach the result.
-                var x = db.vwZenrilioProducentSync.FindAll(db.vwZenrilioProducentSync.StateId == 1 || db.vwZenrilioProducentSync.StateId == 2);
+                var rows = db.vwZenrilioProducentSync.FindAll(db.vwZenrilioProducentSync.StateId == 1 || db.vwZenrilioProducentSync.StateId == 2);
 
-                foreach (var p in x)
+                foreach (var row in rows)
                 {
-                    ProducerDtoAPI temp = new ProducerDtoAPI();
+                    ProducerDtoAPI producer = new ProducerDtoAPI();
 
-                    int? subiektId = p.SubiektId;
+                    int? subiektId = row.SubiektId;
 
                     // SubiektId is set only when the view supplies a value; for a null column the
                     // DTO keeps its default.
                     if (subiektId != null)
-                        temp.SubiektId = (int)subiektId;
+                        producer.SubiektId = (int)subiektId;
 
-                    int? multistoreid = p.MultiStoreId;
+                    int? multistoreid = row.MultiStoreId;
 
                     // ZenrilioId is copied as is, so a null MultiStoreId stays null on the DTO.
-                    temp.ZenrilioId = multistoreid;
+                    producer.ZenrilioId = multistoreid;
 
-                    string kh_Symbol = p.kh_Symbol;
+                    string kh_Symbol = row.kh_Symbol;
 
                     // Null and empty strings are both skipped, so an empty column never overwrites
                     // the DTO's default for that field.
                     if (!String.IsNullOrEmpty(kh_Symbol))
-                        temp.Symbol = kh_Symbol;
+                        producer.Symbol = kh_Symbol;
 
-                    string kh_REGON = p.kh_REGON;
+                    string kh_REGON = row.kh_REGON;
 
                     if (!String.IsNullOrEmpty(kh_REGON))
-                        temp.REGON = kh_REGON;
+                        producer.REGON = kh_REGON;
 
-                    string kh_WWW = p.kh_WWW;
+                    string kh_WWW = row.kh_WWW;
 
                     if (!String.IsNullOrEmpty(kh_WWW))
-                        temp.WWW = kh_WWW;
+                        producer.WWW = kh_WWW;
 
-                    string kh_EMail = p.kh_EMail;
+                    string kh_EMail = row.kh_EMail;
 
                     if (!String.IsNullOrEmpty(kh_EMail))
-                        temp.Email = kh_EMail;
+                        producer.Email = kh_EMail;
 
-                    string adr_Nazwa = p.adr_Nazwa;
+                    string adr_Nazwa = row.adr_Nazwa;
 
                     if (!String.IsNullOrEmpty(adr_Nazwa))
-                        temp.Name = adr_Nazwa;
+                        producer.Name = adr_Nazwa;
 
-                    string adr_NazwaPelna = p.adr_NazwaPelna;
+                    string adr_NazwaPelna = row.adr_NazwaPelna;
 
                     if (!String.IsNullOrEmpty(adr_NazwaPelna))
-                        temp.FullName = adr_NazwaPelna;
+                        producer.FullName = adr_NazwaPelna;
 
-                    string adr_NIP = p.adr_NIP;
+                    string adr_NIP = row.adr_NIP;
 
                     if (!String.IsNullOrEmpty(adr_NIP))
-                        temp.NIP = adr_NIP;
+                        producer.NIP = adr_NIP;
 
-                    string adr_Telefon = p.adr_Telefon;
+                    string adr_Telefon = row.adr_Telefon;
 
                     if (!String.IsNullOrEmpty(adr_Telefon))
-                        temp.Phone = adr_Telefon;
+                        producer.Phone = adr_Telefon;
 
-                    string adr_Faks = p.adr_Faks;
+                    string adr_Faks = row.adr_Faks;
 
                     if (!String.IsNullOrEmpty(adr_Faks))
-                        temp.Fax = adr_Faks;
+                        producer.Fax = adr_Faks;
 
-                    producers.Add(temp);
+                    producers.Add(producer);
                 }
 
                 // The count is logged only when something was found, so an empty sync leaves no

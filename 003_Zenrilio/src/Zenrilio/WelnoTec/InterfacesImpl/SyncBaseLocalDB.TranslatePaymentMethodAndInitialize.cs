@@ -26,16 +26,16 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
             try
             {
-                var x = Database
+                var paymentMethodRow = Database
                     .OpenConnection(_serviceArgs.GetConnectionString())
                     .fnx_PlatnoscSynch
                     .FindBymt_MultistoreId(zenrilioId);
 
-                if (x != null)
+                if (paymentMethodRow != null)
                 {
                     // The dynamic row is cast to int, so a null or non-numeric mt_SubiektId throws
                     // and also yields -1.
-                    return (int)x.mt_SubiektId;
+                    return (int)paymentMethodRow.mt_SubiektId;
                 }
             }
             catch (Exception e)
@@ -147,15 +147,15 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             {
                 // On an empty table, FirstOrDefault returns null and reading mt_SyncMachine
                 // throws, which is caught. The method then returns an empty string.
-                var x = Database
+                var syncMachine = Database
                     .OpenConnection(_serviceArgs.GetConnectionString())
                     .fnx__Zenrilio
                     .All()
                     .FirstOrDefault()
                     .mt_SyncMachine;
-                if (x != null && x.Length > 0)
+                if (syncMachine != null && syncMachine.Length > 0)
                 {
-                    syncHostCaption = x;
+                    syncHostCaption = syncMachine;
                 }
             }
             catch (Exception e)

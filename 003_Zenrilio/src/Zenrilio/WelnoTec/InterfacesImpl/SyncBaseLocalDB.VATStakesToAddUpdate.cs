@@ -53,9 +53,9 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     if (value != null)
                         dto.Value = (decimal) value;
 
-                    var s = (string)reader.vat_Symbol;
-                    if (!String.IsNullOrEmpty(s))
-                        dto.Symbol = s;
+                    var symbol = (string)reader.vat_Symbol;
+                    if (!String.IsNullOrEmpty(symbol))
+                        dto.Symbol = symbol;
 
                     result.Add(dto);
                 }

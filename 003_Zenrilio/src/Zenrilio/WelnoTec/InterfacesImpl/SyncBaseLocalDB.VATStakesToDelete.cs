@@ -40,8 +40,8 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     fnxDb.fnx_StawkaVatSynch.mt_StateId == 3 &&
                     fnxDb.fnx_StawkaVatSynch.mt_MultiStoreId != null)
                     .Select(fnxDb.fnx_StawkaVatSynch.mt_MultiStoreId);
-                foreach (var su in synch)
-                    updates.Add(su.mt_MultiStoreId);
+                foreach (var row in synch)
+                    updates.Add(row.mt_MultiStoreId);
                 // Logs only when something was found, keeping empty runs out of the log.
                 if (updates.Count() > 0)
                     Log.Info("      Liczba stawek VAT do usunięcia: " + updates.Count());

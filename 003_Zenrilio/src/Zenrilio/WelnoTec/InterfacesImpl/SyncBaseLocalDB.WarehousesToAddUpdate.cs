@@ -32,39 +32,39 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 var stateRead = db.vwZenrilioMagazynSync.FindAll(db.vwZenrilioMagazynSync.StateId == 1
                     || db.vwZenrilioMagazynSync.StateId == 2);
 
-                foreach (var sm in stateRead)
+                foreach (var row in stateRead)
                 {
-                    WarehouseDtoAPI w = new WarehouseDtoAPI();
+                    WarehouseDtoAPI warehouse = new WarehouseDtoAPI();
 
                     // Nullable reads keep a database NULL from throwing. When the value is null,
                     // the DTO keeps its default.
-                    Nullable<int> subiektId = sm.SubiektId;
-                    if (subiektId.HasValue) w.SubiektId = subiektId.Value;
+                    Nullable<int> subiektId = row.SubiektId;
+                    if (subiektId.HasValue) warehouse.SubiektId = subiektId.Value;
                     // ZenrilioId stays nullable, presumably null for warehouses not yet uploaded.
-                    w.ZenrilioId = (Nullable<int>)sm.MultiStoreId;
+                    warehouse.ZenrilioId = (Nullable<int>)row.MultiStoreId;
 
-                    string stringValue = sm.mag_Nazwa;
+                    string stringValue = row.mag_Nazwa;
                     // Null or empty text leaves the DTO field at its default, so an empty name
                     // never overwrites one.
                     if (!String.IsNullOrEmpty(stringValue))
                     {
-                        w.Name = stringValue;
+                        warehouse.Name = stringValue;
                     }
-                    stringValue = sm.mag_Symbol;
+                    stringValue = row.mag_Symbol;
                     if (!String.IsNullOrEmpty(stringValue))
                     {
-                        w.Symbol = stringValue;
+                        warehouse.Symbol = stringValue;
                     }
-                    stringValue = sm.mag_Opis;
+                    stringValue = row.mag_Opis;
                     if (!String.IsNullOrEmpty(stringValue))
                     {
-                        w.Description = stringValue;
+                        warehouse.Description = stringValue;
                     }
 
-                    Nullable<bool> boolValue = sm.mag_Glowny;
-                    if (boolValue.HasValue) w.IsMain = boolValue.Value;                    
+                    Nullable<bool> boolValue = row.mag_Glowny;
+                    if (boolValue.HasValue) warehouse.IsMain = boolValue.Value;                    
 
-                    warehouses.Add(w);
+                    warehouses.Add(warehouse);
                 }
 
                 // The count is logged only when there is something to sync, which keeps empty runs
