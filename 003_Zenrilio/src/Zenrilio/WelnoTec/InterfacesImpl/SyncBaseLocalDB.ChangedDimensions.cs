@@ -28,12 +28,12 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                 // Only rows in state 1 or 2 that belong to a store qualify. A row with no
                 // mt_LastSynchDate is excluded, because SQL comparison with NULL is never true.
-                var iFirst = db.fnx_TowarSynch.FindAll((db.fnx_TowarSynch.mt_StateId == 1
+                var rows = db.fnx_TowarSynch.FindAll((db.fnx_TowarSynch.mt_StateId == 1
                                                     || db.fnx_TowarSynch.mt_StateId == 2)
                                                     && db.fnx_TowarSynch.mt_MultiStoreId != null
                                                     && db.fnx_TowarSynch.mt_DimensionsChanged != null
                                                     && db.fnx_TowarSynch.mt_DimensionsChanged > db.fnx_TowarSynch.mt_LastSynchDate);
-                foreach (var row in iFirst)
+                foreach (var row in rows)
                 {
                     TrackingProductDtoAPI trackingProduct = new TrackingProductDtoAPI();
 

@@ -16,12 +16,12 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
         private bool CheckPayment(string name, int type)
         {
-            var parameters = Database.OpenConnection(_serviceArgs.GetConnectionString());
+            var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
 
             // Simple.Data builds the query from these dynamic member names, so they must match the
             // sl_FormaPlatnosci columns. Only the first match is used; duplicates are not
             // reported.
-            var sl_formaplatn = parameters.sl_FormaPlatnosci.FindAll(parameters.sl_FormaPlatnosci.fp_Typ == type && parameters.sl_FormaPlatnosci.fp_Nazwa != null && parameters.sl_FormaPlatnosci.fp_Nazwa == name).FirstOrDefault();
+            var sl_formaplatn = db.sl_FormaPlatnosci.FindAll(db.sl_FormaPlatnosci.fp_Typ == type && db.sl_FormaPlatnosci.fp_Nazwa != null && db.sl_FormaPlatnosci.fp_Nazwa == name).FirstOrDefault();
             // A record whose fp_Id is zero or negative counts as absent, so the answer is true
             // only for a positive identifier.
             if (sl_formaplatn != null && (int)sl_formaplatn.fp_Id > 0)

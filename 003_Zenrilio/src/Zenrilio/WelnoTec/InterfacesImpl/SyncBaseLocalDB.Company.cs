@@ -38,39 +38,39 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 // A second connection is opened here; the API key comes from a different table
                 // than the rest of the data, and a missing row there leaves APIKey unset without
                 // aborting.
-                dynamic company = Database.OpenConnection(_serviceArgs.GetConnectionString()).fnx__Zenrilio.All().FirstOrDefault();
+                dynamic settingsRow = Database.OpenConnection(_serviceArgs.GetConnectionString()).fnx__Zenrilio.All().FirstOrDefault();
 
-                if (company != null)
+                if (settingsRow != null)
                 {
                     // Zmienne tymczasowe używane w dalszych konstrukcjach
                     string columnValue;
               
                     // Pobierz APIKEY jeżeli jest
-                    columnValue = company.mt_ApiKey;
+                    columnValue = settingsRow.mt_ApiKey;
                     if (!string.IsNullOrEmpty(columnValue))
                       getCompanyResult.APIKey = columnValue;
                 }
 
               // Only the first row is read; if the view returns several companies, the rest are
               // ignored and still only one is reported.
-              dynamic companyDtoApi = Database.OpenConnection(_serviceArgs.GetConnectionString()).vwZenrilioFirmaSync.All().FirstOrDefault();
+              dynamic companyRow = Database.OpenConnection(_serviceArgs.GetConnectionString()).vwZenrilioFirmaSync.All().FirstOrDefault();
 
-              if (companyDtoApi != null)
+              if (companyRow != null)
               {
                 // SubiektId may be NULL in the view; the result keeps its default unless a value
                 // is present.
-                int? subiektId = companyDtoApi.SubiektId;
+                int? subiektId = companyRow.SubiektId;
                 if (subiektId.HasValue)
                   getCompanyResult.SubiektId = subiektId.Value;
                 // Assigned without a null check, unlike the other columns; a NULL MultiStoreId is
                 // passed through the dynamic conversion as it is.
-                getCompanyResult.ZenrilioId = companyDtoApi.MultiStoreId;
+                getCompanyResult.ZenrilioId = companyRow.MultiStoreId;
 
                 // Zmienne tymczasowe używane w dalszych konstrukcjach
                 string columnValue;
 
                 //Regon
-                columnValue = companyDtoApi.pd_Regon;
+                columnValue = companyRow.pd_Regon;
                 // Each text column is copied only when non-empty, so an empty string in the
                 // database leaves the DTO property at its default instead of overwriting it with
                 // "".
@@ -78,107 +78,107 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     getCompanyResult.REGON = columnValue;
 
                 // Pobierz WWW
-                columnValue = companyDtoApi.pd_WWW;
+                columnValue = companyRow.pd_WWW;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.WWW = columnValue;
 
                 // Pobierz e-mail
-                columnValue = companyDtoApi.pd_Email;
+                columnValue = companyRow.pd_Email;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Email = columnValue;
 
                 // Pobierz nazwę
-                columnValue = companyDtoApi.adr_Nazwa;
+                columnValue = companyRow.adr_Nazwa;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Name = columnValue;
 
                 // Pobierz pełną nazwę
-                columnValue = companyDtoApi.adr_NazwaPelna;
+                columnValue = companyRow.adr_NazwaPelna;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.FullName = columnValue;
 
                 // Pobierz telefon
-                columnValue = companyDtoApi.adr_Telefon;
+                columnValue = companyRow.adr_Telefon;
                 if (!string.IsNullOrEmpty(columnValue))
                   getCompanyResult.Phone = columnValue;
 
                 // Pobierz FAX
-                columnValue = companyDtoApi.adr_Faks;
+                columnValue = companyRow.adr_Faks;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Fax = columnValue;
 
                 // Pobierz NIP
-                columnValue = companyDtoApi.adr_NIP;
+                columnValue = companyRow.adr_NIP;
                 if (!string.IsNullOrEmpty(columnValue))
                   getCompanyResult.NIP = columnValue;
 
                 // Pobierz symbol
-                columnValue = companyDtoApi.adr_Symbol;
+                columnValue = companyRow.adr_Symbol;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Symbol = columnValue;
 
                 // Pobierz nazwę banku
-                columnValue = companyDtoApi.NazwaBanku;
+                columnValue = companyRow.NazwaBanku;
                 if (!string.IsNullOrEmpty(columnValue))
                   getCompanyResult.BankName = columnValue;
 
                 // Pobierz nazwę rachunku
-                columnValue = companyDtoApi.NazwaRachunku;
+                columnValue = companyRow.NazwaRachunku;
                 if (!string.IsNullOrEmpty(columnValue))
                   getCompanyResult.BankAccountName = columnValue;
 
                 // Pobierz nr rachunku
-                columnValue = companyDtoApi.NumerRachunku;
+                columnValue = companyRow.NumerRachunku;
                 if (!string.IsNullOrEmpty(columnValue))
                   getCompanyResult.BankAccountNumber = columnValue;
 
                 // Pobierz ulicę
-                columnValue = companyDtoApi.adr_Ulica;
+                columnValue = companyRow.adr_Ulica;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Address.Street = columnValue;
 
                 // Pobierz nr domu
-                columnValue = companyDtoApi.adr_NrDomu;
+                columnValue = companyRow.adr_NrDomu;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Address.StreetNumber = columnValue;
 
                 // Pobierz nr lokalu
-                columnValue = companyDtoApi.adr_NrLokalu;
+                columnValue = companyRow.adr_NrLokalu;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Address.LocalNumber = columnValue;
 
                 // Pobierz kod pocztowy
-                columnValue = companyDtoApi.adr_Kod;
+                columnValue = companyRow.adr_Kod;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Address.PostCode = columnValue;
 
                 // Pobierz miejscowość
-                columnValue = companyDtoApi.adr_Miejscowosc;
+                columnValue = companyRow.adr_Miejscowosc;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Address.City = columnValue;
 
                 // Pobierz pocztę
-                columnValue = companyDtoApi.adr_Poczta;
+                columnValue = companyRow.adr_Poczta;
                 if (!string.IsNullOrEmpty(columnValue))
                   getCompanyResult.Address.Post = columnValue;
 
                 // Pobierz gminę
-                columnValue = companyDtoApi.adr_Gmina;
+                columnValue = companyRow.adr_Gmina;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Address.Community = columnValue;
 
                 // Pobierz powiat
-                columnValue = companyDtoApi.adr_Powiat;
+                columnValue = companyRow.adr_Powiat;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Address.Township = columnValue;
 
                 // Pobierz województwo
-                columnValue = companyDtoApi.NazwaWojewodztwa;
+                columnValue = companyRow.NazwaWojewodztwa;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Address.County = columnValue;
 
                 // Pobierz państwo
-                columnValue = companyDtoApi.NazwaPanstwa;
+                columnValue = companyRow.NazwaPanstwa;
                 if (!string.IsNullOrEmpty(columnValue))
                     getCompanyResult.Address.Country = columnValue;
 

@@ -27,19 +27,19 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             // were collected before the error, possibly an empty list.
             try
             {
-                var _db = Database.OpenConnection(_serviceArgs.GetConnectionString());
+                var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
 
                 // A row qualifies if never synchronised (null date) or changed at or after its
                 // last synchronisation; the <= means equal timestamps still count as changed.
                 // State 3 marks rows for removal, and rows without a store identifier are skipped
                 // because there is nothing remote to delete.
-                var _dcc = _db.fnx_SlWalutaSynch.FindAll(
-                    (_db.fnx_SlWalutaSynch.mt_LastSynchDate == null || _db.fnx_SlWalutaSynch.mt_LastSynchDate <= _db.fnx_SlWalutaSynch.mt_LastChangeDate)
-                    && _db.fnx_SlWalutaSynch.mt_StateId == 3
-                    && _db.fnx_SlWalutaSynch.mt_MultiStoreId != null)
-                    .Select(_db.fnx_SlWalutaSynch.mt_MultiStoreId);
+                var rows = db.fnx_SlWalutaSynch.FindAll(
+                    (db.fnx_SlWalutaSynch.mt_LastSynchDate == null || db.fnx_SlWalutaSynch.mt_LastSynchDate <= db.fnx_SlWalutaSynch.mt_LastChangeDate)
+                    && db.fnx_SlWalutaSynch.mt_StateId == 3
+                    && db.fnx_SlWalutaSynch.mt_MultiStoreId != null)
+                    .Select(db.fnx_SlWalutaSynch.mt_MultiStoreId);
 
-                foreach (var item in _dcc)
+                foreach (var item in rows)
                 {
                     // The returned values are store identifiers, not local currency keys.
                     delCurrency.Add(item.mt_MultiStoreId);

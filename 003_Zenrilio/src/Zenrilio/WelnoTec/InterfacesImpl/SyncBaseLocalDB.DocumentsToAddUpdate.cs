@@ -25,52 +25,52 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 var connection = Database.OpenConnection(_serviceArgs.GetConnectionString());
                 // Only records with state 1 or 2 are read; the view does the rest of the
                 // selection, and syncTime is not used.
-                var tslQeuery = connection.vwZenrilioDokumentSync.FindAll(connection.vwZenrilioDokumentSync.StateId == 1 || connection.vwZenrilioDokumentSync.StateId == 2);
+                var records = connection.vwZenrilioDokumentSync.FindAll(connection.vwZenrilioDokumentSync.StateId == 1 || connection.vwZenrilioDokumentSync.StateId == 2);
        
-                foreach (var record in tslQeuery)
+                foreach (var record in records)
                 {
-                    var _document = new DocumentDtoAPI_V2();
-                    _document.ZenrilioId = record.MultiStoreId;
-                    _document.Description = record.Description;
-                    _document.StartingDocId = record.firstDocId;
+                    var document = new DocumentDtoAPI_V2();
+                    document.ZenrilioId = record.MultiStoreId;
+                    document.Description = record.Description;
+                    document.StartingDocId = record.firstDocId;
                     // A null type or status from the view falls back to Undefined instead of
                     // failing the cast.
-                    _document.StartingDocKind = (StartingDocumentTypeAPI)(record.firstDocTyp ?? (int)StartingDocumentTypeAPI.Undefined);
-                    _document.StartingDocNumber = record.firstDocNrPelny;
-                    _document.StartingDocStatus = (DocStatusAPI)(record.firstDocStatus ?? (int)DocStatusAPI.Undefined);
+                    document.StartingDocKind = (StartingDocumentTypeAPI)(record.firstDocTyp ?? (int)StartingDocumentTypeAPI.Undefined);
+                    document.StartingDocNumber = record.firstDocNrPelny;
+                    document.StartingDocStatus = (DocStatusAPI)(record.firstDocStatus ?? (int)DocStatusAPI.Undefined);
                     // isPaid is cast to bool directly, so a null value throws and the whole call
                     // returns null through the catch block.
-                    _document.StartingDocPaymentStatus = (bool)record.isPaid ? DocumentPaymentStatusAPI.TRUE : DocumentPaymentStatusAPI.FALSE;
+                    document.StartingDocPaymentStatus = (bool)record.isPaid ? DocumentPaymentStatusAPI.TRUE : DocumentPaymentStatusAPI.FALSE;
                     string documentNumber = record.firstDocRealisationDocumentNumber;
                     // Null becomes an empty string so the record never carries a null realisation
                     // number.
                     if (!string.IsNullOrEmpty(documentNumber))
                     {
-                        _document.StartingDocPaymentRealisationDocumentNumber = documentNumber;
+                        document.StartingDocPaymentRealisationDocumentNumber = documentNumber;
                     }
                     else
                     {
-                        _document.StartingDocPaymentRealisationDocumentNumber = "";
+                        document.StartingDocPaymentRealisationDocumentNumber = "";
                     }
                     // A realised document that has a realisation number is sent as approved, and
                     // the realisation document's number replaces the starting number sent with it.
-                    if (_document.StartingDocStatus == DocStatusAPI.Zrealizowany && !string.IsNullOrEmpty(documentNumber))
+                    if (document.StartingDocStatus == DocStatusAPI.Zrealizowany && !string.IsNullOrEmpty(documentNumber))
                     {
-                        _document.StartingDocStatus = DocStatusAPI.Zatwierdzony;
-                        _document.StartingDocNumber = documentNumber;
+                        document.StartingDocStatus = DocStatusAPI.Zatwierdzony;
+                        document.StartingDocNumber = documentNumber;
                     }
                     // A null or non-positive warehouse id is sent as a single warehouse 0, so
                     // WarehousesIds always holds exactly one entry.
                     if (record.WarehouseId != null && ((int)record.WarehouseId > 0))
                     {
-                        _document.WarehousesIds = new List<int>();
-                        _document.WarehousesIds.Add(record.WarehouseId);
+                        document.WarehousesIds = new List<int>();
+                        document.WarehousesIds.Add(record.WarehouseId);
                     }
                     else
                     {
-                        _document.WarehousesIds = new List<int>() { 0 };
+                        document.WarehousesIds = new List<int>() { 0 };
                     }
-                    documents.Add(_document);
+                    documents.Add(document);
                 }
                 if (documents.Count() > 0)
                 {

@@ -20,36 +20,36 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 		{
 			SecurityVerifier.VerifyAccess(_initializationPassed);
 
-			var prodStatus = new List<FeatureKeyDtoAPI>();
+			var featureKeys = new List<FeatureKeyDtoAPI>();
 
 			try
 			{
 				dynamic db = Database.OpenConnection(_serviceArgs.GetConnectionString());
 				// Only rows with StateId 1 or 2 are taken; other states are never returned.
-				dynamic fTw = db.vwZenrilioSlWlasciwoscTwSync
+				dynamic rows = db.vwZenrilioSlWlasciwoscTwSync
 					.FindAll(db.vwZenrilioSlWlasciwoscTwSync.StateId == 1 || db.vwZenrilioSlWlasciwoscTwSync.StateId == 2);
 
-				foreach (dynamic wlas in fTw)
+				foreach (dynamic row in rows)
 				{
-					var fwlas = new FeatureKeyDtoAPI();
+					var featureKey = new FeatureKeyDtoAPI();
 
-					int? subiektId = wlas.SubiektId;
+					int? subiektId = row.SubiektId;
 					// A null SubiektId leaves the DTO's default value in place instead of
 					// assigning null.
-					if (subiektId.HasValue) fwlas.SubiektId = subiektId.Value;
-					fwlas.ZenrilioId = (int?)wlas.MultiStoreId;
+					if (subiektId.HasValue) featureKey.SubiektId = subiektId.Value;
+					featureKey.ZenrilioId = (int?)row.MultiStoreId;
 
-					string nazwa = wlas.Nazwa;
+					string nazwa = row.Nazwa;
 					// Null or empty names are skipped, so Name keeps its default.
-					if (!string.IsNullOrEmpty(nazwa)) fwlas.Name = nazwa;
+					if (!string.IsNullOrEmpty(nazwa)) featureKey.Name = nazwa;
 
-					prodStatus.Add(fwlas);
+					featureKeys.Add(featureKey);
 				}
 
 				// The count is logged only when at least one key was found.
-				if (prodStatus.Count() > 0)
+				if (featureKeys.Count() > 0)
 				{
-					Log.Info("      Liczba właściwości towarów do dodania/aktualizacji: " + prodStatus.Count());
+					Log.Info("      Liczba właściwości towarów do dodania/aktualizacji: " + featureKeys.Count());
 				}
 			}
 			catch (Exception ex)
@@ -60,7 +60,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 				return null;
 			}
 
-			return prodStatus;
+			return featureKeys;
 		}
 	}
 }

@@ -18,29 +18,29 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             // Stays -1 when kontrahenci is null; otherwise the method either returns the new id or
             // throws.
             int financialCenterId = -1;
-            int result = -1;
-            int pesel = -1;
+            int nipControl = -1;
+            int peselControl = -1;
             if (kontrahenci != null)
             {
                 Kontrahent financialCenter = null;
                 try
                 {
                     // Only values 4 and 6 are relaxed to 0 for the duration of the insert; any
-                    // other value is left as is and result becomes -1 so the finally block skips
+                    // other value is left as is and nipControl becomes -1 so the finally block skips
                     // the restore.
-                    result = GetNIPControl();
-                    if (result == 4 || result == 6)
+                    nipControl = GetNIPControl();
+                    if (nipControl == 4 || nipControl == 6)
                     {
                         SetNIPControl(0);
                     }
-                    else result = -1;
+                    else nipControl = -1;
 
-                    pesel = GetPESELControl();
-                    if (pesel == 4 || pesel == 6)
+                    peselControl = GetPESELControl();
+                    if (peselControl == 4 || peselControl == 6)
                     {
                         SetPESELControl(0);
                     }
-                    else pesel = -1;
+                    else peselControl = -1;
                     financialCenter = kontrahenci.DodajKontrahenta();
                     financialCenter.Nazwa = "torrorex finanse";
                     financialCenter.NazwaPelna = "torrorex finanse";
@@ -73,10 +73,10 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     // Closes the contractor object even if saving failed, before the global checks
                     // are restored.
                     if (financialCenter != null) financialCenter.Zamknij();
-                    // Restores the tax-number check only if it was switched off above (result was
+                    // Restores the tax-number check only if it was switched off above (nipControl was
                     // 4 or 6); -1 means it was never changed.
-                    if (result > -1) SetNIPControl(result);
-                    if (pesel > -1) SetPESELControl(pesel);
+                    if (nipControl > -1) SetNIPControl(nipControl);
+                    if (peselControl > -1) SetPESELControl(peselControl);
                 }
             }
 

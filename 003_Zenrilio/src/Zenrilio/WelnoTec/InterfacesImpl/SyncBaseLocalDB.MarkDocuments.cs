@@ -24,21 +24,21 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 			try
 			{
 				dynamic db = Simple.Data.Database.OpenConnection(_serviceArgs.GetConnectionString());
-				dynamic findEqual = db.fnx_DocSynch.FindBymt_MultistoreId(orderId);
-				int t_Id = 0;
+				dynamic existingRow = db.fnx_DocSynch.FindBymt_MultistoreId(orderId);
+				int existingRowId = 0;
 
-				// FindBy returns null when no row matches, so t_Id stays 0 and the insert branch
+				// FindBy returns null when no row matches, so existingRowId stays 0 and the insert branch
 				// runs.
-				if (findEqual != null)
+				if (existingRow != null)
 				{
-					t_Id = (int)findEqual.mt_Id;
+					existingRowId = (int)existingRow.mt_Id;
 				}
 
 				// An mt_Id of 0 or less is treated the same as no row found.
-				if (t_Id > 0)
+				if (existingRowId > 0)
 				{
 					Simple.Data.Database.OpenConnection(_serviceArgs.GetConnectionString()).fnx_DocSynch
-						.UpdateBymt_Id(mt_Id: t_Id, mt_StateId: 1, mt_MultiStoreId: orderId, mt_FirstDocId: startingDocId,
+						.UpdateBymt_Id(mt_Id: existingRowId, mt_StateId: 1, mt_MultiStoreId: orderId, mt_FirstDocId: startingDocId,
 					                                      mt_SecondDocId: 0, mt_FirstStateId: startingDocStatus, mt_SecondStateId: 0, mt_LastChangeDate: DateTime.Now,
 					                                      mt_FirstTypeId: startingDocType, mt_SecondTypeId: 0, mt_Description: description);
 				}

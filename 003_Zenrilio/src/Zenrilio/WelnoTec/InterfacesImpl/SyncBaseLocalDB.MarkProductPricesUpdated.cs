@@ -28,10 +28,10 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     // The last two decimal digits of SubiektId select the store slot and the rest
                     // is the local row key, e.g. 123405 gives slot 5 and mt_SubiektId 1234; a
                     // negative SubiektId gives a negative remainder in C# and matches no case.
-                    var wdmStoreId = fid.SubiektId % 100;
+                    var storeSlot = fid.SubiektId % 100;
                     // Slots above 10 match no case, so those entries are skipped silently with
                     // nothing written and nothing logged.
-                    switch (wdmStoreId)
+                    switch (storeSlot)
                     {
                         // Slot zero carries no usable row key, so the row is located by finding
                         // which of the ten slot columns already holds this ZenrilioId.

@@ -32,18 +32,18 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             try
             {
                 // obsługujemy ceny: 1 do 10 (domyślna i 9 dodatkowych)
-                var parameters_FFF = Database.OpenConnection(_serviceArgs.GetConnectionString()).vwZenrilioParametrSync.All().FirstOrDefault();
+                var parameters = Database.OpenConnection(_serviceArgs.GetConnectionString()).vwZenrilioParametrSync.All().FirstOrDefault();
                 // With no settings row the method returns an empty list rather than null, and
                 // nothing is logged.
-                if (parameters_FFF != null)
+                if (parameters != null)
                 {
                     // The currency check uses CompareTo, an ordinal-insensitive culture comparison
                     // that still requires the exact letters "PLN"; "pln" or " PLN" would not
                     // match, and a slot in any other currency is skipped. The IsNullOrEmpty test
                     // comes first so that a null currency never reaches CompareTo.
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny1) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny1) &&
-                       (((string)parameters_FFF.twp_WalutaCeny1).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny1) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny1) &&
+                       (((string)parameters.twp_WalutaCeny1).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         // SubiektId is the slot number itself, so it must match the numeric suffix
@@ -52,109 +52,109 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         priceLevelDtoAPI.SubiektId = 1;//Between 1 and 10
                         // ZenrilioId is taken from the view as it is, with no check, so a slot may
                         // be returned even when its MultiStoreId column is null or unset.
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId1;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId1;
                         // The name is passed on as it is, so a name made only of spaces passes the
                         // emptiness test and is sent.
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny1;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny1;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
 
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny2) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny2) &&
-                       (((string)parameters_FFF.twp_WalutaCeny2).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny2) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny2) &&
+                       (((string)parameters.twp_WalutaCeny2).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         priceLevelDtoAPI.SubiektId = 2;//Between 1 and 10
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId2;
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny2;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId2;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny2;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
 
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny3) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny3) &&
-                       (((string)parameters_FFF.twp_WalutaCeny3).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny3) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny3) &&
+                       (((string)parameters.twp_WalutaCeny3).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         priceLevelDtoAPI.SubiektId = 3;//Between 1 and 10
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId3;
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny3;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId3;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny3;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
 
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny4) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny4) &&
-                       (((string)parameters_FFF.twp_WalutaCeny4).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny4) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny4) &&
+                       (((string)parameters.twp_WalutaCeny4).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         priceLevelDtoAPI.SubiektId = 4;//Between 1 and 10
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId4;
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny4;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId4;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny4;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
 
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny5) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny5) &&
-                       (((string)parameters_FFF.twp_WalutaCeny5).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny5) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny5) &&
+                       (((string)parameters.twp_WalutaCeny5).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         priceLevelDtoAPI.SubiektId = 5;//Between 1 and 10
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId5;
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny5;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId5;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny5;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
 
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny6) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny6) &&
-                       (((string)parameters_FFF.twp_WalutaCeny6).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny6) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny6) &&
+                       (((string)parameters.twp_WalutaCeny6).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         priceLevelDtoAPI.SubiektId = 6;//Between 1 and 10
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId6;
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny6;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId6;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny6;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
 
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny7) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny7) &&
-                       (((string)parameters_FFF.twp_WalutaCeny7).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny7) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny7) &&
+                       (((string)parameters.twp_WalutaCeny7).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         priceLevelDtoAPI.SubiektId = 7;//Between 1 and 10
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId7;
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny7;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId7;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny7;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
 
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny8) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny8) &&
-                       (((string)parameters_FFF.twp_WalutaCeny8).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny8) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny8) &&
+                       (((string)parameters.twp_WalutaCeny8).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         priceLevelDtoAPI.SubiektId = 8;//Between 1 and 10
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId8;
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny8;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId8;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny8;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
 
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny9) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny9) &&
-                       (((string)parameters_FFF.twp_WalutaCeny9).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny9) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny9) &&
+                       (((string)parameters.twp_WalutaCeny9).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         priceLevelDtoAPI.SubiektId = 9;//Between 1 and 10
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId9;
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny9;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId9;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny9;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
 
-                    if (!string.IsNullOrEmpty((string)parameters_FFF.twp_NazwaCeny10) &&
-                        !string.IsNullOrEmpty((string)parameters_FFF.twp_WalutaCeny10) &&
-                       (((string)parameters_FFF.twp_WalutaCeny10).CompareTo("PLN") == 0))
+                    if (!string.IsNullOrEmpty((string)parameters.twp_NazwaCeny10) &&
+                        !string.IsNullOrEmpty((string)parameters.twp_WalutaCeny10) &&
+                       (((string)parameters.twp_WalutaCeny10).CompareTo("PLN") == 0))
                     {
                         PriceLevelDtoAPI priceLevelDtoAPI = new PriceLevelDtoAPI();
                         priceLevelDtoAPI.SubiektId = 10;//Between 1 and 10
-                        priceLevelDtoAPI.ZenrilioId = parameters_FFF.MultiStoreId10;
-                        priceLevelDtoAPI.Name = (string)parameters_FFF.twp_NazwaCeny10;
+                        priceLevelDtoAPI.ZenrilioId = parameters.MultiStoreId10;
+                        priceLevelDtoAPI.Name = (string)parameters.twp_NazwaCeny10;
                         listOfResults.Add(priceLevelDtoAPI);
                     }
                 }

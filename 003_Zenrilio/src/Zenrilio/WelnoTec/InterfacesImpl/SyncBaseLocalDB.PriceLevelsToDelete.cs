@@ -39,13 +39,13 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 			    var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
 			    // Only the first row of each parameter table is used; any further rows are
 			    // ignored.
-			    var twoweParametry = db.fnx_ParametrSynch.All().FirstOrDefault();
+			    var parametrySynch = db.fnx_ParametrSynch.All().FirstOrDefault();
 
 			    var parametrTowaru = db.tw_Parametr.All().FirstOrDefault();
 
 			    // If either parameter row is missing, nothing can be matched and the method
 			    // returns an empty list.
-			    if (twoweParametry != null && parametrTowaru != null)
+			    if (parametrySynch != null && parametrTowaru != null)
 			    {
                     // An unnamed price is removed whatever its currency, so the currency test
                     // below applies only to named prices.
@@ -53,7 +53,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     {
                         // A null id means the level has no counterpart in the store, so there is
                         // nothing to remove for it.
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId1;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId1;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);                        
                     }
@@ -61,7 +61,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 					{                        
 						// A named price with an empty currency is kept; only an explicit currency
 						// other than "PLN" counts as foreign.
-						int? idPoziomuCeny = twoweParametry.mt_MultiStoreId1;
+						int? idPoziomuCeny = parametrySynch.mt_MultiStoreId1;
 						if (idPoziomuCeny != null)
 							skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
 					}
@@ -71,117 +71,117 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     // same number.
                     if (string.IsNullOrEmpty(parametrTowaru.twp_NazwaCeny2))
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId2;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId2;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     else if (String.IsNullOrEmpty(parametrTowaru.twp_WalutaCeny2) == false && parametrTowaru.twp_WalutaCeny2.CompareTo("PLN") != 0)
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId2;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId2;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     
                     if (String.IsNullOrEmpty(parametrTowaru.twp_NazwaCeny3))
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId3;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId3;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     else if (String.IsNullOrEmpty(parametrTowaru.twp_WalutaCeny3) == false && parametrTowaru.twp_WalutaCeny3.CompareTo("PLN") != 0)
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId3;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId3;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                   
                     if (String.IsNullOrEmpty(parametrTowaru.twp_NazwaCeny4))
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId4;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId4;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     else if (String.IsNullOrEmpty(parametrTowaru.twp_WalutaCeny4) == false && parametrTowaru.twp_WalutaCeny4.CompareTo("PLN") != 0)
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId4;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId4;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     
                     if (String.IsNullOrEmpty(parametrTowaru.twp_NazwaCeny5))
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId5;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId5;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     else if (String.IsNullOrEmpty(parametrTowaru.twp_WalutaCeny5) == false && parametrTowaru.twp_WalutaCeny5.CompareTo("PLN") != 0)
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId5;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId5;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                    
                     if (String.IsNullOrEmpty(parametrTowaru.twp_NazwaCeny6))
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId6;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId6;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     else if (String.IsNullOrEmpty(parametrTowaru.twp_WalutaCeny6) == false && parametrTowaru.twp_WalutaCeny6.CompareTo("PLN") != 0)
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId6;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId6;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     
                     if (String.IsNullOrEmpty(parametrTowaru.twp_NazwaCeny7))
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId7;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId7;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     else if (String.IsNullOrEmpty(parametrTowaru.twp_WalutaCeny7) == false && parametrTowaru.twp_WalutaCeny7.CompareTo("PLN") != 0)
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId7;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId7;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
 
                     if (String.IsNullOrEmpty(parametrTowaru.twp_NazwaCeny8))
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId8;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId8;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     else if (String.IsNullOrEmpty(parametrTowaru.twp_WalutaCeny8) == false && parametrTowaru.twp_WalutaCeny8.CompareTo("PLN") != 0)
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId8;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId8;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
 
                     if (String.IsNullOrEmpty(parametrTowaru.twp_NazwaCeny9))
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId9;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId9;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     else if (String.IsNullOrEmpty(parametrTowaru.twp_WalutaCeny9) == false && parametrTowaru.twp_WalutaCeny9.CompareTo("PLN") != 0)
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId9;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId9;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
 
                     if (String.IsNullOrEmpty(parametrTowaru.twp_NazwaCeny10))
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId10;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId10;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }
                     else if (String.IsNullOrEmpty(parametrTowaru.twp_WalutaCeny10) == false && parametrTowaru.twp_WalutaCeny10.CompareTo("PLN") != 0)
                     {
-                        int? idPoziomuCeny = twoweParametry.mt_MultiStoreId10;
+                        int? idPoziomuCeny = parametrySynch.mt_MultiStoreId10;
                         if (idPoziomuCeny != null)
                             skasowaneIdentyfikatoryPoziomowCen.Add((int)idPoziomuCeny);
                     }

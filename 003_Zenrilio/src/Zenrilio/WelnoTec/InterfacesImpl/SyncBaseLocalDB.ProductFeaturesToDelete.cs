@@ -27,11 +27,11 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 
                    // A row is pending when it was never synced or changed since its last sync;
                    // state 3 with a non-null shop id selects deletions that exist in the shop.
-                   var storesS =  db.fnx_CechaTwSynch.FindAll((db.fnx_CechaTwSynch.mt_LastSynchDate == null || db.fnx_CechaTwSynch.mt_LastSynchDate <= db.fnx_CechaTwSynch.mt_LastChangeDate) 
+                   var rows =  db.fnx_CechaTwSynch.FindAll((db.fnx_CechaTwSynch.mt_LastSynchDate == null || db.fnx_CechaTwSynch.mt_LastSynchDate <= db.fnx_CechaTwSynch.mt_LastChangeDate) 
                         && db.fnx_CechaTwSynch.mt_StateId == 3 && db.fnx_CechaTwSynch.mt_MultiStoreId != null)
                         .Select(db.fnx_CechaTwSynch.mt_MultiStoreId);
 
-                   foreach (dynamic item in storesS)
+                   foreach (dynamic item in rows)
                    {
                        productFeaturesToDelete.Add(item.mt_MultiStoreId);
                    }

@@ -19,7 +19,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
     public IList<int> GetProductPricesToDelete(DateTime syncTime)
     {
       SecurityVerifier.VerifyAccess(_initializationPassed);
-      List<int> numList = new List<int>();
+      List<int> productPricesToDelete = new List<int>();
       try
       {
         dynamic db = Database.OpenConnection(_serviceArgs.GetConnectionString());
@@ -31,44 +31,44 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
           // deduplicated, so one store can appear more than once.
           int? storeId = (int?) row.mt_MultiStoreId1;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
           storeId = (int?) row.mt_MultiStoreId2;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
           storeId = (int?) row.mt_MultiStoreId3;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
           storeId = (int?) row.mt_MultiStoreId4;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
           storeId = (int?) row.mt_MultiStoreId5;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
           storeId = (int?) row.mt_MultiStoreId6;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
           storeId = (int?) row.mt_MultiStoreId7;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
           storeId = (int?) row.mt_MultiStoreId8;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
           storeId = (int?) row.mt_MultiStoreId9;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
           storeId = (int?) row.mt_MultiStoreId10;
           if (storeId.HasValue)
-            numList.Add(storeId.Value);
+            productPricesToDelete.Add(storeId.Value);
         }
-        if (numList.Count<int>() > 0)
-          Log.Info((object) string.Concat((object) "      Liczba cen produktów do usunięcia: ", (object) numList.Count<int>()));
+        if (productPricesToDelete.Count<int>() > 0)
+          Log.Info((object) string.Concat((object) "      Liczba cen produktów do usunięcia: ", (object) productPricesToDelete.Count<int>()));
       }
       catch (Exception ex)
       {
         // Errors are logged and swallowed so a sync run continues with a partial list.
         ExceptionUtilities.LogException(Log, ex, true);
       }
-      return (IList<int>) numList;
+      return (IList<int>) productPricesToDelete;
     }
     }
 }

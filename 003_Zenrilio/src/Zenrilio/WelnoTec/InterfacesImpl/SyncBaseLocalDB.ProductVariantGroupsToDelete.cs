@@ -39,14 +39,14 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 // The filter picks groups with mt_StateId 3 that already have a store-side id and
                 // were never synced or last synced no later than their last change; the <= means a
                 // sync at the same instant as the change still counts as pending.
-                var welements = db.fnx_SlModelTwSynch.FindAll((db.fnx_SlModelTwSynch.mt_LastSynchDate == null || db.fnx_SlModelTwSynch.mt_LastSynchDate <= db.fnx_SlModelTwSynch.mt_LastChangeDate)
+                var rows = db.fnx_SlModelTwSynch.FindAll((db.fnx_SlModelTwSynch.mt_LastSynchDate == null || db.fnx_SlModelTwSynch.mt_LastSynchDate <= db.fnx_SlModelTwSynch.mt_LastChangeDate)
                                  && db.fnx_SlModelTwSynch.mt_StateId == 3 && db.fnx_SlModelTwSynch.mt_MultiStoreId != null).Select(db.fnx_SlModelTwSynch.mt_MultiStoreId);
 
-                foreach (var welement in welements)
+                foreach (var row in rows)
                 {
                     // Only the store-side id is returned, never the local key; mt_MultiStoreId is
                     // read as int, so the column's values must fit that type.
-                    resultList.Add(welement.mt_MultiStoreId);
+                    resultList.Add(row.mt_MultiStoreId);
                 }
 
                 // Nothing is logged when no groups match.

@@ -45,7 +45,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 // Holds the dynamic Simple.Data result of the stored procedure, so column names
                 // below are bound only at run time and a renamed or missing column fails during
                 // the loop, not at compile time.
-                dynamic collExtBoothPresentAgreementLine;
+                dynamic productRows;
 
                 ProductDtoAPI_V3 productDtoAPI;
 
@@ -54,10 +54,10 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 syncDateTime = FormatDateToSql(syncTime);
 
                 //wywołujemy procedurę składowaną
-                collExtBoothPresentAgreementLine = Database.OpenConnection(_serviceArgs.GetConnectionString()).dbo.spZenrilioTowarSynch(packageSize, page, limit, syncDateTime);
+                productRows = Database.OpenConnection(_serviceArgs.GetConnectionString()).dbo.spZenrilioTowarSynch(packageSize, page, limit, syncDateTime);
 
                 //iterujemy po kolekcji
-                foreach (var extBoothPresentAgreementLine in collExtBoothPresentAgreementLine)
+                foreach (var productRow in productRows)
                 {
                     //inicjujemy wartości
                     productDtoAPI = new ProductDtoAPI_V3();
@@ -68,7 +68,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                             // Read as a nullable int so a NULL column does not throw on
                             // conversion; when it is null, SubiektId keeps the default of a new
                             // ProductDtoAPI_V3.
-                            int? subiektId = extBoothPresentAgreementLine.SubiektId;
+                            int? subiektId = productRow.SubiektId;
                             if (subiektId != null)
                             {
                                 productDtoAPI.SubiektId = (int)subiektId;
@@ -76,11 +76,11 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         }
 
                         //jeżeli działasz na dwóch bazach Subiekt GT, to uzupełnij celowo w inny sposób nie będziesz w stanie uzyskać zgodności w pozycjach w której wskazujesz towar
-                        productDtoAPI.ZenrilioId = extBoothPresentAgreementLine.MultiStoreId;
+                        productDtoAPI.ZenrilioId = productRow.MultiStoreId;
 
                         {
                             //nazwa produktu/towaru,
-                            string nazwa = extBoothPresentAgreementLine.tw_Nazwa;
+                            string nazwa = productRow.tw_Nazwa;
                             // Empty strings are treated like NULL for the text fields, so an empty
                             // name leaves the default instead of overwriting it with an empty
                             // value.
@@ -92,7 +92,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //ProductType (ustawiamy typ towaru),
-                            int? productType = extBoothPresentAgreementLine.tw_Rodzaj;
+                            int? productType = productRow.tw_Rodzaj;
                             if (productType != null)
                             {
                                 productDtoAPI.ProductType = (int)productType;
@@ -101,7 +101,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //symbol towaru, 
-                            string value = extBoothPresentAgreementLine.tw_Symbol;
+                            string value = productRow.tw_Symbol;
                             if (!String.IsNullOrEmpty(value))
                             {
                                 productDtoAPI.Symbol = value;
@@ -111,7 +111,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //opis towaru
-                            string value = extBoothPresentAgreementLine.tw_Opis;
+                            string value = productRow.tw_Opis;
                             if (!String.IsNullOrEmpty(value))
                             {
                                 productDtoAPI.Description = value;
@@ -120,7 +120,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //jednostka miary  
-                            string value = extBoothPresentAgreementLine.tw_JednMiary;
+                            string value = productRow.tw_JednMiary;
                             if (!String.IsNullOrEmpty(value))
                             {
                                 productDtoAPI.Unit = value;
@@ -130,7 +130,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //Klasyfikacja wyrobów i usług – rodzaje wyrobów i usług, PKWiU 
-                            string value = extBoothPresentAgreementLine.tw_PKWiU;
+                            string value = productRow.tw_PKWiU;
                             if (!String.IsNullOrEmpty(value))
                             {
                                 productDtoAPI.PKWiU = value;
@@ -140,7 +140,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //kod podstawowy towaru – numer katalogowy, kod kreskowy lub inny; z pominięciem zasad określenia kodów alternatywnych  
-                            string value = extBoothPresentAgreementLine.tw_PodstKodKresk;
+                            string value = productRow.tw_PodstKodKresk;
                             if (!String.IsNullOrEmpty(value))
                             {
                                 productDtoAPI.Barcode = value;
@@ -150,7 +150,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //adres strony internetowej (WWW)
-                            string value = extBoothPresentAgreementLine.tw_WWW;
+                            string value = productRow.tw_WWW;
                             if (!String.IsNullOrEmpty(value))
                             {
                                 productDtoAPI.WWW = value;
@@ -160,7 +160,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //uwagi  
-                            string value = extBoothPresentAgreementLine.tw_Uwagi;
+                            string value = productRow.tw_Uwagi;
                             if (!String.IsNullOrEmpty(value))
                             {
                                 productDtoAPI.Remarks = value;
@@ -169,7 +169,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //objętość (m3)    
-                            decimal? value = extBoothPresentAgreementLine.tw_Objetosc;
+                            decimal? value = productRow.tw_Objetosc;
                             if (value != null)
                             {
                                 //ustawiamy
@@ -182,7 +182,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //masa    
-                            decimal? value = extBoothPresentAgreementLine.tw_Masa;
+                            decimal? value = productRow.tw_Masa;
                             if (value != null)
                             {
                                 //ustawiamy
@@ -196,7 +196,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
  
                         {
                             //Wysokosc cm 
-                            decimal? value = extBoothPresentAgreementLine.tw_Wysokosc;
+                            decimal? value = productRow.tw_Wysokosc;
                             // Height, width and depth get no unit here, unlike volume and mass; a
                             // NULL dimension leaves the property unset.
                             if (value != null)
@@ -207,7 +207,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         }
                         {
                             //Szerokosc cm    
-                            decimal? value = extBoothPresentAgreementLine.tw_Szerokosc;
+                            decimal? value = productRow.tw_Szerokosc;
                             if (value != null)
                             {
                                 //ustawiamy
@@ -216,7 +216,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                         }
                         {
                             //Glebokosc cm    
-                            decimal? value = extBoothPresentAgreementLine.tw_Glebokosc;
+                            decimal? value = productRow.tw_Glebokosc;
 
                             if (value != null)
                             {
@@ -229,7 +229,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //opis cech    
-                            string value = extBoothPresentAgreementLine.tw_Charakter;
+                            string value = productRow.tw_Charakter;
                             if (!String.IsNullOrEmpty(value))
                             {
                                 productDtoAPI.Characteristics = value;
@@ -243,9 +243,9 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                             // The flags are read as nullable because the procedure row may hold
                             // NULL; each null gets its own default in the condition below.
-                            bool? usuniety = extBoothPresentAgreementLine.tw_Usuniety; //odczytujemy 
-                            bool? zablokowany = extBoothPresentAgreementLine.tw_Zablokowany; //odczytujemy 
-                            bool? sklepInternetowy = extBoothPresentAgreementLine.tw_SklepInternet; //odczytujemy 
+                            bool? usuniety = productRow.tw_Usuniety; //odczytujemy 
+                            bool? zablokowany = productRow.tw_Zablokowany; //odczytujemy 
+                            bool? sklepInternetowy = productRow.tw_SklepInternet; //odczytujemy 
 
                             //usunięty lub zablokowany lub nie sklepie internetowym
                             if ((usuniety ?? false) || (zablokowany ?? false) || !(sklepInternetowy ?? true))
@@ -256,7 +256,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //pole 1
-                            string pole1 = extBoothPresentAgreementLine.tw_Pole1;
+                            string pole1 = productRow.tw_Pole1;
                             // The custom fields check only for null, unlike the text fields above,
                             // so an empty string from the database is still copied into the field.
                             if (pole1 != null)
@@ -267,7 +267,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //pole 2
-                            string pole2 = extBoothPresentAgreementLine.tw_Pole2;
+                            string pole2 = productRow.tw_Pole2;
                             if (pole2 != null)
                             {
                                 productDtoAPI.CustomField2 = pole2;
@@ -276,7 +276,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //pole 3
-                            string pole3 = extBoothPresentAgreementLine.tw_Pole3;
+                            string pole3 = productRow.tw_Pole3;
                             if (pole3 != null)
                             {
                                 productDtoAPI.CustomField3 = pole3;
@@ -285,7 +285,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //pole 4
-                            string pole4 = extBoothPresentAgreementLine.tw_Pole4;
+                            string pole4 = productRow.tw_Pole4;
                             if (pole4 != null)
                             {
                                 productDtoAPI.CustomField4 = pole4;
@@ -294,7 +294,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //pole 5
-                            string pole5 = extBoothPresentAgreementLine.tw_Pole5;
+                            string pole5 = productRow.tw_Pole5;
                             if (pole5 != null)
                             {
                                 productDtoAPI.CustomField5 = pole5;
@@ -303,7 +303,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //pole 6
-                            string pole6 = extBoothPresentAgreementLine.tw_Pole6;
+                            string pole6 = productRow.tw_Pole6;
                             if (pole6 != null)
                             {
                                 productDtoAPI.CustomField6 = pole6;
@@ -312,7 +312,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //pole 7
-                            string pole7 = extBoothPresentAgreementLine.tw_Pole7;
+                            string pole7 = productRow.tw_Pole7;
                             if (pole7 != null)
                             {
                                 productDtoAPI.CustomField7 = pole7;
@@ -321,7 +321,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //pole 8
-                            string pole8 = extBoothPresentAgreementLine.tw_Pole8;
+                            string pole8 = productRow.tw_Pole8;
                             if (pole8 != null)
                             {
                                 productDtoAPI.CustomField8 = pole8;
@@ -330,22 +330,22 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                         {
                             //grupa towarów
-                            productDtoAPI.ZenrilioGroupId = extBoothPresentAgreementLine.mt_MultiStoreGroupId;
+                            productDtoAPI.ZenrilioGroupId = productRow.mt_MultiStoreGroupId;
                         }
 
                         {
                             //stawka VAT
-                            productDtoAPI.ZenrilioVATStakeId = extBoothPresentAgreementLine.mt_MultiStoreVatId;
+                            productDtoAPI.ZenrilioVATStakeId = productRow.mt_MultiStoreVatId;
                         }
 
                         {
                             //producent 
-                            productDtoAPI.ZenrilioProducerId = extBoothPresentAgreementLine.mt_MultiStoreProducerId;
+                            productDtoAPI.ZenrilioProducerId = productRow.mt_MultiStoreProducerId;
                         }
 
                         {
                             //wariant produktu
-                            productDtoAPI.ZenrilioProductVariantGroupId = extBoothPresentAgreementLine.mt_MultiStoreModelId;
+                            productDtoAPI.ZenrilioProductVariantGroupId = productRow.mt_MultiStoreModelId;
                         }
 
 

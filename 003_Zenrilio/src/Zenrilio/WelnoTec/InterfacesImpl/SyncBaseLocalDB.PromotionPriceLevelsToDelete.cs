@@ -36,14 +36,14 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 // Selects rows never synced (null date) or changed at or after the last sync; the
                 // <= keeps rows whose change time equals the sync time. State 3 and a non-null
                 // store id narrow it to deleted, store-bound price levels.
-                var sp = db.fnx_PromocjaPoziomCenSynch.FindAll((db.fnx_PromocjaPoziomCenSynch.mt_LastSynchDate == null || db.fnx_PromocjaPoziomCenSynch.mt_LastSynchDate <= db.fnx_PromocjaPoziomCenSynch.mt_LastChangeDate)
+                var rows = db.fnx_PromocjaPoziomCenSynch.FindAll((db.fnx_PromocjaPoziomCenSynch.mt_LastSynchDate == null || db.fnx_PromocjaPoziomCenSynch.mt_LastSynchDate <= db.fnx_PromocjaPoziomCenSynch.mt_LastChangeDate)
                             && db.fnx_PromocjaPoziomCenSynch.mt_StateId == 3
                             && db.fnx_PromocjaPoziomCenSynch.mt_MultiStoreId != null)
                             .Select(db.fnx_PromocjaPoziomCenSynch.mt_MultiStoreId);
 
-                foreach (var SYNCHRO_CZASOWE in sp)
+                foreach (var row in rows)
                 {
-                    priceLevelsToDelete.Add(SYNCHRO_CZASOWE.mt_MultiStoreId);
+                    priceLevelsToDelete.Add(row.mt_MultiStoreId);
                 }
                 // An empty result is not logged, so only syncs with something to remove add a log
                 // line.

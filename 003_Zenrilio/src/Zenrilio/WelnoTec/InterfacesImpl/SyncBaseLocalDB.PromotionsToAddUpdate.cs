@@ -65,7 +65,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     // null directly to a non-nullable DTO property would throw at runtime.
                     int? subiektId = row.SubiektId;
 
-                    var resredit = new PromotionDtoAPI
+                    var promotion = new PromotionDtoAPI
                     {
                         ZenrilioId = row.MultiStoreId,
 
@@ -83,11 +83,11 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     // When the view has no SubiektId, the DTO keeps its default value.
                     if (subiektId.HasValue)
                     {
-                        resredit.SubiektId = subiektId.Value;
+                        promotion.SubiektId = subiektId.Value;
                     }
 
 
-                    list.Add(resredit);
+                    list.Add(promotion);
                 }
 
                 // Logs only when at least one promotion was found, keeping empty sync runs quiet.

@@ -25,13 +25,13 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             try
             {
                 // A new connection is opened for each lookup.
-                var zenrilio = Database.OpenConnection(_serviceArgs.GetConnectionString());
+                var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
                 // Simple.Data builds this finder from the column name after FindBy, so renaming
                 // the column breaks it only at run time. It returns null when no row matches,
                 // which leaves the -1 result.
-                var wzZenrilio = zenrilio.fnx_MagazynSynch.FindBymt_MultistoreId(zenrilioId);
-                if (wzZenrilio != null)
-                    return (int)wzZenrilio.mt_SubiektId;
+                var syncRow = db.fnx_MagazynSynch.FindBymt_MultistoreId(zenrilioId);
+                if (syncRow != null)
+                    return (int)syncRow.mt_SubiektId;
             }
             catch (Exception ex)
             {
@@ -55,10 +55,10 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             int result = -1;
             try
             {
-                var zenrilio = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                var wzZenrilio = zenrilio.fnx_KategoriaSynch.FindBymt_MultistoreId(zenrilioId);
-                if (wzZenrilio != null)
-                    return (int)wzZenrilio.mt_SubiektId;
+                var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
+                var syncRow = db.fnx_KategoriaSynch.FindBymt_MultistoreId(zenrilioId);
+                if (syncRow != null)
+                    return (int)syncRow.mt_SubiektId;
             }
             catch (Exception ex)
             {
@@ -79,10 +79,10 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             int result = -1;
             try
             {
-                var zenrilio = Database.OpenConnection(_serviceArgs.GetConnectionString());
-                var wzZenrilio = zenrilio.fnx_ZdjecieTwSynch.FindBymt_MultistoreId(zenrilioId);
-                if (wzZenrilio != null)
-                    return (int)wzZenrilio.mt_SubiektId;
+                var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
+                var syncRow = db.fnx_ZdjecieTwSynch.FindBymt_MultistoreId(zenrilioId);
+                if (syncRow != null)
+                    return (int)syncRow.mt_SubiektId;
             }
             catch (Exception ex)
             {
@@ -103,13 +103,13 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             int result = -1;
             try
             {
-                var zenrilio = Database.OpenConnection(_serviceArgs.GetConnectionString());
+                var db = Database.OpenConnection(_serviceArgs.GetConnectionString());
                 // Products are matched on mt_HistoryMultistoreId, not mt_MultistoreId as the other
                 // lookups are; a product id matched against mt_MultistoreId would find another row
                 // or none.
-                var wzZenrilio = zenrilio.fnx_TowarSynch.FindBymt_HistoryMultistoreId(zenrilioId);
-                if (wzZenrilio != null)
-                    return (int)wzZenrilio.mt_SubiektId;
+                var syncRow = db.fnx_TowarSynch.FindBymt_HistoryMultistoreId(zenrilioId);
+                if (syncRow != null)
+                    return (int)syncRow.mt_SubiektId;
             }
             catch (Exception ex)
             {

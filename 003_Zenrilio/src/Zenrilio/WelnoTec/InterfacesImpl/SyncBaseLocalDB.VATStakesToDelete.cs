@@ -27,7 +27,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
         public IList<int> GetVATStakesToDelete(DateTime syncTime)
         {
             Zenrilio.SyncGT.Connector.Security.SecurityVerifier.VerifyAccess(_initializationPassed);
-            List<int> updates = new List<int>();
+            List<int> vatStakesToDelete = new List<int>();
             try
             {
                 dynamic fnxDb = Database.OpenConnection(_serviceArgs.GetConnectionString());
@@ -41,16 +41,16 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     fnxDb.fnx_StawkaVatSynch.mt_MultiStoreId != null)
                     .Select(fnxDb.fnx_StawkaVatSynch.mt_MultiStoreId);
                 foreach (var row in synch)
-                    updates.Add(row.mt_MultiStoreId);
+                    vatStakesToDelete.Add(row.mt_MultiStoreId);
                 // Logs only when something was found, keeping empty runs out of the log.
-                if (updates.Count() > 0)
-                    Log.Info("      Liczba stawek VAT do usunięcia: " + updates.Count());
+                if (vatStakesToDelete.Count() > 0)
+                    Log.Info("      Liczba stawek VAT do usunięcia: " + vatStakesToDelete.Count());
             }
             catch (Exception ex)
             {
                 Zenrilio.WelnoTec.ExtensionMethods.ExceptionUtilities.LogException(Log, ex, true);
             }
-            return updates;
+            return vatStakesToDelete;
         }
         #endregion
     }

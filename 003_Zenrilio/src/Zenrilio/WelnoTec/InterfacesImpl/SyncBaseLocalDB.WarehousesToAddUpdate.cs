@@ -29,10 +29,10 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
                 // StateId 1 and 2 select rows flagged as created or modified. syncTime is not used
                 // in the query.
-                var stateRead = db.vwZenrilioMagazynSync.FindAll(db.vwZenrilioMagazynSync.StateId == 1
+                var rows = db.vwZenrilioMagazynSync.FindAll(db.vwZenrilioMagazynSync.StateId == 1
                     || db.vwZenrilioMagazynSync.StateId == 2);
 
-                foreach (var row in stateRead)
+                foreach (var row in rows)
                 {
                     WarehouseDtoAPI warehouse = new WarehouseDtoAPI();
 
