@@ -26,8 +26,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
           CompanyDtoAPI getCompanyResult = new CompanyDtoAPI();
             // The address object is attached up front, so the DTO always has a non-null Address,
             // even when every address column is empty.
-            AddressDtoAPI address = new AddressDtoAPI();
-            getCompanyResult.Address = address;
+            getCompanyResult.Address = new AddressDtoAPI();
 
             try
             {

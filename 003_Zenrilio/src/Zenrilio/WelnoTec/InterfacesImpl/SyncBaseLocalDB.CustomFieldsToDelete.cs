@@ -39,8 +39,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
             // The list is always empty, whatever syncTime is, so callers never see any custom
             // field as removed.
-            var returnedIds = new List<int>();
-            return returnedIds;
+            return new List<int>();
         }
 
     }

@@ -29,8 +29,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
 
             try
             {
-                var connectionString = _serviceArgs.GetConnectionString();
-                dynamic db = Database.OpenConnection(connectionString);
+                dynamic db = Database.OpenConnection(_serviceArgs.GetConnectionString());
                 // Only view rows whose StateId is 1 or 2 are read.
                 dynamic dt = db.vwZenrilioKategoriaSync.FindAll(
                     db.vwZenrilioKategoriaSync.StateId == 1 ||

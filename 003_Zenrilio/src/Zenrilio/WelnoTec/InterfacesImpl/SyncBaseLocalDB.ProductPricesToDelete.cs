@@ -61,14 +61,14 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
             productPricesToDelete.Add(storeId.Value);
         }
         if (productPricesToDelete.Count<int>() > 0)
-          Log.Info((object) string.Concat((object) "      Liczba cen produktów do usunięcia: ", (object) productPricesToDelete.Count<int>()));
+          Log.Info(string.Concat("      Liczba cen produktów do usunięcia: ", productPricesToDelete.Count<int>()));
       }
       catch (Exception ex)
       {
         // Errors are logged and swallowed so a sync run continues with a partial list.
         ExceptionUtilities.LogException(Log, ex, true);
       }
-      return (IList<int>) productPricesToDelete;
+      return productPricesToDelete;
     }
     }
 }
