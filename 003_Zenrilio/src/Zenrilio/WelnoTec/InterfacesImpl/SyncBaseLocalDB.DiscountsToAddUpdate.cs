@@ -35,7 +35,7 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                     discount.SubiektId = rabat.SubiektId;
                     discount.ZenrilioId = rabat.MultiStoreId;
                     discount.DiscountType = DiscountTypeAPI.TransactionDiscount;
-                    discount.Name = rabat.NazwaRabatu; ;
+                    discount.Name = rabat.NazwaRabatu;
                     discount.Percent = rabat.ProcentRabatu;
                     discountsDtoToAddUpdate.Add(discount);
                 }

@@ -10,7 +10,6 @@ using log4net;
 using Simple.Data;
 using System.Transactions;
 using Zenrilio.SyncGT.Connector.Security;
-using Zenrilio.WelnoTec.ExtensionMethods;
 
 namespace Zenrilio.WelnoTec.InterfacesImpl
 {

@@ -10,7 +10,6 @@ using Zenrilio.WelnoTec.ExtensionMethods;
 using System.Data.Common;
 using Zenrilio.ConnectorAPI.Interfaces;
 using System.Runtime;
-using System.Collections.Concurrent;
 using Zenrilio.SyncGT.Connector.Security;
 
 

@@ -93,8 +93,8 @@ namespace Zenrilio.WelnoTec.InterfacesImpl
                 // Logs only when at least one promotion was found, keeping empty sync runs quiet.
                 if (list.Count() > 0)
                 {
-                    Log.Info($"{"      Liczba promocji do dodania/aktualizacji: "}{list.Count()}")
-;                }
+                    Log.Info($"      Liczba promocji do dodania/aktualizacji: {list.Count()}");
+                }
             }
             catch (Exception ex)
             {
