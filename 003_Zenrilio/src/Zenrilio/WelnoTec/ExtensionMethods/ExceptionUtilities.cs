@@ -154,9 +154,7 @@ namespace Zenrilio.WelnoTec.ExtensionMethods
 
             // A null object is allowed here because an extension method can be called on null, and
             // the dump then prints "null".
-            String description = obj.ToDescriptiveString();
-
-            log.Info(description);
+            log.Info(obj.ToDescriptiveString());
         }
 
         private static String TranslateCOMException(this Exception ex, bool extendedLogging)

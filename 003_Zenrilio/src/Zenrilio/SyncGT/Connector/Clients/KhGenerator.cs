@@ -55,10 +55,9 @@ namespace Zenrilio.SyncGT.Connector.Clients
             // can reach the text. Rows with mt_StateId 3 are ignored, so such a link counts as no
             // local customer.
             string sql = String.Format("select mt_SubiektId from fnx_KontrahentSklepuSynch where mt_MultiStoreId = {0} and mt_StateId <> 3", phoenixCustomerId);
-            var lcid = GetScalarValueFromLocalDBSql(sql);
             // "as int?" turns a DBNull, a missing row or a failed query (null from the helper)
             // into null, and the caller then creates a new customer instead of reusing one.
-            return lcid as int?;
+            return GetScalarValueFromLocalDBSql(sql) as int?;
         }
 
         protected void MarkLocalCustomerAsExistingOnCloud(int localCustomerId, int phoenixCustomerId)
@@ -149,7 +148,7 @@ namespace Zenrilio.SyncGT.Connector.Clients
                 {
                     Log.Info("    Dodawanie kontrahenta " + newCustomerSymbol);
                     //DodajKontrahenta Tworzy nowy, pusty obiekt kontrahenta w pamięci operacyjnej komputera, nie zapisując go do bazy danych.
-                    kh = (Kontrahent)sferaAccess.GetCustomers().DodajKontrahenta();
+                    kh = sferaAccess.GetCustomers().DodajKontrahenta();
                     kh.Symbol = newCustomerSymbol;
                     TransferData(order, kh);
                     // Duplicate NIP and PESEL values are allowed without a prompt; Zapisz runs
@@ -226,7 +225,7 @@ namespace Zenrilio.SyncGT.Connector.Clients
                 {
                     Log.Info("    Dodawanie kontrahenta jednorazowego");
                     //DodajKontrahentaJednorazowego Tworzy nowy, pusty obiekt kontrahenta jednorazowego w pamięci operacyjnej komputera, nie zapisując go do bazy danych.
-                    kh = (KontrahentJednorazowy)sferaAccess.GetCustomers().DodajKontrahentaJednorazowego();
+                    kh = sferaAccess.GetCustomers().DodajKontrahentaJednorazowego();
                     TransferDataOneTime(order, kh);
                     kh.PowielNIPBezUI = true;
                     kh.PowielPESELBezUI = true;
