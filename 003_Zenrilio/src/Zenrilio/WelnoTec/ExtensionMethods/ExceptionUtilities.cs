@@ -108,12 +108,12 @@ namespace Zenrilio.WelnoTec.ExtensionMethods
             // two blocks can ever assign a value.
             try
             {
-                var fileNotFoundException = ex as FileLoadException;
-                if (fileNotFoundException != null)
+                var fileLoadException = ex as FileLoadException;
+                if (fileLoadException != null)
                 {
                     // The null-coalescing keeps concatenation from failing if the first block ever
                     // supplied a value.
-                    fusionLog = (fusionLog ?? "") + fileNotFoundException.FusionLog;
+                    fusionLog = (fusionLog ?? "") + fileLoadException.FusionLog;
                 }
             }
             catch
@@ -181,10 +181,10 @@ namespace Zenrilio.WelnoTec.ExtensionMethods
             if (!(ex is COMException))
                 return ToDescriptiveString(ex, extendedLogging);
 
-            var ex2 = (COMException)ex;
+            var comException = (COMException)ex;
 
             // Tłumaczenie na bardziej zrozumiały komunikat
-            String newMessage = GTCOMErrorTranslator.TranslateCOMException((UInt32)ex2.ErrorCode, ex.Message);
+            String newMessage = GTCOMErrorTranslator.TranslateCOMException((UInt32)comException.ErrorCode, ex.Message);
 
             var builder = new StringBuilder("Wystąpił błąd '").Append(newMessage).Append("'");
 
