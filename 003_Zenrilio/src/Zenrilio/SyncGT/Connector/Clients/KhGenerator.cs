@@ -341,9 +341,9 @@ namespace Zenrilio.SyncGT.Connector.Clients
             kh.NIP = !isInvioceDataNull ? order.InvoiceData.Nip : "";
 
             kh.Uwagi = "Kontrahent sklepu internetowego";
-            // Type 2 and the fixed note are written on every update, replacing whatever was set
+            // The recipient type and the fixed note are written on every update, replacing whatever was set
             // locally.
-            kh.Typ = 2;
+            kh.Typ = KontrahentTypEnum.gtaKontrahentTypOdbiorca;
             kh.CrmZgodaOsobowe = true;
 
             var customerEmail = order.ShippingData.Email;
