@@ -65,7 +65,7 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
             this.playPauseButton.Size = new System.Drawing.Size(25, 25);
             this.playPauseButton.TabIndex = 1;
             this.playPauseButton.UseVisualStyleBackColor = true;
-            this.playPauseButton.Click += new System.EventHandler(this.button1_Click);
+            this.playPauseButton.Click += new System.EventHandler(this.playPauseButton_Click);
             // 
             // imageList1
             // 
@@ -98,7 +98,7 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
             this.cancelButton.TabIndex = 3;
             this.toolTip2.SetToolTip(this.cancelButton, "Anuluj");
             this.cancelButton.UseVisualStyleBackColor = true;
-            this.cancelButton.Click += new System.EventHandler(this.button2_Click);
+            this.cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
             // 
             // errorMessageLinkLabel
             // 

@@ -268,7 +268,7 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
         /// One button with a meaning per state: Finished removes the panel, Ready, Paused and
         /// Failed start or retry, Checking and Transferring stop.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void playPauseButton_Click(object sender, EventArgs e)
         {
             if (_job.State == TransferJobState.Finished)
             {
@@ -323,7 +323,7 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
             }
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void cancelButton_Click(object sender, EventArgs e)
         {
             // The job is cancelled before the panel is disposed, so it is stopped even though its
             // panel goes away.
