@@ -296,8 +296,7 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
             {
                 // Opens the folder holding the backup file. Any failure is ignored, including a
                 // null directory for a root path.
-                ProcessStartInfo psi = new ProcessStartInfo(_job.Definition.BackupBaseDirectory);
-                Process.Start(psi);
+                Process.Start(new ProcessStartInfo(_job.Definition.BackupBaseDirectory));
             }
             catch
             {
@@ -313,8 +312,7 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
             {
                 try
                 {
-                    ProcessStartInfo psi = new ProcessStartInfo("notepad.exe", "\"" + _job.ErrorFileName + "\"");
-                    Process.Start(psi);
+                    Process.Start(new ProcessStartInfo("notepad.exe", "\"" + _job.ErrorFileName + "\""));
                 }
                 catch
                 {
