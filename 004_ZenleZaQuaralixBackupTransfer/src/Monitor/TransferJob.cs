@@ -48,7 +48,6 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
                         return;
                     }
 
-#pragma warning disable 162
                     // Allowed transitions: Ready to Checking or Cancelled. Checking to Ready,
                     // Failed or Transferring. Transferring to Paused, Failed or Finished. Paused
                     // or Failed to Checking or Cancelled. Finished and Cancelled allow nothing
@@ -111,7 +110,6 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
                             throw new InvalidOperationException();
                         default:
                             throw new InvalidOperationException();
-#pragma warning restore 162
                     }
                     _state = value;
                 }
@@ -288,10 +286,8 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
                                 OnPropertyChanged("TransferredBytes");
                             }
                             break;
-#pragma warning disable 162
                         default:
                             return;
-#pragma warning restore 162
                     }
                     break;
                 case "Failed":
@@ -324,10 +320,8 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
                         State = TransferJobState.Failed;
                     }
                     break;
-#pragma warning disable 162
                 default:
                     return;
-#pragma warning restore 162
             }
         }
 
@@ -419,7 +413,7 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
                                               				{
                                               					uploaderStreamConnected.Dispose();
                                               					tcpStreamConnected.Dispose();
-                                              					((IDisposable)tcpClientConnected).Dispose();
+                                              					tcpClientConnected.Dispose();
                                               				}
                                               			}
                                               		}
@@ -465,7 +459,7 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
                                                 				{
                                                 					uploaderStreamConnected.Dispose();
                                                 					tcpStreamConnected.Dispose();
-                                                					((IDisposable)tcpClientConnected).Dispose();
+                                                					tcpClientConnected.Dispose();
                                                 				}
                                                 			}
                                                 		}
@@ -535,7 +529,7 @@ namespace ZenleZa.Quaralix.BackupTransfer.Monitor
                 // handoff all four locals are null.
                 if (tcpClient != null)
                 {
-                    ((IDisposable)tcpClient).Dispose();
+                    tcpClient.Dispose();
                 }
                 if (tcpStream != null)
                 {
