@@ -1,4 +1,3 @@
-using ZenleZa.Quaralix.ExternalLauncher;
 using System;
 
 namespace ZenleZa.Quaralix.ExternalLauncher
