@@ -27,7 +27,7 @@ namespace ZenleZa.Quaralix.ExternalLauncher
             if (manifest == null)
                 throw new PackageException($"Nie znaleziono pakietu produktu {product}.");
 
-            var connection = new SqlConnectionStringBuilder(connectionString);
+            var connectionStringBuilder = new SqlConnectionStringBuilder(connectionString);
             var deploymentName = manifest.Identity.ToString();
             var deploymentDirectory = Path.Combine(deploymentsDirectory, deploymentName);
             var launchScenario = manifest.LaunchScenarios.FirstOrDefault();
@@ -35,12 +35,12 @@ namespace ZenleZa.Quaralix.ExternalLauncher
             return new LaunchMessage
             {
                 Product = manifest.Identity,
-                ProductDatabaseServerName = connection.DataSource,
-                ProductDatabaseName = connection.InitialCatalog,
-                ProductDatabaseIntegratedSecurity = connection.IntegratedSecurity,
-                ProductDatabaseLoginName = connection.UserID,
-                ProductDatabaseLoginPassword = connection.Password,
-                ProductDatabaseEncryptedConnection = connection.Encrypt,
+                ProductDatabaseServerName = connectionStringBuilder.DataSource,
+                ProductDatabaseName = connectionStringBuilder.InitialCatalog,
+                ProductDatabaseIntegratedSecurity = connectionStringBuilder.IntegratedSecurity,
+                ProductDatabaseLoginName = connectionStringBuilder.UserID,
+                ProductDatabaseLoginPassword = connectionStringBuilder.Password,
+                ProductDatabaseEncryptedConnection = connectionStringBuilder.Encrypt,
                 WorkingDirectory = deploymentDirectory,
                 BinariesDirectory = deploymentDirectory,
                 DeploymentName = deploymentName,

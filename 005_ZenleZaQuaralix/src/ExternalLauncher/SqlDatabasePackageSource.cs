@@ -172,8 +172,8 @@ namespace ZenleZa.Quaralix.ExternalLauncher
                     _log?.LogMessage($"Pobieranie pakietu {packageLocalId} do pliku {file} - start");
                     // DeleteOnClose removes the file when the stream is disposed.
                     var stream = File.Create(file, bufferSize, FileOptions.DeleteOnClose);
-                    var progressoToLog = 0;
-                    var progressTime = 5120;
+                    var chunksSinceLog = 0;
+                    var chunksBetweenLogs = 5120;
                     // GetBytes returns 0 at the end of the data, which ends the loop.
                     while ((bytesRead = reader.GetBytes(0, offset, buffer, 0, bufferSize)) > 0)
                     {
@@ -182,10 +182,10 @@ namespace ZenleZa.Quaralix.ExternalLauncher
 
                         // Post-increment logs after every 5121 chunks, e.g. 5121 × 4096 =
                         // 20,975,616 bytes, about 20 MiB.
-                        if (progressoToLog++ == progressTime)
+                        if (chunksSinceLog++ == chunksBetweenLogs)
                         {
                             _log?.LogMessage($"Pakiet {packageLocalId} - pobrano {FormatBytes(offset)} z {humanReadableSize}");
-                            progressoToLog = 0;
+                            chunksSinceLog = 0;
 
                         }
                     }

@@ -38,13 +38,13 @@ namespace ZenleZa.Quaralix.ExternalLauncher
         /// Undefined components are -1 in Version, which would sort "1.2" below "1.2.0"; replacing
         /// them with 0 makes, for example, 1.2 become 1.2.0.0.
         /// </summary>
-        private static Version NormalizeVersion(Version otherVersion)
+        private static Version NormalizeVersion(Version version)
         {
             return new Version(
-                otherVersion.Major == -1 ? 0 : otherVersion.Major,
-                            otherVersion.Minor == -1 ? 0 : otherVersion.Minor,
-                            otherVersion.Build == -1 ? 0 : otherVersion.Build,
-                            otherVersion.Revision == -1 ? 0 : otherVersion.Revision
+                version.Major == -1 ? 0 : version.Major,
+                            version.Minor == -1 ? 0 : version.Minor,
+                            version.Build == -1 ? 0 : version.Build,
+                            version.Revision == -1 ? 0 : version.Revision
             );
         }
     }

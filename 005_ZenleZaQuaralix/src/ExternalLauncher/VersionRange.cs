@@ -83,8 +83,8 @@ namespace ZenleZa.Quaralix.ExternalLauncher
 
             // This counts the pieces after splitting, not the commas: 1 means a single version, 2
             // means one comma.
-            var separatorCount = text.Split(BoundsSeparator).Length;
-            if (separatorCount == 1)
+            var boundCount = text.Split(BoundsSeparator).Length;
+            if (boundCount == 1)
             {
                 var minValue = ParseLowerBound(text);
                 var maxValue = ParseUpperBound(text);
@@ -92,7 +92,7 @@ namespace ZenleZa.Quaralix.ExternalLauncher
                 return new VersionRange(minValue, maxValue, text);
             }
 
-            if (separatorCount == 2)
+            if (boundCount == 2)
             {
                 var split = text.Split(BoundsSeparator, 2);
                 var minValue = ParseLowerBound(split[0]);

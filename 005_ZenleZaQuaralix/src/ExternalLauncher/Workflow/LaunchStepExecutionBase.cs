@@ -261,10 +261,10 @@ namespace ZenleZa.Quaralix.ExternalLauncher.Workflow
 
 	public static class LaunchStepExecutionExtensions
 	{
-		public static bool IsCancelled(this LaunchStepExecutionBase state)
+		public static bool IsCancelled(this LaunchStepExecutionBase step)
 		{
 			// Null-tolerant, so a missing step reads as not cancelled.
-			return state != null && state.IsCancelled;
+			return step != null && step.IsCancelled;
 		}
 	}
 }
