@@ -101,7 +101,7 @@ namespace ZenleZa.Quaralix.ExternalLauncher.Tools.SystemInfo
 
             if (string.IsNullOrEmpty(productVersionText) || !Version.TryParse(productVersionText, out var productVersion))
             {
-                result.ProductVersion = new Version(0, 0, 0, 0);
+                result.ProductVersion = SqlServerProperties.NoneProductVersion;
             }
             else
             {
