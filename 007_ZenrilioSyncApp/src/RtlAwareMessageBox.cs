@@ -17,17 +17,17 @@ namespace Zenrilio.Sync.App
 		{
 			// Starts with no flags. RTL flags are added only when the owner control or the UI
 			// culture is right-to-left.
-			MessageBoxOptions options1 = 0;
+			MessageBoxOptions options = 0;
 			if (IsRightToLeft(owner))
 			{
-				options1 |= MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
+				options |= MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
 			}
 
 			// A null owner would not reach the owner overload, so the ownerless MessageBox.Show is
 			// used.
 			return owner == null 
-				? MessageBox.Show(text, caption, buttons, icon, defaultButton, options1) 
-				: MessageBox.Show(owner, text, caption, buttons, icon, defaultButton, options1);
+				? MessageBox.Show(text, caption, buttons, icon, defaultButton, options) 
+				: MessageBox.Show(owner, text, caption, buttons, icon, defaultButton, options);
 		}
 
 		public static DialogResult Show(IWin32Window owner, [Localizable(true)] string text, [Localizable(true)] string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
@@ -50,13 +50,13 @@ namespace Zenrilio.Sync.App
 		/// </summary>
         public static DialogResult Show([Localizable(true)] string text, [Localizable(true)] string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            MessageBoxOptions options1 = 0;
+            MessageBoxOptions options = 0;
             // There is no owner here, so the direction comes only from CurrentUICulture.
             if (IsRightToLeft(null))
             {
-                options1 |= MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
+                options |= MessageBoxOptions.RightAlign | MessageBoxOptions.RtlReading;
             }
-            return MessageBox.Show(text, caption, buttons, icon, MessageBoxDefaultButton.Button1, options1);
+            return MessageBox.Show(text, caption, buttons, icon, MessageBoxDefaultButton.Button1, options);
         }
 
 		private static bool IsRightToLeft(IWin32Window owner)

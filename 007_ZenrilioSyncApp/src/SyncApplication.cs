@@ -183,13 +183,13 @@ namespace Zenrilio.Sync.App
 
         private void CheckIfIsFirstInstanceInThisSession()
         {
-            bool flag;
+            bool createdNew;
             string name = string.Format(CultureInfo.InvariantCulture, "TorrorexSync.LocalMutex.{0}", _syncLaunchArgs.ConfigName);
-            // Taking ownership at creation means a false flag proves another process already holds
+            // Taking ownership at creation means a false createdNew proves another process already holds
             // this name. Without a "Global\" prefix the name lives in the current session, so the
             // check is per configuration and per session.
-            _localMutex = new Mutex(true, name, out flag);
-            if (!flag)
+            _localMutex = new Mutex(true, name, out createdNew);
+            if (!createdNew)
             {
                 string msg = string.Format(CultureInfo.InvariantCulture, "Nie uzyskano dostępu do {0}", name);
                 Log.Info(msg);
@@ -215,13 +215,13 @@ namespace Zenrilio.Sync.App
 
         private void CheckIfIsFirstInstanceOnMachineForUser()
         {
-            bool flag;
+            bool createdNew;
             // The "Global\" prefix makes the name visible across all sessions. Domain, user name
             // and configuration are all in the name, so other users and other configurations can
             // still run their own copy.
             string name = string.Format(CultureInfo.InvariantCulture, @"Global\TorrorexSync.GlobalMutex.{0}.{1}.{2}", Environment.UserDomainName, Environment.UserName, _syncLaunchArgs.ConfigName);
-            _globalMutex = new Mutex(true, name, out flag);
-            if (!flag)
+            _globalMutex = new Mutex(true, name, out createdNew);
+            if (!createdNew)
             {
                 throw new CannotAccessMutexException("Program jest już uruchomiony w innej sesji (terminalowej bądź lokalnej) bieżącego użytkownika.", ShowErrorInfoToUser.Always);
             }

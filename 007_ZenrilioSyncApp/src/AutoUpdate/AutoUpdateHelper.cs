@@ -36,16 +36,16 @@ namespace Zenrilio.Sync.App.AutoUpdate
             {
                 try
                 {
-                    var localSyncArgs = new SyncLaunchCommands();
+                    var syncLaunchCommands = new SyncLaunchCommands();
                     using (StreamReader inputFile = new StreamReader(filePath))
                     {
-                        localSyncArgs.SendWizardData = bool.Parse(inputFile.ReadLine());
-                        localSyncArgs.SilentMode = bool.Parse(inputFile.ReadLine());
-                        localSyncArgs.SendWizardUpgradeData = bool.Parse(inputFile.ReadLine());
+                        syncLaunchCommands.SendWizardData = bool.Parse(inputFile.ReadLine());
+                        syncLaunchCommands.SilentMode = bool.Parse(inputFile.ReadLine());
+                        syncLaunchCommands.SendWizardUpgradeData = bool.Parse(inputFile.ReadLine());
                     }
                     string configName = Path.GetFileNameWithoutExtension(filePath);
-                    string arguments = String.Format(CultureInfo.InvariantCulture, "-config {0} {1} {2} {3}", configName, localSyncArgs.SendWizardData ? "-send" : "",
-                        localSyncArgs.SilentMode ? "-silent" : "", localSyncArgs.SendWizardUpgradeData ? "-sendUpgrade" : "");
+                    string arguments = String.Format(CultureInfo.InvariantCulture, "-config {0} {1} {2} {3}", configName, syncLaunchCommands.SendWizardData ? "-send" : "",
+                        syncLaunchCommands.SilentMode ? "-silent" : "", syncLaunchCommands.SendWizardUpgradeData ? "-sendUpgrade" : "");
                     Process.Start(Application.ExecutablePath, arguments);
 
                     File.Delete(filePath);

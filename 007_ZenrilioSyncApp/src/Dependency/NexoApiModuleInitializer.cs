@@ -141,11 +141,11 @@ namespace Zenrilio.Sync.App.Dependency
                     {
                         // Only a value already assigned can be disposed here; when createFunc
                         // itself throws, result is still null and nothing is disposed.
-                        if (result is IDisposable obj)
+                        if (result is IDisposable disposable)
                         {
                             try
                             {
-                                obj.Dispose();
+                                disposable.Dispose();
                                 result = null;
                             }
                             catch {}
