@@ -11,7 +11,7 @@ namespace Zenrilio.Sync.App.AdminAuthorization
     /// </summary>
     public class DeleteWebsiteAuthorizationAction : AdminAuthorizationAction<AdminAuthorizationResult, AdminAuthorizationForm>
     {
-        private readonly ISynchronizationService _synchronziationService;
+        private readonly ISynchronizationService _synchronizationService;
         private readonly IApplicationData _applicationData;
 
         public DeleteWebsiteAuthorizationAction(ISynchronizationService synchronizationService, IApplicationData applicationData)
@@ -26,7 +26,7 @@ namespace Zenrilio.Sync.App.AdminAuthorization
                 throw new ArgumentNullException(nameof(applicationData));
             }
 
-            _synchronziationService = synchronizationService;
+            _synchronizationService = synchronizationService;
             _applicationData = applicationData;
         }
 
@@ -37,7 +37,7 @@ namespace Zenrilio.Sync.App.AdminAuthorization
 
         protected override bool AuthorizedAction(AdminAuthorizationResult authorizationResult)
         {
-            return _synchronziationService.DeleteWebsiteOnDemand(
+            return _synchronizationService.DeleteWebsiteOnDemand(
                 authorizationResult.Email,
                 authorizationResult.Password);
         }
@@ -74,7 +74,7 @@ namespace Zenrilio.Sync.App.AdminAuthorization
 
         public override void RegisterProgressChangedHandler(EventHandler<ProgressChangedEventArgs> handler)
         {
-            _synchronziationService.RegisterProgressChangedHandler(handler);
+            _synchronizationService.RegisterProgressChangedHandler(handler);
         }
 
         /// <summary>
