@@ -7,7 +7,7 @@ namespace Zenrilio.Sync.App
     {
         private IContainer components;
 
-        private Label label1;
+        private Label lblInfo;
 
         private Button btnSave;
 
@@ -17,7 +17,7 @@ namespace Zenrilio.Sync.App
 
         private Label lblErrorMessage;
 
-        private Label label2;
+        private Label lblPassword;
 
         protected override void Dispose(bool disposing)
         {
@@ -31,18 +31,18 @@ namespace Zenrilio.Sync.App
         private void InitializeComponent()
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(ConfigurationForm));
-            label1 = new Label();
+            lblInfo = new Label();
             btnSave = new Button();
             tbPassword = new TextBox();
             btnCancel = new Button();
             lblErrorMessage = new Label();
-            label2 = new Label();
+            lblPassword = new Label();
             SuspendLayout();
-            label1.Location = new System.Drawing.Point(12, 9);
-            label1.Name = "label1";
-            label1.Size = new System.Drawing.Size(347, 17);
-            label1.TabIndex = 0;
-            label1.Text = "Wprowadź hasło Szefa aby uruchomić synchronizator torrorex.";
+            lblInfo.Location = new System.Drawing.Point(12, 9);
+            lblInfo.Name = "lblInfo";
+            lblInfo.Size = new System.Drawing.Size(347, 17);
+            lblInfo.TabIndex = 0;
+            lblInfo.Text = "Wprowadź hasło Szefa aby uruchomić synchronizator torrorex.";
             btnSave.DialogResult = DialogResult.OK;
             btnSave.Location = new System.Drawing.Point(208, 100);
             btnSave.Name = "btnSave";
@@ -73,22 +73,22 @@ namespace Zenrilio.Sync.App
             lblErrorMessage.TabIndex = 3;
             lblErrorMessage.Text = "Error";
             lblErrorMessage.Visible = false;
-            label2.AutoSize = true;
-            label2.Location = new System.Drawing.Point(12, 39);
-            label2.Name = "label2";
-            label2.Size = new System.Drawing.Size(39, 13);
-            label2.TabIndex = 1;
-            label2.Text = "Hasło:";
+            lblPassword.AutoSize = true;
+            lblPassword.Location = new System.Drawing.Point(12, 39);
+            lblPassword.Name = "lblPassword";
+            lblPassword.Size = new System.Drawing.Size(39, 13);
+            lblPassword.TabIndex = 1;
+            lblPassword.Text = "Hasło:";
             AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
             AutoScaleMode = AutoScaleMode.Font;
             base.ClientSize = new System.Drawing.Size(376, 136);
             base.ControlBox = false;
-            base.Controls.Add(label2);
+            base.Controls.Add(lblPassword);
             base.Controls.Add(lblErrorMessage);
             base.Controls.Add(tbPassword);
             base.Controls.Add(btnSave);
             base.Controls.Add(btnCancel);
-            base.Controls.Add(label1);
+            base.Controls.Add(lblInfo);
             base.FormBorderStyle = FormBorderStyle.FixedSingle;
             base.Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
             base.MaximizeBox = false;
