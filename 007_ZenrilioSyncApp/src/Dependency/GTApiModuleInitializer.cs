@@ -124,8 +124,7 @@ namespace Zenrilio.Sync.App.Dependency
             // The component path is a file path, so the directory of that file is what holds the
             // connector DLL.
             var path = sbFilepath.ToString();
-            String outputPath = Path.GetDirectoryName(path);
-            return outputPath;
+            return Path.GetDirectoryName(path);
         }
         #endregion
     }

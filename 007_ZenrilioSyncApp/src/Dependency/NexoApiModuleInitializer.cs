@@ -264,9 +264,7 @@ namespace Zenrilio.Sync.App.Dependency
             {
                 var callingParameters = ExternalWorkflow.GetLaunchMessage("Nexo", this._launchArguments.GetConnectionString(), this._launchArguments.NexoDeploymentsDirectory);
                 var externalSystemAssembly = this.LoadExternalSystemAssembly(callingParameters.BinariesDirectory);
-                var sferaConnectionTesterImpl = NinjectDependencyLoader.LoadExternalSystemInterfaceImplementation<ISferaConnectionTester>(externalSystemAssembly);
-
-                return sferaConnectionTesterImpl;
+                return NinjectDependencyLoader.LoadExternalSystemInterfaceImplementation<ISferaConnectionTester>(externalSystemAssembly);
             };
             return CreateNexoTypeWithPasswordChecking(createFunc);
         }

@@ -11,9 +11,7 @@ namespace Zenrilio.Sync.App.Log4Net
             string specialFolderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
             string insertPath = @"Contoso\Torrorex\Logs\torrorex";
 
-            string logFileFolder = Path.Combine(specialFolderPath, insertPath);
-
-            writer.Write(logFileFolder);
+            writer.Write(Path.Combine(specialFolderPath, insertPath));
         }
     }
 }
