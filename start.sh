@@ -19,7 +19,7 @@ case "$product" in
     # The installer stand-in (stubs/Win32 MSI.dll) reports the connector's folder from msi-components.txt.
     gt=$app/GT
     mkdir -p "$gt"
-    cp 003_Zenrilio/bin/Debug/net48/*.dll "$gt/"
+    cp Zenrilio.SyncGT.Connector/bin/Debug/net48/*.dll "$gt/"
     # The program joins folder and file with a backslash, so Mono probes the connector's dependencies one folder up.
     cp -n "$gt/Simple.Data.dll" "$app/"
     echo "{5A15D512-011B-451E-BBC4-0EE4EFE9AF0C} {00000000-0000-0000-0000-00000000A001} $gt/Zenrilio.SyncGT.Connector.dll" > "$app/msi-components.txt"

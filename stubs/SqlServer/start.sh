@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Stand-in for SQL Server: starts PostgreSQL (data under $SQLSTANDIN_VAR, default /tmp/sqlstandin) with the ERP
-# fixture (fixture/*.sql) and the sync's own schema (003_Zenrilio/sql/*.sql, T-SQL run through the stand-in's
+# fixture (fixture/*.sql) and the sync's own schema (Zenrilio.SyncGT.Connector/sql/*.sql, T-SQL run through the stand-in's
 # rewrite), then the TDS listener on 127.0.0.1:$SQLSTANDIN_PORT (default 14330), and waits until it answers.
 #   start.sh [--fresh] [script.sql ...]   The database is made anew with --fresh or when a fixture or schema file
 #                                          changed; each extra script (T-SQL, batches split on GO lines) runs after.
@@ -17,7 +17,7 @@ mkdir -p "$VAR"
 PGDATA="$VAR/pgdata"
 PGCONN="Host=127.0.0.1;Port=$PGPORT;Username=postgres;Database=$DB;Pooling=false"
 SCHEMA=("$HERE"/fixture/*.sql)
-[ -d "$HERE/../../003_Zenrilio/sql" ] && SCHEMA+=("$(cd "$HERE/../../003_Zenrilio/sql" && pwd)"/*.sql)
+[ -d "$HERE/../../Zenrilio.SyncGT.Connector/sql" ] && SCHEMA+=("$(cd "$HERE/../../Zenrilio.SyncGT.Connector/sql" && pwd)"/*.sql)
 
 # The listener: built once into $VAR/bin (again when a source changed, replacing a running old build).
 if [ ! -f "$VAR/bin/SqlServerStandIn.dll" ] || [ -n "$(find "$HERE" -maxdepth 1 -newer "$VAR/bin/SqlServerStandIn.dll" \( -name '*.cs' -o -name '*.csproj' \))" ]; then
