@@ -11,7 +11,7 @@ export MONO_IOMAP=all
 dotnet build Zenrilio.slnx -nologo -v q >/dev/null
 bash stubs/SqlServer/start.sh
 bash stubs/WebSync/start.sh
-app=$PWD/007_ZenrilioSyncApp/bin/Debug/net48
+app=$PWD/Zenrilio.Sync.App/bin/Debug/net48
 args=(-params -raw -product "$product" -datasource 127.0.0.1,14330 -initialcatalog erp
       -databaseuserusername sa -databaseuserpassword sa -integratedsecurity false -podmiotname "Firma demo")
 case "$product" in
